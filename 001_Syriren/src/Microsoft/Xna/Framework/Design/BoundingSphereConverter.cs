@@ -1,0 +1,9 @@
+/*
+ * Gives bounding spheres a converter that takes all its behaviour from MathTypeConverter.
+ */
+namespace Microsoft.Xna.Framework.Design
+{
+    public class BoundingSphereConverter : MathTypeConverter
+    {
+    }
+}

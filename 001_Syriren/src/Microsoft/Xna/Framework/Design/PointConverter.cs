@@ -1,0 +1,6 @@
+namespace Microsoft.Xna.Framework.Design
+{
+	public class PointConverter : MathTypeConverter
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace MonoAndroidApplication1.Renderer.Android
+{
+    class UnsafeUtils
+    {
+    }
+}

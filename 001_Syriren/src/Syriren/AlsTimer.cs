@@ -1,0 +1,17 @@
+using System.Diagnostics;
+
+namespace Syriren
+{
+	public class AlsTimer
+	{
+		private Stopwatch cake = new Stopwatch();
+
+		public void Start()
+		{
+		}
+
+		public void Stop(string strlabel)
+		{
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace Syriren.AndroidOS
+{
+    public interface IRequestRender {
+        void RequestRender();
+    }
+}

@@ -1,0 +1,23 @@
+/*
+ * Implements IRequestRender by invoking the Action passed to its constructor each time
+ * RequestRender is called.
+ */
+using Android.Opengl;
+using System;
+using Syriren;
+using MonoAndroidApplication1;
+using ThumbstarGui_Lib;
+
+namespace Syriren.AndroidOS {
+    public class SurfaceViewRequester : IRequestRender {
+        private Action requestor;
+
+        public SurfaceViewRequester(Action thrd) {
+            this.requestor = thrd;
+        }
+
+        public void RequestRender() {
+            requestor();
+        }
+    }
+}

@@ -1,0 +1,196 @@
+using TalmeTia.Management;
+using Syriren.OSSpecific;
+using Syriren.Simulation;
+using Syriren.Simulation.Databases;
+
+
+
+namespace Syriren.Audio
+{
+    public class AudioInterface : IGuiAudioProvider
+    {
+        // PUBLIC
+        public static AudioInterface Instance { get { if (instance == null) instance = new AudioInterface(); return instance;} }
+        private static AudioInterface instance { get; set; }
+        private Database Database { get; set; }
+        private Simulator Simulator  {get;set;}
+        private readonly AudioSong m_BackgroundChoon = null;
+
+
+        public static void OSInit()
+        {
+            Java.Lang.JavaSystem.LoadLibrary("openal32");
+        }
+        public void Initialise(Database database, Simulator simulator)
+        {
+            Simulator = simulator;
+            Database = database;
+            GuiAudioInterface.Instance.AudioProvider = this;
+        }
+        
+        public void Shutdown()
+        {
+        }
+
+        public void OnLostFocus()
+        {
+        }
+
+        public void OnGainFocus()
+        {
+        }
+
+
+        #region IAudioProvider Members
+
+        public void ReconfigureSample(AudioSample sample)
+        {
+            // Deinitialise the current one
+            if (sample.PlatformData != null)
+            {
+                AudioDescription desc = sample.PlatformData as AudioDescription;
+                if (desc.Data != null)
+                {
+                    AudioClip clip = desc.Data as AudioClip;
+                    if (clip != null)
+                    {
+                        clip.Dispose();
+                    }
+                }
+            }
+
+            sample.PlatformData = null;
+            InitialiseSample(sample);
+        }
+
+        private void InitialiseSample(AudioSample sample)
+        {
+
+        }
+
+        public void PlaySample(string sampleName)
+        {
+            PlaySample(sampleName, false);
+        }
+
+        public void PlaySample(string sampleName, bool looped)
+        {
+        }
+
+        public void PlaySample(AudioSample sample)
+        {
+            PlaySample(sample, false);
+        }
+
+        public void PlaySample(AudioSample sample, bool looped)
+        {
+        }
+
+        public void StopSample(AudioSample sample)
+        {
+        }
+
+        public bool IsPlaying(AudioSample sample)
+        {
+            AudioDescription description = sample.PlatformData as AudioDescription;
+            if (description != null && description.Data != null)
+            {
+                string data = description.Data as string;
+                AudioClip clip = description.Data as AudioClip;
+                if (clip != null)
+                {
+                    return (clip.IsPlaying());
+                }
+            }
+
+            return false;
+        }
+
+
+        public void SendEvent(GuiAudioEvent audioEvent)
+        {
+            AudioEventMapping mapping = Database.GetAudioEventMapping(TranslateGuiAudioMapping(audioEvent));
+            if (mapping != null)
+            {
+                PlaySample(mapping.SampleName);
+            }
+        }
+
+        public AudioEvent TranslateGuiAudioMapping(GuiAudioEvent audioEvent)
+        {
+            switch (audioEvent)
+            {
+                case GuiAudioEvent.MenuForwards:
+                    return AudioEvent.GUI_MenuForwards;
+
+                case GuiAudioEvent.MenuBackwards:
+                    return AudioEvent.GUI_MenuBackwards;
+
+                case GuiAudioEvent.MenuExit:
+                    return AudioEvent.GUI_MenuExit;
+
+                default:
+                    return AudioEvent.Unknown;
+            }
+        }
+
+        #endregion
+
+        #region IAudioInterface Members
+
+        public bool MusicEnabled
+        {
+            get { return Simulator.CurrentGameData.SettingsData.MusicEnabled; }
+            set { Simulator.CurrentGameData.SettingsData.MusicEnabled = value; Simulator.CurrentGameData.Save(); }
+        }
+
+        public bool SFXEnabled
+        {
+            get { return Simulator.CurrentGameData.SettingsData.SFXEnabled; }
+            set 
+            {
+                Simulator.CurrentGameData.SettingsData.SFXEnabled = value;
+                if (!Simulator.CurrentGameData.SettingsData.SFXEnabled)
+                {
+                    Database.Audio.Samples.ForEach(e =>
+                    {
+                        if (!e.IsBackgroundMusic)
+                        {
+                            if (IsPlaying(e))
+                                StopSample(e);
+                        }
+                    });
+                }
+                Simulator.CurrentGameData.Save(); 
+            }
+        }
+
+        public float GetLength(AudioSample sample)
+        {
+            AudioDescription description = sample.PlatformData as AudioDescription;
+            if (description != null && description.Data != null)
+            {
+                string data = description.Data as string;
+                if (data != null)
+                {
+                    return 60;
+                }
+
+                AudioClip clip = description.Data as AudioClip;
+                if (clip != null)
+                {
+                    return (clip.GetLength());
+                }
+            }
+
+            return 0;
+        }
+        #endregion
+
+        private class AudioDescription
+        {
+            public object Data { get; set; }
+        }
+    }
+
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Syriren.FakeAttributes
+{
+    class ListNameAttribute : Attribute
+    {
+        public ListNameAttribute(string str)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Android.Graphics;
+using TalmeTia.Management;
+using TalmeTia.Common;
+using TalmeTia.Elements;
+using TalmeTia.UIEditor;
+using Syriren.FakeAttributes;
+using Syriren.Simulation.Worlds;
+
+namespace Syriren.FakeTypes
+{
+    class UITypeEditor
+    {
+    }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using Syriren.OSSpecific;
+using Syriren.Simulation.Activities;
+using Syriren.Simulation.Characters;
+
+namespace Syriren.Simulation.GameData
+{
+	//Data to be persisted on the local filesystem
+    [System.Serializable]
+	public class GameData
+	{
+        [NonSerialized]
+		public string LastFilename;
+
+        [NonSerialized]
+		public DateTime LastAutosaveTime;
+
+        [NonSerialized]
+        public static TimeSpan AutosaveInterval = TimeSpan.FromSeconds(30.0);
+
+        [NonSerialized]
+        static bool ForceClearDataOnLoad = false;
+
+		public int Version;
+        [NonSerialized]
+        static int CurrentVersion = 12;
+
+        public CharacterPersonality.SavedData PersonalityData;
+        
+        public CharacterData CharacterData;
+		public FinanceData FinanceData;
+        public StoreData StoreData;
+        public HouseData HouseData;
+        public TutorialData TutorialData;
+        
+        public SettingsData SettingsData;
+        public ServiceData ServiceData;
+
+        // explicitly declare the event field as 'nonserialized'
+        [NonSerialized]
+            EventHandler dp;
+
+        public event EventHandler StoringData
+        {
+            add
+            {
+                EventHandler lhs;
+                EventHandler rhs = dp;
+                EventHandler newValue;
+
+                // thread safe add
+                do
+                {
+                    lhs = rhs;
+                    newValue = (EventHandler)(Delegate.Combine(lhs, value));
+                    rhs = System.Threading.Interlocked.CompareExchange(ref dp, newValue, lhs);
+                }
+                while (rhs != lhs);
+            }
+            remove
+            {
+                EventHandler lhs;
+                EventHandler rhs = dp;
+                EventHandler newValue;
+
+                // thread safe remove
+                do
+                {
+                    lhs = rhs;
+                    newValue = (EventHandler)(Delegate.Remove(lhs, value));
+                    rhs = System.Threading.Interlocked.CompareExchange(ref dp, newValue, lhs);
+                }
+                while (rhs != lhs);
+            }
+        }
+
+        public GameData()
+        {
+			this.PersonalityData = new CharacterPersonality.SavedData();
+            this.CharacterData = new CharacterData();
+            this.FinanceData = new FinanceData();
+            this.StoreData = new StoreData();
+            this.HouseData = new HouseData();
+            this.TutorialData = new TutorialData();
+            this.SettingsData = new SettingsData();
+            this.ServiceData = new ServiceData();
+        }
+
+        public void Reset()
+        {
+            Version = CurrentVersion;
+			PersonalityData.Reset();
+            this.FinanceData.Reset();
+            this.CharacterData.Reset();
+            this.StoreData.Reset();
+            this.HouseData.Reset();
+            this.TutorialData.Reset();
+            this.SettingsData.Reset();
+            this.ServiceData.Reset();
+            this.CharActivity = null;
+        }
+
+        public void Save()
+        {
+            Save(LastFilename);
+        }
+
+        public void Save(string filename)
+        {
+            // Notify event listeners prior to saving, to give elements a chance to store state
+            if (dp != null)
+                dp(this, new EventArgs());
+
+            using (Stream s = FileWrapper.OpenWriteStream(filename))
+			{
+                this.Version = CurrentVersion;
+				BinaryFormatter f = new BinaryFormatter();
+				f.Serialize(s, this);
+                LastFilename = filename;
+                LastAutosaveTime = DateTime.Now;
+            }
+        }
+
+        public static void Save(GameData gameData, string filename)
+        {
+            gameData.Save(filename);
+        }
+
+		public static GameData Load(string filename)
+        {
+            GameData gameData = null;
+            if (FileWrapper.Exists(filename))
+            {
+                try
+                {
+                    using (Stream s = FileWrapper.OpenReadStream(filename))
+                    {
+                        BinaryFormatter f = new BinaryFormatter();
+                        gameData = f.Deserialize(s) as GameData;
+                        gameData.LastFilename = filename;
+                        gameData.LastAutosaveTime = System.DateTime.Now;
+
+                        //If data version is not up to date, throw the data away
+                        if (gameData.Version != CurrentVersion || ForceClearDataOnLoad)
+                        {
+                            gameData = null;
+                        }
+                        else
+                        {
+                            gameData.PersonalityData.ResetDynamic();
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    gameData = null;
+                }
+            }
+
+            return gameData;
+		}
+
+		public void ProcessAutosave()
+		{
+			if (DateTime.Now - this.LastAutosaveTime > AutosaveInterval)
+			{
+				Save();
+			}
+		}
+
+        public Activity.ActivitySerializationParameters CharActivity;
+	}
+}

@@ -1,0 +1,10 @@
+namespace Syriren.Simulation.Worlds
+{
+    public enum OccupancyType
+    {
+        Empty,
+        Occupied,
+        AwaitingDelivery,
+        AwaitingCollection,
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TalmeTia.Common
+{
+    [System.Serializable]
+    public struct Size
+    {
+        public float Width { get; set; }
+        public float Height { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+namespace TalmeTia.Elements
+{
+	using System;
+	using TalmeTia.Rendering;
+	using TalmeTia.Controllers;
+	using TalmeTia.Common;
+
+	[Serializable]
+	public class DataTemplate : UIElement
+	{
+		public override bool BlocksDraw
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+	}
+}

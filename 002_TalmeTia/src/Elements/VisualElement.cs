@@ -1,0 +1,10 @@
+using System;
+using TalmeTia.Common;
+
+namespace TalmeTia.Elements
+{
+    [Serializable]
+    public class VisualElement : UIElement
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using TalmeTia.Common;
+
+namespace TalmeTia.Rendering
+{
+
+    public interface IPlatformTexture
+    {
+        Size Size { get; }
+    }
+}
