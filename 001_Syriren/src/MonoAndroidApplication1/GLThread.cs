@@ -17,7 +17,6 @@ using Android.Opengl;
 using Javax.Microedition.Khronos.Egl;
 using Javax.Microedition.Khronos.Opengles;
 
-using Java.Util.Concurrent.Locks;
 using Android.Runtime;
 using Javax.Microedition.Khronos.Opengles;
 using Android.Views;
@@ -281,6 +280,7 @@ namespace MonoAndroidApplication1
 				{
 					/* draw a frame here */
 					mRenderer.OnDrawFrame(gl);
+					mEglHelper.swap();
 				}
 			} // end of while
 

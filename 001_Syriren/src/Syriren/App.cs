@@ -16,26 +16,18 @@ using DigitalDudeEditor;
 using Syriren.Renderer;
 using Syriren.Renderer.GraphicalEntities;
 using Syriren.Simulation.Databases;
-using Syriren.Renderer.Things;
 using Microsoft.Xna.Framework.Input;
-using SyrirenUtils;
+using static Syriren.SyrirenUtils;
 using Syriren.GUI.Renderer;
 using Syriren.GUI.States;
-using Syriren.Simulation.Subscenes;
-using Syriren.Simulation.Activities.Operations;
 using TalmeTia.Loaders;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
-using Syriren.Simulation.HouseManager;
 using System.IO;
-using Syriren.Assets;
 using Syriren.Simulation.Tasks;
 using Syriren.OSSpecific;
 using Syriren.Simulation.Activities.Scheduling;
-using Syriren.Platform.Diagnostic;
-using Syriren.Simulation.Activities.BuiltIn;
 using MonoAndroidApplication1.Wallpaper;
-using Syriren.Simulation.Tutorials;
 
 namespace Syriren
 {
@@ -125,8 +117,12 @@ namespace Syriren
             
             Simulator.Character.Personality.OnLevelUp += this.OnCharacterLevelledUp;
 
-            Simulator.OnCharacterTouched += OnCharacterTouched;
-            Simulator.HouseManager.OnContentTouched += OnContentTouched;
+            // With the game's GUI the Game state handles these taps itself.
+            if (!GuiEnabled)
+            {
+                Simulator.OnCharacterTouched += OnCharacterTouched;
+                Simulator.HouseManager.OnContentTouched += OnContentTouched;
+            }
 
             // Lets the player pick content directly: only content in unlocked rooms that offers
             // choices can be selected, and the UI appears without delay.
@@ -210,8 +206,48 @@ namespace Syriren
             Syriren.Audio.AudioInterface.Instance.Shutdown();
         }
 
+        /// <summary>
+        /// The manager always exists, since dialogs such as the level-up one are shown through it.
+        /// The screens are loaded only for the game (the database skips them for the wallpaper),
+        /// and only then are the states added, the first one pushed and the GUI enabled.
+        /// </summary>
         private void InitGUI(Vector2 vDeviceResolution)
         {
+            GuiManager = new TalmeTia.Management.GuiManager(new TalmeTia.Common.Vector(vDeviceResolution.X, vDeviceResolution.Y));
+            if (Simulator.Database.GuiSolution == null)
+                return;
+
+            // The renderer comes first: SetSolution hands the solution on to it.
+            GuiPlatformRenderer = new SyrirenGuiRenderer(Simulator.Database);
+            GuiManager.PlatformRenderer = GuiPlatformRenderer;
+            GuiManager.SetSolution(Simulator.Database.GuiSolution);
+            GuiManager.OnViewportChanged(vDeviceResolution.X, vDeviceResolution.Y);
+
+            var gm = GuiManager;
+            var hm = Simulator.HouseManager;
+            gm.AddState(new GUIState_Splash(gm));
+            gm.AddState(new GUIState_Entry(gm));
+            gm.AddState(new GuiState_Screensaver(gm));
+            gm.AddState(new GuiState_FadeInGame(gm, hm));
+            gm.AddState(new GuiState_ChooseCharacter(gm, hm));
+            gm.AddState(new GUIState_Game(gm, Simulator));
+            gm.AddState(new GUIState_DecorateHouse(gm, hm, this));
+            foreach (GuiState_BrowseCategories.Mode mode in Enum.GetValues(typeof(GuiState_BrowseCategories.Mode)))
+                gm.AddState(new GuiState_BrowseCategories(gm, this, hm, mode));
+            gm.AddState(new GuiState_Storage(gm, hm));
+            gm.AddState(new GuiState_CurrencyShop(gm, hm, Simulator));
+            gm.AddState(new GuiState_Waiting(gm, hm));
+            gm.AddState(new GuiState_Tasks(this));
+            gm.AddState(new GuiState_Settings(gm, Simulator));
+            gm.AddState(new GuiState_Credits(gm, hm));
+            gm.AddState(new GuiState_PurchaseRoom(gm, hm));
+            gm.AddState(new GuiState_DeliveryInfo(gm, hm));
+            gm.AddState(new GuiState_TopupEnergy(gm, hm));
+            gm.AddState(new GuiState_StartActivity(gm, hm));
+            gm.AddState(new GuiState_Profiler(gm, hm));
+
+            gm.PushState(RunningAsWallpaper ? "Screensaver" : "Splash");
+            EnableGui(!RunningAsWallpaper);
         }
 
         public void EnableGui(bool enabled)
@@ -229,6 +265,7 @@ namespace Syriren
             Utils.Log("OnSurfaceChanged(" + width + " , " + height + ")\n");
             windowDimensions = new Vector2(width, height);
             Camera.SetViewport(0, 0, width, height);
+            GuiManager.OnViewportChanged(width, height);
             scrollpos.Y = Camera.mVirtualOffset.Y;
             SetupCamera(null);
             floatycamera(0);
@@ -282,6 +319,12 @@ namespace Syriren
             // Instances are animated before this update, so they use the world time delta held
             // from the previous step.
             Simulator.Update(secondsElapsed);
+
+            if (GuiEnabled)
+            {
+                GuiManager.Update(windowDimensions.X > windowDimensions.Y ? TalmeTia.Management.GuiManager.Orientation.Landscape : TalmeTia.Management.GuiManager.Orientation.Portrait, (float)secondsElapsed);
+                Syriren.GUI.Tutorials.TutorialManager.Instance.Update();
+            }
 
             Camera.BuildWorldToClip();
 
@@ -501,15 +544,22 @@ namespace Syriren
 
         public void BuildSpriteLists(Renderer.RenderListFactory listfactory)
         {
+            // Fills the GUI renderer's instance lists, which the GUI path of BuildSpriteList reads.
+            if (GuiEnabled && !RunningAsWallpaper)
+                GuiManager.Draw();
             BuildSpriteList(listfactory, Simulator.Database.GraphicsDatabase);
         }
 
         /// <summary>
-        /// Only touch-up events are handled: they go to the simulator and end any drag and touch
-        /// capture, while other event types are ignored.
+        /// With the game's GUI shown, a touch goes to the GUI first and ends there when the GUI
+        /// takes it. Otherwise only touch-up events are handled: they go to the simulator and end
+        /// any drag and touch capture, while other event types are ignored.
         /// </summary>
         public void onTouchEvent(TouchEvent e)
         {
+            if (GuiEnabled && !RunningAsWallpaper && SendTouchToGui(e))
+                return;
+
             if (e.EventType == TouchEvent.eventtype.up)
             {
                 Simulator.onTouchEvent(e);
@@ -517,6 +567,47 @@ namespace Syriren
                 mousedown = false;
                 gameCapturedTouch = false;
             }
+        }
+
+        /// <summary>
+        /// A gesture belongs to the GUI when its down lands on a GUI element; its moves and its up
+        /// then go to the GUI as well, with the element that took it kept as the touch's owner.
+        /// Returns whether the GUI has the gesture.
+        /// </summary>
+        private bool SendTouchToGui(TouchEvent e)
+        {
+            var touch = new TalmeTia.Common.Touch
+            {
+                Position = new TalmeTia.Common.Vector(e.vDevicePosition.X, e.vDevicePosition.Y),
+                Owner = capturedTouchOwner
+            };
+            switch (e.EventType)
+            {
+                case TouchEvent.eventtype.down:
+                    touch.Owner = null;
+                    touch.CurrentState = TalmeTia.Common.Touch.State.Started;
+                    guiCapturedTouch = GuiManager.SendInputEvent(touch);
+                    break;
+                case TouchEvent.eventtype.move:
+                    touch.CurrentState = TalmeTia.Common.Touch.State.Moving;
+                    break;
+                case TouchEvent.eventtype.up:
+                    touch.CurrentState = TalmeTia.Common.Touch.State.Finished;
+                    break;
+                default:
+                    return guiCapturedTouch;
+            }
+
+            bool captured = guiCapturedTouch;
+            if (captured && e.EventType != TouchEvent.eventtype.down)
+                GuiManager.SendInputEvent(touch);
+            capturedTouchOwner = touch.Owner;
+            if (e.EventType == TouchEvent.eventtype.up)
+            {
+                guiCapturedTouch = false;
+                capturedTouchOwner = null;
+            }
+            return captured;
         }
         
         /// <summary>

@@ -69,7 +69,7 @@ namespace Syriren
             if (mEGLWindowSurfaceFactory == null) {
                 mEGLWindowSurfaceFactory = new DefaultWindowSurfaceFactory();
             }
-            mGLThread = new AGLThread(renderer, mEGLConfigChooser,
+            mGLThread = new MonoAndroidApplication1.GLThread(renderer, mEGLConfigChooser,
                     mEGLContextFactory, mEGLWindowSurfaceFactory, mGLWrapper);
             mGLThread.Start();
         }
@@ -131,7 +131,7 @@ namespace Syriren
         }
 
         static string TAG = "GLRenderEngine";
-        private AGLThread mGLThread;
+        private MonoAndroidApplication1.GLThread mGLThread;
         private EGLConfigChooser mEGLConfigChooser;
         private EGLContextFactory mEGLContextFactory;
         private EGLWindowSurfaceFactory mEGLWindowSurfaceFactory;

@@ -17,7 +17,7 @@ namespace Syriren
 	{
         private IHouseScene mHousedraw;
 		private ISurfaceHolder mHolder;
-        private AGLThread mGLThread;
+        private MonoAndroidApplication1.GLThread mGLThread;
 		private float mOffset;
 		readonly Context _mycontext;
 
@@ -50,7 +50,7 @@ namespace Syriren
 
             lock (mHousedraw)
 			{
-                mGLThread = new AGLThread(render);
+                mGLThread = new MonoAndroidApplication1.GLThread(render);
                 setRenderer(render);
                 mGLThread.setRenderMode(GLRenderEngine.RENDERMODE_WHEN_DIRTY);
                 mOffset = 0.5f;
@@ -83,7 +83,7 @@ namespace Syriren
 
         public void setRenderer(GLSurfaceView.IRenderer renderer)
 		{
-            mGLThread = new AGLThread(renderer);
+            mGLThread = new MonoAndroidApplication1.GLThread(renderer);
 			mGLThread.Start();
 		}
 

@@ -75,6 +75,13 @@ namespace Syriren
 		{
 			showid();
 			Utils.Log(TAG, "OnDestroy: " + this);
+			// The shared view and its GL thread end with the service; a later engine makes a new one.
+			var view = AndroidUtils.GetCurrentView();
+			if (view != null)
+			{
+				view.Shutdown();
+				AndroidUtils.SetCurrentView(null);
+			}
 			base.OnDestroy();
 		}
 		

@@ -17,6 +17,7 @@ namespace Syriren
 			zoomdown,
 			zoomup,
 			zoom,
+			scrollzoom,
 		}
 
 		public TouchEvent(eventtype type, Vector2 devicepos, Vector2 worldpos)

@@ -7,7 +7,7 @@ namespace TalmeTia.Elements
     public class CompositeTransform : RenderTransform
     {
         public static readonly DependencyProperty CenterXDependency = DependencyProperty.Register("CenterX", typeof(float), typeof(CompositeTransform));
-        public static readonly DependencyProperty CenterYDependency = DependencyProperty.Register("CenterX", typeof(float), typeof(CompositeTransform));
+        public static readonly DependencyProperty CenterYDependency = DependencyProperty.Register("CenterY", typeof(float), typeof(CompositeTransform));
         public static readonly DependencyProperty RotationDependency = DependencyProperty.Register("Rotation", typeof(float), typeof(CompositeTransform));
         public static readonly DependencyProperty ScaleXDependency = DependencyProperty.Register("ScaleX", typeof(float), typeof(CompositeTransform));
         public static readonly DependencyProperty ScaleYDependency = DependencyProperty.Register("ScaleY", typeof(float), typeof(CompositeTransform));

@@ -2,7 +2,6 @@ namespace TalmeTia.Elements
 {
 	using System;
 	using TalmeTia.Rendering;
-	using TalmeTia.Controllers;
 	using TalmeTia.Common;
 
 	[Serializable]

@@ -7,11 +7,6 @@ using TalmeTia.Loaders;
 
 namespace TalmeTia.Elements
 {
-    public interface IDrawCacher
-    {
-        void ResetDrawCache();
-    }
-
     [Serializable]
     public class Image : VisualElement, IDrawCacher
     {
@@ -43,6 +38,10 @@ namespace TalmeTia.Elements
             set
             {
                 SetValue(SourceProperty, value);
+                // A new source is looked up again at the next layout and cached again at the next draw.
+                Texture = null;
+                CachedImage = null;
+                GuiUtils.SetLayoutTreeDirty(this);
             }
         }
 

@@ -1,10 +1,8 @@
 namespace TalmeTia.Elements
 {
 	using System;
-	using TalmeTia.Translation;
 	using TalmeTia.Utilities;
 	using TalmeTia.Loaders;
-	using TalmeTia.Controllers;
 	using TalmeTia.Rendering;
 
 	[Serializable]

@@ -259,7 +259,8 @@ namespace TalmeTia.Fonts
 				DrawCallCache.Clear();
 
 				#region Cache textures for bitmap font.
-				foreach (char c in message)
+				// The space is cached too: a character missing from the font is drawn as one.
+				foreach (char c in message + " ")
 				{
 					int charKey = c;
 					if (!TextureLookup.ContainsKey(charKey))

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
 
-using FileSystem;
-
 using TalmeTia.Elements;
 namespace TalmeTia.Loaders
 {

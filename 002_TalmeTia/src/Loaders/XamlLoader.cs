@@ -268,7 +268,7 @@ namespace TalmeTia.Loaders
 							context.Reader = XmlReader.Create(new StringReader(templateCache), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment });
 						}
 						
-						do
+						while (context.Read(false))
 						{
 							if (context.Reader.NodeType == XmlNodeType.Element)
 							{
@@ -327,7 +327,6 @@ namespace TalmeTia.Loaders
 								}
 							}
 						}
-						while (context.Read(false));
 					}
 					
 					if (templateCache != null)

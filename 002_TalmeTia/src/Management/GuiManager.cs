@@ -23,7 +23,9 @@ namespace TalmeTia.Management
     public enum ScreenModality
     {
       Modal,
-      NonModal
+      NonModal,
+      Dialog,
+      ModalFront
     }
 
     private enum StateSystemOperation
@@ -364,7 +366,7 @@ namespace TalmeTia.Management
 
         String[] buttonOverrides = ButtonOverrideNames;
 
-        if (screen.Modality == ScreenModality.Modal)
+        if (screen.Modality != ScreenModality.NonModal)
         {
           buttonOverrides = null;
         }
@@ -376,7 +378,7 @@ namespace TalmeTia.Management
           return true;
         }
 
-        if (screen.Modality == ScreenModality.Modal)
+        if (screen.Modality != ScreenModality.NonModal)
         {
           break;
         }

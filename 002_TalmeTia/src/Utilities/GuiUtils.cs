@@ -347,7 +347,7 @@ namespace TalmeTia.Utilities
         {
             int result = 0;
 
-            if (element.Visibility == UIElement.VisibilityMode.Visible)
+            if (element.Visibility == UIElement.VisibilityType.Visible)
             {
                 bool hitTestThisElement = element.LayoutRectangle.Contains(touch.Position);
 
@@ -466,7 +466,7 @@ namespace TalmeTia.Utilities
 
             if (!element.BlocksDraw)
             {
-                if (element.Visibility == UIElement.VisibilityMode.Visible)
+                if (element.Visibility == UIElement.VisibilityType.Visible)
                 {
                     NumElementsVisible++;
 
@@ -588,7 +588,7 @@ namespace TalmeTia.Utilities
 
             if (!element.BlocksDraw)
             {
-                if (element.Visibility == UIElement.VisibilityMode.Visible)
+                if (element.Visibility == UIElement.VisibilityType.Visible)
                 {
                     NumElementsVisible++;
                     RenderTransform originalAnimatedTransform = null;

@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Opengl;
 using Android.OS;
-using Android.Provider;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -48,6 +47,7 @@ namespace MonoAndroidApplication1.AndroidOS
         {
             lock (this)
             {
+                this.mOffset.X = mOffset;
                 var housei = this.GetHouseImpl();
                 if (housei != null)
                 {
@@ -247,7 +247,7 @@ namespace MonoAndroidApplication1.AndroidOS
             this.mSprite.SetStates();
             if (SplashImage.getTextureID()==-1)
             {
-                SplashImage.LoadImage(Resource.Drawable.splashscreen, this.mCtx);
+                SplashImage.LoadImage(Resource.Drawable.SplashPoT, this.mCtx);
                 SplashImage.CreateGLTexture();
             }
             var displaymetrics = new DisplayMetrics();
@@ -275,7 +275,7 @@ namespace MonoAndroidApplication1.AndroidOS
             this.mSprite.SetStates();
              if (FailImage.getTextureID()==-1)
             {
-                FailImage.LoadImage(Resource.Drawable.nativesquaresimpleap, this.mCtx);
+                FailImage.LoadImage(Resource.Drawable.FailPoT, this.mCtx);
                 FailImage.CreateGLTexture();
             }
 
@@ -840,6 +840,8 @@ namespace MonoAndroidApplication1.AndroidOS
         public void OnSurfaceChanged(IGL10 gl, int width, int height)
         {
             Syriren.Utils.Log("OnSurfaceChanged");
+            _mWidth = width;
+            _mHeight = height;
             lock (this)
             {
                 Syriren.Utils.Log("OnSurfaceChanged - lock");
@@ -850,8 +852,6 @@ namespace MonoAndroidApplication1.AndroidOS
                 }
                 this.mServiceConnection.UnlockSimulation();
             }
-            _mWidth = width;
-            _mHeight = height;
             if(_mWidth>_mHeight)
             {
                 mVirtualDeviceSize = new Vector2(64, 40);
@@ -927,10 +927,21 @@ namespace MonoAndroidApplication1.AndroidOS
                 }
                 else
                 {
+                    bool wasReady = this.mHouseInit;
                     this.mHouseInit = housei.IsReady();
                     if (!this.mHouseInit)
                     {
                         return null;
+                    }
+                    // The surface size and the launcher offset that came while the house was
+                    // starting were not applied: hand them on once it is ready.
+                    if (!wasReady)
+                    {
+                        if (_mWidth > 0)
+                        {
+                            housei.OnSurfaceChanged(_mWidth, _mHeight);
+                        }
+                        housei.SetWallpaperOffset(this.mOffset.X);
                     }
                 }
             }
@@ -1022,12 +1033,12 @@ namespace MonoAndroidApplication1.AndroidOS
                 {
                     if (SplashImage.getTextureID() != -1)
                     {
-                        SplashImage.LoadImage(Resource.Drawable.splashscreen, this.mCtx);
+                        SplashImage.LoadImage(Resource.Drawable.SplashPoT, this.mCtx);
                         SplashImage.CreateGLTexture();
                     }
                     if (FailImage.getTextureID() != -1)
                     {
-                        FailImage.LoadImage(Resource.Drawable.nativesquaresimpleap, this.mCtx);
+                        FailImage.LoadImage(Resource.Drawable.FailPoT, this.mCtx);
                         FailImage.CreateGLTexture();
                     }
                 }

@@ -9,7 +9,6 @@ using Syriren.Renderer.Android;
 using Android.Opengl;
 using Android.Util;
 
-using Syriren.LibToLower;
 namespace MonoAndroidApplication1.AndroidOS
 {	
 	internal class SpriteBatchCache

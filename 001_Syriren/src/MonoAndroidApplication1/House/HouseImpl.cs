@@ -7,41 +7,28 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Droid.Renderer;
 using DigitalDudeEditor;
 using Google.Android.Vending.Licensing;
 using Syriren;
-using Syriren.Animation;
-using Syriren.Database;
 using Syriren.Device;
 using Syriren.Renderer.GraphicalEntities;
 using Syriren.House;
 using Syriren.OSSpecific;
-using Syriren.Playtomic;
 using Syriren.Renderer;
 using Syriren.Renderer.TexureAtlas;
-using Syriren.Sequences;
 using Syriren.Simulation;
 using Syriren.Simulation.Databases;
-using Syriren.Utility;
 using MonoAndroidApplication1.Renderer.Android;
-using MonoAndroidApplication1.Renderer.ShadersOO;
 using Playtomic;
-using Replica.Syriren;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using TalmeTia.Controls;
-using TalmeTia.Controls.RenderingControls;
-using TalmeTia.Controls.Sequences;
 using TalmeTia.Rendering;
 using Logger = Playtomic.Logger;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
 using Vector4 = Microsoft.Xna.Framework.Vector4;
-using ViewportAdapter = Syriren.House.ViewportAdapter;
-using XNA = Replica.Syriren;
 using MonoAndroidApplication1.Renderer;
 
 namespace MonoAndroidApplication1.House
@@ -142,7 +129,7 @@ namespace MonoAndroidApplication1.House
 
         public void Work( double secondsElapsed )
         {
-            if(this.AppInit == null || this.AppInit.IsCompleted == false)
+            if(this.AppInit == null || this.AppInit.Status != TaskStatus.RanToCompletion)
             {
                 return;
             }
@@ -221,7 +208,7 @@ namespace MonoAndroidApplication1.House
         // Is animation ready to draw?
         public bool IsReady()
         {
-            if(this.AppInit == null || this.AppInit.IsCompleted == false)
+            if(this.AppInit == null || this.AppInit.Status != TaskStatus.RanToCompletion)
             {
                 return false;
             }
@@ -321,7 +308,8 @@ namespace MonoAndroidApplication1.House
                 mAndroidRendererImpl.RendererResourceAccessor = this;
                 if (AppInit == null)
                 {
-                    AppInit = new Task(() => InitApp(mAndroidRendererImpl, false));
+                    AppInit = new Task(() => InitApp(mAndroidRendererImpl, mAndroidRendererImpl.RunningAsWallpaper));
+                    AppInit.ContinueWith(t => Utils.Log("HouseImpl InitApp failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
                     AppInit.Start();
                 }
             }
@@ -331,7 +319,8 @@ namespace MonoAndroidApplication1.House
         {
             lock (this)
             {
-                this.mMyApp.Shutdown();
+                if (this.mMyApp != null)
+                    this.mMyApp.Shutdown();
             }
         }
 

@@ -193,7 +193,7 @@ namespace MonoAndroidApplication1.Renderer
             GL.TexEnv(All.TextureEnv, All.TextureEnvMode, (int)All.Modulate);
 
 
-            Android.Opengl.GLUtils.TexImage2D((int)All.Texture2D, 0, image, 0);
+            global::Android.Opengl.GLUtils.TexImage2D((int)All.Texture2D, 0, image, 0);
         }
     }
 }

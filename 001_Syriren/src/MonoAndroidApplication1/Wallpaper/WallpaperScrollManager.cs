@@ -1,4 +1,4 @@
-using Syriren.GLWallpaperService;
+using GLEngine = Syriren.GLWallpaperService.GLEngine;
 using MonoAndroidApplication1.Wallpaper;
 
 namespace MonoAndroidApplication1.Wallpaper

@@ -8,7 +8,7 @@ using Android.Preferences;
 
 namespace MonoAndroidApplication1.Wallpaper
 {
-    [Activity(Label = "Tiny Phone People", Icon = "@drawable/icon", ConfigurationChanges = ConfigChanges.Orientation)]
+    [Activity(Label = "Tiny Phone People", Icon = "@drawable/Icon", ConfigurationChanges = ConfigChanges.Orientation)]
     [IntentFilter(new string[] { "android.intent.action.MAIN" })]
     public class WallpaperSettings : PreferenceActivity, ISharedPreferencesOnSharedPreferenceChangeListener
     {
@@ -23,7 +23,7 @@ namespace MonoAndroidApplication1.Wallpaper
             mPrefs = PreferenceManager.SharedPreferences;
 
             // add xml preferences
-            AddPreferencesFromResource(Resource.Layout.wallpaper_settings);
+            AddPreferencesFromResource(Resource.Xml.cube2_settings);
             PreferenceManager.SharedPreferences.RegisterOnSharedPreferenceChangeListener(this); 
             mGenderPref = (ListPreference)PreferenceManager.FindPreference("selectedscreen");
         }

@@ -25,7 +25,7 @@ namespace Syriren.AndroidOS
 
 		public void disconnect()
 		{
-		
+			mHimpl.Shutdown();
 		}
 
 		public HouseImpl LockSimulation()

@@ -6,7 +6,6 @@ using Android.Opengl;
 using System;
 using Syriren;
 using MonoAndroidApplication1;
-using ThumbstarGui_Lib;
 
 namespace Syriren.AndroidOS {
     public class SurfaceViewRequester : IRequestRender {

@@ -120,13 +120,13 @@ namespace Syriren.Audio
         {
             switch (audioEvent)
             {
-                case GuiAudioEvent.MenuForwards:
+                case GuiAudioEvent.GUI_MenuForwards:
                     return AudioEvent.GUI_MenuForwards;
 
-                case GuiAudioEvent.MenuBackwards:
+                case GuiAudioEvent.GUI_MenuBackwards:
                     return AudioEvent.GUI_MenuBackwards;
 
-                case GuiAudioEvent.MenuExit:
+                case GuiAudioEvent.GUI_MenuExit:
                     return AudioEvent.GUI_MenuExit;
 
                 default:

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Syriren.Simulation;
 using Syriren.OSSpecific;
-using Syriren.Simulation.Items;
 using Syriren.Simulation.Worlds;
-using Syriren.Concepts;
 using Syriren.House;
 using Syriren.Simulation.Databases;
 using System.Xml.Serialization;
-using Syriren.Enums;
 
 namespace Syriren.Audio
 {

@@ -1,7 +1,6 @@
 namespace Syriren.Common
 {   
     using Syriren.Audio;
-    using MonoAndroidApplication1.Localisation;
     using Android.Content;
     using Android.Views;
     

@@ -2,7 +2,6 @@ using Android.Graphics;
 using TalmeTia.Management;
 using TalmeTia.Common;
 using TalmeTia.Elements;
-using TalmeTia.UIEditor;
 using Syriren.FakeAttributes;
 using Syriren.Simulation.Worlds;
 

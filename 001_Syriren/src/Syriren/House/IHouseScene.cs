@@ -8,13 +8,7 @@ namespace Syriren.House
     using Android.Views;
     using Android.Widget;
     using DigitalDudeEditor;
-    using Digital_Dude_Paint_Class;
-    using Globals;
-    using MonoAndroidApplication1.Globals;
-    using MonoAndroidApplication1.LadderTimers;
-    using MonoAndroidApplication1.Localisation;
     using MonoAndroidApplication1.Renderer;
-    using MonoAndroidApplication1.Localisation.Strings;
     using Syriren.Simulation.Databases;
     using Syriren.Renderer;
     using Syriren.Simulation;

@@ -60,6 +60,8 @@ namespace Syriren.Simulation
 
 		private Database m_db { get; set; }
 
+		public Database Database { get { return m_db; } }
+
         public Simulator Simulator { get; set; }
 		
 		private Rent _rent;
@@ -81,7 +83,7 @@ namespace Syriren.Simulation
 
 	    public bool DrawFrontOfHouse
 	    {
-	        get { return PrefsReader.ShowHouseFront(); }
+	        get { return Simulator.IsWallpaper ? PrefsReader.ShowHouseFront() : Simulator.CurrentGameData.HouseData.DisplayHouseFront; }
             set
             {
                 Simulator.CurrentGameData.HouseData.DisplayHouseFront = value;

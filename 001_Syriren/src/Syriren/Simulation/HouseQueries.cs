@@ -295,7 +295,7 @@ namespace Syriren.Simulation
             // Now add all the elements of the target set (if it exists), with the proviso that they are not already there
             foreach (var target in targetContent)
             {
-                if (content.Find(x => x == target)== null)
+                if (content.Find(x => x.Equals(target))== null)
                     content.Add(target);
             }
 

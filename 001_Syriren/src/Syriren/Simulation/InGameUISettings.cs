@@ -34,7 +34,8 @@ namespace Syriren.Simulation
 			ShowContentHighlight= 0x02,
 			ShowLockedRooms     = 0x04,
 			ShowDeliveryIcons   = 0x08,
-			ShowPlayerEarnings  = 0x10               
+			ShowPlayerEarnings  = 0x10,
+			Immediate           = 0x20
 		};
 		#endregion
  		#region Public Properties

@@ -30,7 +30,7 @@ namespace Syriren.Simulation
         public Dictionary<string,object> GlobalVariables { get; private set; }
         public bool TriggerRefresh { get; set; }
         public SceneProperties SceneProperties { get; set; }
-        public GameData CurrentGameData { get; set; }
+        public GameData.GameData CurrentGameData { get; set; }
 
         public class PowerState
         {
@@ -55,7 +55,7 @@ namespace Syriren.Simulation
         private Dictionary<string,IScheduler> Schedulers { get; set; }
         public HouseManager HouseManager { get; set; }
 
-        bool IsWallpaper { get; set; }
+        public bool IsWallpaper { get; private set; }
         private const float SceneApplyTime = 60.0f;
         private float LastSceneApply;
 
@@ -100,10 +100,11 @@ namespace Syriren.Simulation
         public const string gameDataFilename = "gamedata.bin";
         private void InitialiseGameData()
         {
-            CurrentGameData = GameData.Load(gameDataFilename);
+            CurrentGameData = GameData.GameData.Load(gameDataFilename);
             if (CurrentGameData == null)
             {
-                CurrentGameData = new GameData();
+                CurrentGameData = new GameData.GameData();
+                CurrentGameData.LastFilename = gameDataFilename;
                 CurrentGameData.StoringData += OnStoreUserData;
                 InitGameDataDependancies();
                 ResetGameData();
@@ -116,7 +117,7 @@ namespace Syriren.Simulation
 
         void OnStoreUserData( object sender, EventArgs e )
         {
-            StoreSceneAsUserData(sender as GameData);
+            StoreSceneAsUserData(sender as GameData.GameData);
         }
 
         void GameDataHasChanged()
@@ -133,7 +134,6 @@ namespace Syriren.Simulation
         public void ResetGameData()
         {
             CurrentGameData.Reset();
-            InitGameDataDependancies();
             RebuildScene();
             GameDataHasChanged();
             ResetBehaviourContexts();
@@ -190,6 +190,8 @@ namespace Syriren.Simulation
                 }
             }
 
+            Character.Personality.Update();
+
             SimulationTime.SetCorrectTime();
             scenetimer.Stop("scheduler ");
             scenetimer.Start();
@@ -199,6 +201,9 @@ namespace Syriren.Simulation
             scenetimer.Stop("hard coded");
 
             DoCharacterInstance();
+
+            HouseManager.Work(secondsElapsed);
+            CurrentGameData.ProcessAutosave();
         }
 
         public void RebuildScene()
@@ -231,8 +236,9 @@ namespace Syriren.Simulation
             UserDataReset = false;
         }
 
-        private void BuildSceneFromUserData(GameData gameData)
+        private void BuildSceneFromUserData(GameData.GameData gameData)
         {
+            HouseManager.OnLoadUserData(gameData);
         }
 
         private void SetRoomFromUserData( HouseData.RoomUserData roomdata, Room simroom )
@@ -257,7 +263,7 @@ namespace Syriren.Simulation
             return roomuserdata;
         }
 
-        private void StoreSceneAsUserData( GameData gameData )
+        private void StoreSceneAsUserData( GameData.GameData gameData )
         {
             //store the runtime values of the scene to our user data
 
@@ -277,7 +283,8 @@ namespace Syriren.Simulation
 
         private string GetCurrentCharacterContentName()
         {
-            if (Wallpaper.PrefsReader.IsMale())
+            // The wallpaper takes the look from its settings, the game from the character chosen.
+            if (IsWallpaper ? Wallpaper.PrefsReader.IsMale() : CurrentGameData.CharacterData.Type != CharacterData.CharacterType.Female)
                 return "Character"; //male
 
             return "FemaleCharacter";
@@ -295,7 +302,7 @@ namespace Syriren.Simulation
 
                 string newstatename = charactercontentinstance.ContentState;
 
-                if (Character.TravelDirection != WorldDirection.None
+                if (Character.TravelDirection != TravelDirection.None
                     && !string.IsNullOrEmpty(newstatename))
                 {
                     string dingy = SyrirenUtils.CorrectDirectionalName(newstatename,Character.TravelDirection);
@@ -346,7 +353,10 @@ namespace Syriren.Simulation
 
         internal void onTouchEvent( TouchEvent e )
         {
-            OnCharacterTouch(e);
+            if (!OnCharacterTouch(e))
+            {
+                HouseManager.onTouchEvent(e);
+            }
         }
 
         private bool OnCharacterTouch(TouchEvent touchEvent)
@@ -491,6 +501,12 @@ namespace Syriren.Simulation
 
             foreach (string scriptinput in scriptinputs)
             {
+                if (scriptinput == "this")
+                {
+                    matchedinputs++;
+                    NodeFuncs.Contexts[scriptinput] = parentgei;
+                    continue;
+                }
                 foreach (BehaviourInput input in wantedbehave.inputs)
                 {
                     if (scriptinput == input.ScriptName)
@@ -501,11 +517,6 @@ namespace Syriren.Simulation
                             NodeFuncs.Contexts[scriptinput] = inputinstance;
                             matchedinputs++;
                         }
-                    }
-                    else if (scriptinput == "this")
-                    {
-                        matchedinputs++;
-                        NodeFuncs.Contexts[scriptinput] = parentgei;
                     }
                 }
             }

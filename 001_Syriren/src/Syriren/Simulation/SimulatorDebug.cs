@@ -1,7 +1,6 @@
 using System;
 using Syriren.Simulation.Characters;
 using System.ComponentModel;
-using TalmeTia.UIEditor;
 using Syriren.FakeAttributes;
 using Syriren.FakeTypes;
 

@@ -79,6 +79,8 @@ namespace Syriren.Simulation {
             ShortActivityCash = 60f;
             MediumActivityCash = 75f;
             LongActivityCash = 115f;
+
+            EnergyCapacity = 100f;
         }
 
         /// <summary>
@@ -247,6 +249,9 @@ namespace Syriren.Simulation {
 
         [Category("Energy")]
         public float EnergyChangePerHour { get; set; }
+
+        [Category("Energy")]
+        public float EnergyCapacity { get; set; }
 
         /// <summary>
         /// UserDirected is the enum's zero value, so CurrentActivityMode starts as UserDirected.

@@ -57,9 +57,11 @@ namespace MonoAndroidApplication1.Renderer.Android
 			init ();
 		}
 		// ES1.1        
-		[SuppressUnmanagedCodeSecurity]
-		[DllImport("msvcrt.dll", EntryPoint = "memcpy", CallingConvention = CallingConvention.Cdecl)]
-		public static extern unsafe void* CopyMemory(void* dest, void* src, ulong count);
+		public static unsafe void* CopyMemory(void* dest, void* src, ulong count)
+		{
+			System.Buffer.MemoryCopy(src, dest, count, count);
+			return dest;
+		}
 		
 		static unsafe void FastCopy(Vertex[] src, Java.Nio.ByteBuffer dst, int count)
 		{

@@ -19,7 +19,6 @@ using TalmeTia.Elements;
 using TalmeTia.Fonts;
 using TalmeTia.Rendering;
 using TalmeTia.Utilities;
-using Point = Syriren.Renderer.TexureAtlas.Point;
 using Rectangle = TalmeTia.Common.Rectangle;
 using Size = TalmeTia.Common.Size;
 using Matrix = Microsoft.Xna.Framework.Matrix;
@@ -203,7 +202,7 @@ namespace Syriren.GUI.Renderer
                     if (projectFile.Root == null)
                         continue;
 
-                    var textBlocks = projectFile.Root.FindAllElementsOfType<TextBlock>();
+                    var textBlocks = GuiUtils.FindAllElementsOfType<TextBlock>(projectFile.Root);
                     foreach (var textBlock in textBlocks)
                     {
                         var key = FontRenderer.CreateFontKey(textBlock.FontFamily, textBlock.FontSize, textBlock.FontWeight);

@@ -1,6 +1,5 @@
 using System;
 using TalmeTia.Common;
-using TalmeTia.Database;
 using TalmeTia.Elements;
 using TalmeTia.Management;
 using Syriren.Simulation;

@@ -16,7 +16,7 @@ namespace Syriren.GUI.States
 
         public override void Update()
         {
-            GuiManager.MoveToState(this, "Title");
+            GuiManager.MoveToState(this, "FadeInGame");
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 using Microsoft.Xna.Framework;
 
@@ -9,7 +8,6 @@ using TalmeTia.Elements;
 using TalmeTia.Management;
 
 using Syriren.GUI.Tutorials;
-using Syriren.GUI.Widgets;
 using Syriren.Analytics;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
@@ -17,8 +15,6 @@ using Syriren.Simulation.Activities.Scheduling;
 using Syriren.Simulation.Characters;
 using Syriren.Simulation.Databases;
 using Syriren.Simulation.GameData;
-using Syriren.Simulation.Worlds.Events;
-using Syriren.Simulation.Widgets;
 using Syriren.Simulation.Worlds;
 
 namespace Syriren.GUI.States
@@ -487,7 +483,7 @@ namespace Syriren.GUI.States
 
 			if(TutorialManager.Instance.CurrentStage != null)
 			{
-				achievementsShown &= ((TutorialManager.Instance.CurrentStage.SpecialFunctions & Tutorials.SpecialFunctionFlags.AchievementsAllowed) != 0);
+				achievementsShown &= ((TutorialManager.Instance.CurrentStage.SpecialFunctions & SpecialFunction.EnablePiggy) != 0);
 			}
 
             CurrentDataContext.Rent = Simulator.CurrentGameData.FinanceData.Rent;
@@ -517,16 +513,16 @@ namespace Syriren.GUI.States
                 CurrentDataContext.PiggyScale = 1.0f;
             }
 
-            float fitness = Simulator.CurrentGameData.PersonalityData.LifeStyleMeter[(int)BaseStats.Fitness];
-            float intellect = Simulator.CurrentGameData.PersonalityData.LifeStyleMeter[(int)BaseStats.Intellect];
-            float creativity = Simulator.CurrentGameData.PersonalityData.LifeStyleMeter[(int)BaseStats.Creativeness];
+            float fitness = Simulator.CurrentGameData.PersonalityData.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Fitness];
+            float intellect = Simulator.CurrentGameData.PersonalityData.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Intellect];
+            float creativity = Simulator.CurrentGameData.PersonalityData.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Creativity];
 
-            int fitnessLevel = Simulator.CurrentGameData.PersonalityData.LifeStyleLevel[(int)BaseStats.Fitness];
-            int intellectLevel = Simulator.CurrentGameData.PersonalityData.LifeStyleLevel[(int)BaseStats.Intellect];
-            int creativityLevel = Simulator.CurrentGameData.PersonalityData.LifeStyleLevel[(int)BaseStats.Creativeness];
+            int fitnessLevel = Simulator.CurrentGameData.PersonalityData.LifeStyleLevel[(int)CharacterPersonality.LifestyleMeter.Fitness];
+            int intellectLevel = Simulator.CurrentGameData.PersonalityData.LifeStyleLevel[(int)CharacterPersonality.LifestyleMeter.Intellect];
+            int creativityLevel = Simulator.CurrentGameData.PersonalityData.LifeStyleLevel[(int)CharacterPersonality.LifestyleMeter.Creativity];
 
             int XPLevel = Simulator.CurrentGameData.PersonalityData.CharacterLevel;
-            int XP = Simulator.CurrentGameData.PersonalityData.XP;
+            int XP = (int)Simulator.CurrentGameData.PersonalityData.XP;
             
             float fitnessCapacity = HouseManager.Database.SimulatorTweaks.GetLifestyleMeterCapacity(fitnessLevel);
             float fitnessMeterLevel = RescaleMeter(fitness, fitnessCapacity);

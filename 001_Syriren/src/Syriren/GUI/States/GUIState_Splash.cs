@@ -3,8 +3,6 @@ using TalmeTia.Management;
 using TalmeTia.Elements;
 using Syriren.Audio;
 using Syriren.GUI.States;
-using Syriren.Renderer.Rendering;
-using Syriren.Simulation.Decorations;
 using Syriren.Common;
 using TalmeTia.Common;
 
@@ -20,8 +18,8 @@ namespace Syriren.GUI.States
 
         public GUIState_Splash(GuiManager guiManager) : base(guiManager,"Splash")
         {
-            Transitions[GuiStateTransitions.TransitionIn] = new GuiStateTransition { TransitionTime = 0.0f, StartOpacity = 0.0f, EndOpacity = 1.0f };
-            Transitions[GuiStateTransitions.TransitionOut] = new GuiStateTransition { TransitionTime = 0.0f, StartOpacity = 1.0f, EndOpacity = 0.0f };
+            Transitions[(int)TransitionState.Entering] = new GuiStateTransition { TransitionTime = 0.0f, StartOpacity = 0.0f, EndOpacity = 1.0f };
+            Transitions[(int)TransitionState.Leaving] = new GuiStateTransition { TransitionTime = 0.0f, StartOpacity = 1.0f, EndOpacity = 0.0f };
         }
 
         public override void OnBeginEnterState()
@@ -43,7 +41,7 @@ namespace Syriren.GUI.States
             TimeSpan elapsed = DateTime.Now - StartTime;
             if (elapsed > SplashTime)
             {
-                GuiManager.MoveToState(this, "Title");
+                GuiManager.MoveToState(this, "FadeInGame");
             }
         }
 

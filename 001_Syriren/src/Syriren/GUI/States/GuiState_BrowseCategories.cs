@@ -6,11 +6,10 @@ using Syriren.Simulation;
 using Syriren.Simulation.Worlds;
 using TalmeTia.Elements;
 using TalmeTia.Management;
-using Syriren.Simulation.HouseQueries;
+using static Syriren.Simulation.HouseQueries;
 using TalmeTia.Common;
 using Syriren.Analytics;
 using System.Collections.ObjectModel;
-using Syriren.Upsell;
 using Worlds = Syriren.Simulation.Worlds;
 using Databases = Syriren.Simulation.Databases;
 
@@ -683,9 +682,9 @@ namespace Syriren.GUI.States
         {
             var personality = HouseManager.Simulator.CurrentGameData.PersonalityData;
 
-            return (personality.LifeStyleLevel[(int)Simulation.Characters.CharacterPersonality.LifeStyle.Fitness] >= content.AvailableAtFitnessLevel)
-                && (personality.LifeStyleLevel[(int)Simulation.Characters.CharacterPersonality.LifeStyle.Intellect] >= content.AvailableAtIntellectLevel)
-                && (personality.LifeStyleLevel[(int)Simulation.Characters.CharacterPersonality.LifeStyle.Creativity] >= content.AvailableAtCreativityLevel)
+            return (personality.LifeStyleLevel[(int)Simulation.Characters.CharacterPersonality.LifestyleMeter.Fitness] >= content.AvailableAtFitnessLevel)
+                && (personality.LifeStyleLevel[(int)Simulation.Characters.CharacterPersonality.LifestyleMeter.Intellect] >= content.AvailableAtIntellectLevel)
+                && (personality.LifeStyleLevel[(int)Simulation.Characters.CharacterPersonality.LifestyleMeter.Creativity] >= content.AvailableAtCreativityLevel)
                 && personality.CharacterLevel >= content.AvailableAtCharacterLevel;
         }
 
@@ -761,7 +760,7 @@ namespace Syriren.GUI.States
                                 UIVisibility = InGameUISettings.InGameUIVisibility.ShowContentHighlight | InGameUISettings.InGameUIVisibility.ShowLockedRooms,
                                 ContentFilter = ContentSelectFilter.ChoicesAvailable,
                                 ContentRoomFilter = RoomSelectFilter.Unlocked | RoomSelectFilter.ChoicesAvailable,
-                                CheckSlots = Syriren.Simulation.HouseQueries.ContentSlots.All
+                                CheckSlots = Syriren.Simulation.HouseQueries.ContentSlots
                             });
                         }
                     }
@@ -844,7 +843,7 @@ namespace Syriren.GUI.States
         /// </summary>
         private void TriggerContentDelivery()
         {
-            bool doSquishAnim = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & SpecialStageFunction.KillChar) != 0) );
+            bool doSquishAnim = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & SpecialFunction.InfiniteDeliveryTime) != 0) );
             String contentTypeToStore = null;
 
             // If we're going to place a new item, and an existing item already exists in that slot,

@@ -1,6 +1,5 @@
 using System;
 using TalmeTia.Management;
-using Syriren.GUI.Screens;
 using Syriren.Simulation;
 
 namespace Syriren.GUI.States
@@ -26,7 +25,7 @@ namespace Syriren.GUI.States
 			DC.FemaleCommand = (e) => SelectCharacter(Simulation.GameData.CharacterData.CharacterType.Female);
 		}
 
-		private void SelectCharacter(GameData.CharacterData.CharacterType type)
+		private void SelectCharacter(Simulation.GameData.CharacterData.CharacterType type)
 		{
 			Analytics.Analytics.SendMetric("ChoseCharacter-" + type.ToString());
 			Syriren.GUI.Tutorials.TutorialManager.Instance.SendEvent(Tutorials.TutorialEvent.ChoseCharacter);

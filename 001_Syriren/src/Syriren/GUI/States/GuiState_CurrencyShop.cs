@@ -3,7 +3,7 @@ using TalmeTia.Management;
 using TalmeTia.Common;
 using TalmeTia.Elements;
 using Syriren.InAppBilling;
-using Syriren.InAppBilling.Constants;
+using static Syriren.InAppBilling.Constants;
 using Syriren.Simulation;
 
 namespace Syriren.GUI.States

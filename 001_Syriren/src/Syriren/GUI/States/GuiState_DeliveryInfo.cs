@@ -170,10 +170,10 @@ namespace Syriren.GUI.States
                         GuiManager,
                         "NO COINS",
                         "You don't have enough coins to do this. Would you like to visit the shop to purchase more?",
-                        GuiState_DialogBox.Buttons.OkCancel,
+                        GuiState_DialogBox.Buttons.YesNo,
                         r =>
                         {
-                            if (r == GuiState_DialogBox.Result.Ok)
+                            if (r == GuiState_DialogBox.Result.Yes)
                             {
                                 if (CurrentDataContext.Occupancy == null)
                                 {

@@ -69,7 +69,7 @@ namespace Syriren.GUI.States
 			CurrentDataContext.OKButtonAvailable = false;
 			Timer = null;
 
-			SetupTransition(0.5f, true);
+			SetupTransition(0.5f, true, false);
 		}
 
 		public void ConfigureAsOK()
@@ -82,7 +82,7 @@ namespace Syriren.GUI.States
 			CurrentDataContext.OKButtonAvailable = true;
 			Timer = null;
 
-			SetupTransition(0.5f, true);
+			SetupTransition(0.5f, true, false);
 		}
 
 		public void ConfigureAsBlank()
@@ -95,7 +95,7 @@ namespace Syriren.GUI.States
 			CurrentDataContext.OKButtonAvailable = false;
 			Timer = new Stopwatch();
 
-			SetupTransition(0.5f, true);
+			SetupTransition(0.5f, true, false);
 		}
 
 		public override void OnBeginEnterState()
@@ -133,7 +133,7 @@ namespace Syriren.GUI.States
 		}
 
 		static int DialogBoxID = 0;
-		public static void ShowDialogBox(GuiManager guiManager, string caption, string message, Buttons buttons, Action<Result> handler, string imageSource = null)
+		public static void ShowDialogBox(GuiManager guiManager, string caption, string message, Buttons buttons, Action<Result> handler = null, string imageSource = null)
 		{
 			// A static counter makes names DialogBox0, DialogBox1 and so on, so several boxes can
 			// be registered at once.

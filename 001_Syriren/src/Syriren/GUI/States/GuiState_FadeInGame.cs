@@ -18,9 +18,9 @@ namespace Syriren.GUI.States
 		{
 			House = houseManager;
 
-			SetupTransition(2.0f, true);
+			SetupTransition(2.0f, true, false);
 			// The PopState entry is cleared, so no transition is set for popping this state.
-			Transitions[(int)eTransition.PopState] = null;
+			Transitions[(int)TransitionState.Leaving] = null;
 		}
 
 		public override void OnBeginEnterState()

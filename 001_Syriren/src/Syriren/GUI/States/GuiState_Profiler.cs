@@ -3,7 +3,6 @@ using TalmeTia.Common;
 using TalmeTia.Elements;
 using TalmeTia.Management;
 using Syriren.Simulation;
-using Syriren.Simulation.Sensors;
 
 namespace Syriren.GUI.States
 {

@@ -42,9 +42,9 @@ namespace Syriren.GUI.States
                     }
                     else
                     {
-                        GuiState_DialogBox.ShowDialogBox(GuiManager, "NO COINS", "You don't have enough dollars to purchase this room. Would you like to visit the shop to purchase more?", GuiState_DialogBox.Buttons.OkAndCancel, (r) =>
+                        GuiState_DialogBox.ShowDialogBox(GuiManager, "NO COINS", "You don't have enough dollars to purchase this room. Would you like to visit the shop to purchase more?", GuiState_DialogBox.Buttons.YesNo, (r) =>
                         {
-                            if(r== GuiState_DialogBox.Result.Ok)
+                            if(r== GuiState_DialogBox.Result.Yes)
                             {
                                 GuiManager.PushState("CurrencyShop");
                                 GuiManager.SetContextVariable("ReasonToBeInCurrencyShop", SyrirenAnalytics.Currency.ReasonForShop.InsufficientRoomCash);

@@ -1,14 +1,10 @@
 using TalmeTia.Common;
 using TalmeTia.Elements;
 using TalmeTia.Management;
-using MonoNodeGraph;
-using MonoNodeGraph.nodes.physics;
-using OpenTK;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using TalmeTia;
-using Syriren.App;
 
 namespace Syriren.GUI.States
 {

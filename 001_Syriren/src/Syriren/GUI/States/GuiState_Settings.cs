@@ -87,10 +87,9 @@ namespace Syriren.GUI.States
                         case GuiState_DialogBox.Result.Yes:
                             Simulator.ResetGameData();
 
-                            GuiState_DialogBox.ShowDialogBox(GuiManager, "GAME RESET","SUCCESS",GuiState_DialogBox.Buttons.Ok,(r)=>{
+                            GuiState_DialogBox.ShowDialogBox(GuiManager, "GAME RESET","SUCCESS",GuiState_DialogBox.Buttons.OK,(r)=>{
 
-                                GuiManager.PopState(this);
-                                GuiManager.MoveToState(this,"Title");
+                                GuiManager.MoveToState(this,"FadeInGame");
                             });
                 
                             Simulator.HouseManager.DrawFrontOfHouse = true;

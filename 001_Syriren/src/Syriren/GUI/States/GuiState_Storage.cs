@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using TalmeTia.Common;
 using TalmeTia.Elements;
 using TalmeTia.Management;
-using MonoNodeGraph;
-using MonoNodeGraph.nodes.physics;
-using OpenTK;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using TalmeTia;
 using Syriren.Simulation.Worlds;
-using Syriren.Simulation.HouseQueries;
+using static Syriren.Simulation.HouseQueries;
 using Syriren.Simulation;
-using Syriren.Simulation.Databases.RoomTemplate;
+using static Syriren.Simulation.Databases.RoomTemplate;
 using Syriren.GUI.States.Common;
 
 namespace Syriren.GUI.States
@@ -184,7 +181,7 @@ namespace Syriren.GUI.States
 			// Set a new content slot selection			
 			SelectedContent  = item.Content;	
 
-			if (SelectedSlot == ContentSlot.ContentSlotCount || (SelectedSlot == ContentSlot.Floor && SelectedRoom == null)) {
+			if (SelectedSlot == ContentSlot.ContentSlotCount || SelectedRoom == null) {
 				// No slot selected or a floor slot select - Show the slot selector.
 				SetMode (Mode.ChoosingSlot);
 			} else {

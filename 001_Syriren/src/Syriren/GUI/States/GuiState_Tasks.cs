@@ -9,8 +9,6 @@ using Syriren.Simulation.Databases;
 using Syriren.Simulation;
 using Syriren.Simulation.Worlds;
 using Syriren.Analytics;
-using Syriren.Simulation.Databases.DatabaseHelpers;
-using Syriren.TalmeTia;
 using Syriren.Renderer;
 
 namespace Syriren.GUI.States

@@ -8,8 +8,6 @@ using Syriren.Simulation.Databases;
 using Syriren.Simulation.Worlds.WorldContentCategories;
 using Syriren.Analytics;
 using Syriren.Renderer;
-using Syriren.Simulation.Logic.TimeflowLogic;
-using OpenTK.Graphics;
 
 namespace Syriren.GUI.States
 {

@@ -2,6 +2,7 @@ namespace Syriren.GUI.Tutorials
 {
     using Syriren.Simulation;
 
+    [System.Flags]
     public enum SpecialFunction
     {
         InfiniteDeliveryTime = 1,

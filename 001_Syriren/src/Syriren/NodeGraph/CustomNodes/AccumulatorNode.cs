@@ -1,12 +1,8 @@
 using System;
 using NodeGraphControl.Xml;
 using NodeGraphControl;
-using System.Windows.Forms;
 using System.Reflection.Emit;
-using Syriren.NodeGraph.DynamicFloatFunction;
-using Syriren.Renderer.Graphical;
 using Syriren.Renderer.GraphicalEntities;
-using Syriren.NodeGraph.StandardNodes;
 
 namespace Syriren.NodeGraph.CustomNodes
 {

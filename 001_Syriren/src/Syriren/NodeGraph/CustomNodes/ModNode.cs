@@ -7,7 +7,6 @@ using System;
 using System.Linq;
 using NodeGraphControl;
 using NodeGraphControl.Xml;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 
 namespace Syriren.NodeGraph.CustomNodes

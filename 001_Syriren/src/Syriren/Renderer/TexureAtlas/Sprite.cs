@@ -8,7 +8,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
-using Syriren.Graphics.Texture;
 
 namespace Syriren.Renderer.TexureAtlas
 {

@@ -11,7 +11,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
-using Syriren.Graphics.Texture;
 using Microsoft.Xna.Framework;
 
 namespace Syriren.Renderer.TexureAtlas

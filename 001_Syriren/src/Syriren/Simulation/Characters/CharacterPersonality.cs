@@ -218,6 +218,13 @@ namespace Syriren.Simulation.Characters
                         activity.ExperienceEarned -= Earnings;
                         break;
                 }
+
+                // The levels gained during the activity are reported once it has finished.
+                if (levelUpDuringActivity)
+                {
+                    levelUpDuringActivity = false;
+                    LevelUp();
+                }
             };
 
             Simulator.GetCharacterScheduler().ActivityAborted += delegate(Activity activity, SchedulerTrigger trigger)
@@ -292,7 +299,7 @@ namespace Syriren.Simulation.Characters
             
             float CreativeEarned = ScalingState.CreativityLevel * xpEarned;
             float FitnessEarned = ScalingState.FitnessLevel * xpEarned;
-            float IntellectEarned = ScalingState.CreativityLevel * xpEarned;
+            float IntellectEarned = ScalingState.IntellectLevel * xpEarned;
             
             float realXpEarned = ScalingState.XPLevel* xpEarned;
 

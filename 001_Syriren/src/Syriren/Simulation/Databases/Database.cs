@@ -9,7 +9,6 @@ using Syriren.Renderer.GraphicalEntities;
 using Syriren.Simulation.Activities;
 using Syriren.Simulation.Behaviours;
 using Syriren.Simulation.Worlds;
-using TalmeTia.GuiData;
 using TalmeTia.Elements;
 using System.Diagnostics;
 using TalmeTia.Loaders;
@@ -128,7 +127,7 @@ namespace Syriren.Simulation.Databases
                 var filerecord = new FileRecord();
                 filerecord.Filename = filename;
                 filerecord.Watcher = new FileSystemWatcher(path, filename);
-                filerecord.Watcher.Changed += delegate(object o, FileSystemEventArgs e)
+                filerecord.Watcher.Changed += delegate(object o, object e)
                 {
                     if (DataLoadAction != null)
                         DataLoadAction(this);
@@ -333,6 +332,9 @@ namespace Syriren.Simulation.Databases
             SetupXmlDataFileRecord(Path.Combine(basePath, AudioDatabaseFilename), typeof(AudioDatabase), LoadedDataObjectType.Audio, genericPostLoad);
 
             SetupBehaviourFileRecord(Path.Combine(basePath, BehaviourDatabaseFilename));
+            // The game's screens; the wallpaper shows none.
+            if (!isWallpaper)
+                SetupGUIFileRecord(Path.Combine(basePath, GUIFilename), LoadedDataObjectType.GUI);
         }
 
         static string GUIFilename = "GameUI/GameUI.sln";

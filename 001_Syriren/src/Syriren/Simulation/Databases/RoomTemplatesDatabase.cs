@@ -137,6 +137,7 @@ namespace Syriren.Simulation.Databases
             Shell = 1,
             ContentSlotStart = 2,
             ContentSlot0 = 2,
+            Furniture1 = 2,
             ContentSlot1 = 3,
             ContentSlot2 = 4,
             ContentSlot3 = 5,

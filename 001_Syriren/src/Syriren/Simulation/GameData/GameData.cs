@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization;
 using Syriren.OSSpecific;
 using Syriren.Simulation.Activities;
 using Syriren.Simulation.Characters;
@@ -116,8 +116,7 @@ namespace Syriren.Simulation.GameData
             using (Stream s = FileWrapper.OpenWriteStream(filename))
 			{
                 this.Version = CurrentVersion;
-				BinaryFormatter f = new BinaryFormatter();
-				f.Serialize(s, this);
+				Serializer().WriteObject(s, this);
                 LastFilename = filename;
                 LastAutosaveTime = DateTime.Now;
             }
@@ -137,8 +136,7 @@ namespace Syriren.Simulation.GameData
                 {
                     using (Stream s = FileWrapper.OpenReadStream(filename))
                     {
-                        BinaryFormatter f = new BinaryFormatter();
-                        gameData = f.Deserialize(s) as GameData;
+                        gameData = Serializer().ReadObject(s) as GameData;
                         gameData.LastFilename = filename;
                         gameData.LastAutosaveTime = System.DateTime.Now;
 
@@ -161,6 +159,12 @@ namespace Syriren.Simulation.GameData
 
             return gameData;
 		}
+
+        // the [Serializable] graph as XML; shared references (such as an occupancy) stay shared
+        static DataContractSerializer Serializer()
+        {
+            return new DataContractSerializer(typeof(GameData), new DataContractSerializerSettings { PreserveObjectReferences = true });
+        }
 
 		public void ProcessAutosave()
 		{

@@ -6,7 +6,6 @@ using Syriren.Simulation.Worlds;
 using Syriren.Simulation.Databases;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
-using Syriren.Simulation.Events;
 using System.Linq;
 
 

@@ -1,7 +1,6 @@
 using System;
 using Syriren.Simulation.Characters;
 using Syriren.Simulation.Databases;
-using Syriren.Simulation.Events;
 using Syriren.Simulation.GameData;
 using Syriren.Simulation.Worlds;
 using NodeGraphControl;

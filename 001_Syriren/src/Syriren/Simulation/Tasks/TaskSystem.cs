@@ -234,7 +234,7 @@ namespace Syriren.Simulation.Tasks
                         {
                             level = lr.level;
                         }
-                        return (level > 1);
+                        return (level > 2);
                         }
                 },
                 new TaskDefinition()

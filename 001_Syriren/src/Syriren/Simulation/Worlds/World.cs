@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Syriren.Simulation.Databases.RoomTemplate;
+using static Syriren.Simulation.Databases.RoomTemplate;
 using System.Linq;
 
 namespace Syriren.Simulation.Worlds

@@ -4,7 +4,7 @@
  */
 using System.Xml.Serialization;
 
-using Syriren.Editor.NodeGraphControl;
+using NodeGraphControl;
 
 namespace Syriren.Editor.BehaviourEditor.DataTypes
 {

@@ -1,21 +1,13 @@
 using TalmeTia.Common;
-using TalmeTia.Containers;
 using TalmeTia.Elements;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 
 using Syriren.Simulation;
-using Syriren.LevelMaps;
-using Syriren.Simulation.Initialisers;
 using Syriren.Simulation.Worlds;
 using Syriren.Simulation.Databases;
-using Syriren.GUI.UIIntegrations;
-using TalmeTia.Elements.Text;
 
-using TalmeTia.ElementComponents.ListDisplay;
 
-using Syriren.Simulation.Items;
-using TalmeTia.ElementComponents;
 
 
 namespace Syriren.GUI.States.Common
@@ -183,7 +175,7 @@ namespace Syriren.GUI.States.Common
 
             string entityName = content.States[0].StateInstance.GraphicalEntityName;
 
-            Renderer.GraphicalEntities.GraphicalEntity entity = database.GetGraphicalEntityByName(entityName);
+            Syriren.Renderer.GraphicalEntities.GraphicalEntity entity = database.GetGraphicalEntityByName(entityName);
 
             if (entity != null)
             {

@@ -82,7 +82,7 @@ namespace Syriren.Simulation.Activities.Components
                 }
 
             }
-            return Syriren.Simulation.ActivityResult.Finished;
+            return ActivityResult.Finished;
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Syriren.Simulation.Activities.Components
                 double normalisedDuration = context.Simulator.RandomNumberGenerator.NextDouble();
 
                 Activity.ActivityClassType activityType = context.CurrentActivity.EnergyUseClass;
-                if ((activityType != Activity.ActivityClassType.None) && (desc.ExperienceCreditor > 0))
+                if ((activityType != Activity.ActivityClassType.NotApplicable) && (desc.ExperienceCreditor > 0))
                 {
                     SimulatorTweaks tweaks = context.Simulator.Database.SimulatorTweaks;
                     float activitytime = tweaks.GetActivityTime(activityType);

@@ -109,7 +109,7 @@ namespace Syriren.Simulation.Activities.Components
                 if (tIdx > 0)
                 {
                     sequence = sequence.Remove(tIdx); //which it will have to have the same value as it has other wise it wont be in the graphics database any more. 
-                    if (tdir == TravelDirection.NONE) //If it is none don't bother substituting a new value in
+                    if (tdir == TravelDirection.None) //If it is none don't bother substituting a new value in
                         break;
 
                     sequence += tdir; //New direction name
@@ -136,7 +136,7 @@ namespace Syriren.Simulation.Activities.Components
                     // unchanged.
                     var tdir = (dirObj is TravelDirection)
                         ? (TravelDirection) dirObj
-                        : TravelDirection.NONE;
+                        : TravelDirection.None;
 
                     var corName = CorrectDirectionalName(sequenceName, tdir);
                     if (corName != null)

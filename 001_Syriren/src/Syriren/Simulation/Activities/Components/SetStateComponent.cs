@@ -150,7 +150,7 @@ namespace Syriren.Simulation.Activities.Components
                 if (idx > 0)
                 {
                     sequence = sequence.Remove(idx);
-                    if (tdir == TravelDirection.North) 
+                    if (tdir == TravelDirection.None) 
                     {
                         break;
                     }

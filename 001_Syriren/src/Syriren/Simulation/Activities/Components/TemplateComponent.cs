@@ -7,11 +7,8 @@ using System;
 using System.ComponentModel;
 
 using Microsoft.Xna.Framework.Input.Touch;
-using FlatRedBall.Input;
 using Microsoft.Xna.Framework;
-using FlatRedBall.Sound;
 
-using Syriren.Simulation.Interfaces;
 using Syriren.Simulation;
 
 namespace Syriren.Simulation.Activities.Components

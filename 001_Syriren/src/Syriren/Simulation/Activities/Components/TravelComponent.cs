@@ -3,7 +3,6 @@ namespace Syriren.Simulation.Activities.Components
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;
-	using System.IO;
 	using System.Linq;
 	using System.Xml.Serialization;
 
@@ -319,6 +318,9 @@ namespace Syriren.Simulation.Activities.Components
 
 		private bool CreateSubActivity(ComponentContext context, TravelDirection dir, string p)
 		{
+			// the sub-activity starts from this context, so SetSequence/SetState in it see the direction
+			context.Variables[GlobalStrings.TravelDirection] = dir;
+			context.Simulator.GlobalVariables[GlobalStrings.TravelDirection] = dir;
 			ActivityComponentDescription desc = new ActivityComponentDescription();
 			SubActivityComponentDescription subactivitydesc = new SubActivityComponentDescription();
 			subactivitydesc.ActivityName = p;

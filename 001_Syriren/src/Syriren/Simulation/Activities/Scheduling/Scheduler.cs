@@ -14,7 +14,8 @@ namespace Syriren.Simulation.Activities.Scheduling
         {
             Automatic, //Triggered randomly by the simulation
             User, //Triggered by the user
-            DebugForced //Triggered by the debug system
+            DebugForced, //Triggered by the debug system
+            Internal //Started by the simulation itself (an activity restored from a save)
         }
 
 

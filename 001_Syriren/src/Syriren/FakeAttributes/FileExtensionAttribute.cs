@@ -1,0 +1,11 @@
+using System;
+
+namespace Syriren.FakeAttributes
+{
+    class FileExtensionAttribute : Attribute
+    {
+        public FileExtensionAttribute(string filter)
+        {
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for the rest of Android.Graphics that the code names: the surface Format, Rect, Color,
+// and Paint/Canvas/Typeface of the debug-text path (no caller runs it; nothing is rasterised).
+namespace Android.Graphics
+{
+	public enum Format
+	{
+		Unknown = 0,
+		Rgba8888 = 1,
+		Rgb565 = 4
+	}
+
+	public class Rect : Java.Lang.Object
+	{
+	}
+
+	public struct Color
+	{
+		readonly int mArgb;
+
+		public Color(int argb)
+		{
+			mArgb = argb;
+		}
+
+		public static Color Black { get { return new Color(unchecked((int)0xFF000000)); } }
+		public static Color Cyan { get { return new Color(unchecked((int)0xFF00FFFF)); } }
+
+		public static explicit operator int(Color c)
+		{
+			return c.mArgb;
+		}
+	}
+
+	public class Typeface : Java.Lang.Object
+	{
+		public static readonly Typeface Monospace = new Typeface();
+	}
+
+	// Text metrics of a fixed-width font: each character 0.6 of the text size wide.
+	public class Paint : Java.Lang.Object
+	{
+		public sealed class Style : Java.Lang.Object
+		{
+			public static readonly Style Fill = new Style();
+		}
+
+		public Color Color { get; set; }
+		public bool FakeBoldText { get; set; }
+		public bool AntiAlias { get; set; }
+		public float TextSize { get; set; }
+
+		public void SetStyle(Style style) { }
+		public void SetTypeface(Typeface typeface) { }
+
+		public void SetARGB(int a, int r, int g, int b)
+		{
+			Color = new Color((a << 24) | (r << 16) | (g << 8) | b);
+		}
+
+		public float MeasureText(string text) { return text.Length * TextSize * 0.6f; }
+		public float Ascent() { return -0.9f * TextSize; }
+		public float Descent() { return 0.25f * TextSize; }
+	}
+
+	public class Canvas : Java.Lang.Object
+	{
+		public Canvas(Bitmap bitmap)
+		{
+		}
+
+		public void DrawText(string text, float x, float y, Paint paint)
+		{
+		}
+	}
+}

@@ -1,0 +1,260 @@
+/*
+ * The character's life on the shipped data, with the App set up as HouseImpl sets it up (so its tap
+ * handlers are wired) and the simulation stepped as App.Work steps it: activities and scheduling,
+ * needs and levels, taps, node-graph behaviours and tasks.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using MonoAndroidApplication1.Renderer.Android;
+using Syriren.OSSpecific;
+using Syriren.Simulation;
+using Syriren.Simulation.Activities;
+using Syriren.Simulation.Activities.Scheduling;
+using Syriren.Simulation.Databases;
+using Syriren.Simulation.Tasks;
+using Syriren.Simulation.Worlds;
+using Xunit;
+using Trigger = Syriren.Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger;
+
+namespace Syriren.Tests
+{
+	public class ActivityTests
+	{
+		readonly App mApp;
+		readonly List<string> mStarted = new List<string>();
+		readonly List<string> mFinished = new List<string>();
+
+		public ActivityTests()
+		{
+			TestData.UseShippedAssets();
+			FileWrapper.UseSDCard(false);
+			FileWrapper.WorkingDirectory = "";
+			FileWrapper.Context = new Android.Content.Context();
+			mApp = new App(new HouseRendererImpl(true));
+			mApp.Initialise("", new Vector2(480, 800), true);
+			Scheduler.ActivityStarted += (a, t) => mStarted.Add(a.Name);
+			Scheduler.ActivityFinished += (a, t) => mFinished.Add(a.Name);
+			Sim.Update(0.1);
+		}
+
+		Simulator Sim { get { return mApp.Simulator; } }
+		Scheduler Scheduler { get { return Sim.GetCharacterScheduler(); } }
+		string CharacterState { get { return Sim.Character.CharacterInstance.ContentState; } }
+		Room LivingRoom { get { return Sim.World.FindRoom("Floor1Room1"); } }
+
+		bool RunUntil(Func<bool> done, int seconds = 600)
+		{
+			for (int i = 0; i < seconds && !done(); i++)
+			{
+				Sim.Update(1.0);
+			}
+			return done();
+		}
+
+		Activity Create(string name)
+		{
+			return Scheduler.CreateActivity(Sim.Database.GetActivityByName(name));
+		}
+
+		void Tap(Vector2 world)
+		{
+			mApp.onTouchEvent(new TouchEvent(TouchEvent.eventtype.up, Vector2.Zero, world));
+		}
+
+		Activity StartRelax(Activity.ActivityClassType nrg)
+		{
+			var context = Sim.HouseManager.TestForUserActivity(LivingRoom, RoomTemplate.ContentSlot.Furniture1);
+			Assert.Equal(HouseManager.UserActionResult.Success, context.Result);
+			return Sim.HouseManager.DoUserPromptedAction(context, nrg);
+		}
+
+		[Fact]
+		public void RandomActivityWalksToContentUsesItAndReturnsToIdle()
+		{
+			bool walked = false, walkedToSofa = false;
+			CellContent used = null;
+			Scheduler.ActivityFinished += (a, t) =>
+			{
+				if (a.Name == "Sit")
+				{
+					walkedToSofa = walked && used != null;
+					walked = false;
+				}
+			};
+
+			Assert.True(RunUntil(() =>
+			{
+				Activity current = Scheduler.GetCurrentActivity();
+				if (current != null && current.Name == "Sit")
+				{
+					walked |= CharacterState == "WalkLeft";
+					var sofa = (CellContent)current.Context.Variables["sofa"];
+					if (sofa.InstanceDesc.ContentState == "InUse" && Sim.Character.CurrentLocation.ParentRoom == sofa.ContainerCells[0].ParentRoom
+						&& Sim.Character.CurrentLocation.RoomX == sofa.ContainerCells[0].RoomX)
+						used = sofa;
+				}
+				return walkedToSofa;
+			}, 3000));
+			Assert.Equal(Trigger.Automatic, Scheduler.CurrentActivityTrigger);
+			Assert.Equal("Idle", CharacterState);
+			Assert.Null(used.InstanceDesc.ContentState);
+		}
+
+		[Fact]
+		public void ActivityJumpsToLabelAbortsThroughCleanupAndHonoursAbortIf()
+		{
+			Sim.GlobalVariables["bedtime"] = "false";
+			Assert.Null(Create("Sleep"));
+			Sim.GlobalVariables["bedtime"] = "true";
+			Assert.NotNull(Create("Sleep"));
+
+			Activity idle = Create("Idle");
+			Scheduler.ScheduleActivity(idle, Trigger.Automatic, true);
+			Assert.True(RunUntil(() => CharacterState == "Tired"));
+
+			Scheduler.ScheduleActivity("CharacterTouched1", Trigger.Automatic, true, Activity.ActivityClassType.NotApplicable);
+			Sim.Update(1.0);
+			Assert.True(idle.Complete);
+			Assert.Equal("Idle", CharacterState);
+			Assert.True(RunUntil(() => CharacterState == "Wave", 3));
+		}
+
+		[Fact]
+		public void UserActivitySpendsEnergyEarnsAndWithoutEnergySchedulesNoEnergy()
+		{
+			var personality = Sim.CurrentGameData.PersonalityData;
+			var finance = Sim.CurrentGameData.FinanceData;
+			int coins = finance.NumCoins, dollars = finance.NumDollars;
+
+			Activity relax = StartRelax(Activity.ActivityClassType.Short);
+			Assert.True(RunUntil(() => relax.Complete));
+			Assert.Equal(100 - 25 - 10, personality.Energy, 0);
+			Assert.Equal(coins + 1, finance.NumCoins);
+			Assert.True(finance.NumDollars > dollars);
+			Assert.True(personality.XP > 0);
+
+			personality.Energy = 5;
+			StartRelax(Activity.ActivityClassType.NotApplicable);
+			Assert.True(RunUntil(() => mStarted.Contains("NoEnergy")));
+			Assert.Equal(5, personality.Energy, 0);
+			Assert.DoesNotContain("Relax", mFinished.Skip(mFinished.IndexOf("Relax") + 1));
+		}
+
+		[Fact]
+		public void InterruptedActivityBringsTheCharacterBackOnResume()
+		{
+			Activity relax = StartRelax(Activity.ActivityClassType.NotApplicable);
+			Assert.True(RunUntil(() => CharacterState == "Use"));
+			Cell atSofa = Sim.Character.CurrentLocation;
+			Assert.True(relax.IsInterruptable());
+
+			relax.Interrupt();
+			Sim.Character.CurrentLocation = LivingRoom.GetCell(7, 3);
+			relax.Resume();
+
+			Assert.True(RunUntil(() => Sim.Character.CurrentLocation == atSofa && CharacterState == "Use", 30));
+			Assert.False(relax.Complete);
+		}
+
+		[Fact]
+		public void TappingTheCharacterSchedulesATouchActivityUnlessTheActivityCannotBeInterrupted()
+		{
+			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			Tap(character.RuntimeLocation + new Vector2(1, 2));
+			Assert.True(RunUntil(() => mStarted.Any(n => n.StartsWith("CharacterTouched")), 30));
+			Assert.Contains(mStarted.Last(), new[] { "CharacterTouched1", "CharacterTouched2" });
+
+			mStarted.Clear();
+			Scheduler.ScheduleActivity("LevelUp", Trigger.User, true, Activity.ActivityClassType.NotApplicable);
+			Assert.True(RunUntil(() => CharacterState == "Dance", 30));
+			Tap(character.RuntimeLocation + new Vector2(1, 2));
+			Assert.True(RunUntil(() => mFinished.Contains("LevelUp"), 30));
+			Sim.Update(1.0);
+			Assert.DoesNotContain(mStarted, n => n.StartsWith("CharacterTouched"));
+		}
+
+		[Fact]
+		public void TappingContentWithAChoiceStartsItsUserActivity()
+		{
+			Tap(new Vector2(LivingRoom.LocationX + 2.6f, LivingRoom.Floor.WorldHeight + 1.1f));
+			Assert.True(RunUntil(() => mStarted.Contains("Relax"), 30));
+			Assert.Equal(Trigger.User, Scheduler.CurrentActivityTrigger);
+		}
+
+		[Fact]
+		public void EnoughXPLevelsUpRaisesOnLevelUpAndSchedulesLevelUp()
+		{
+			bool raised = false;
+			Sim.Character.Personality.OnLevelUp += (s, e) => raised = e.XPLeveledUp;
+			Sim.CurrentGameData.PersonalityData.XP = Sim.Database.SimulatorTweaks.GetXPMeterCapacity(1) + 1;
+
+			Assert.True(RunUntil(() => mStarted.Contains("LevelUp")));
+			Assert.True(raised);
+			Assert.Equal(2, Sim.CurrentGameData.PersonalityData.CharacterLevel);
+		}
+
+		[Fact]
+		public void BehaviourMovesItsInstanceOverTime()
+		{
+			var cloud = Sim.Database.GetGraphicalEntityInstanceByName("Cloud");
+			var heights = new List<float>();
+			for (int i = 0; i < 4; i++)
+			{
+				Sim.Update(1.0);
+				heights.Add(cloud.RuntimeLocation.Y);
+			}
+			Assert.Equal(4, heights.Distinct().Count());
+			Assert.All(heights, y => Assert.InRange(y, cloud.Location.Y - 0.5f, cloud.Location.Y + 0.5f));
+		}
+
+		[Fact]
+		public void TaskSystemAnswersForTheDefinedTasks()
+		{
+			var tasks = new TaskSystem(Sim);
+			tasks.SetContextData(new TaskSystemContext());
+			tasks.Init();
+
+			Assert.False(tasks.IsTaskComplete("Reach level 2 experience"));
+			Assert.True(tasks.IsVisible("Reach level 2 experience"));
+			Assert.False(tasks.IsVisible("Reach level 4 experience"));
+			tasks._systemContext.TaskContexts.GetTaskContext("Reach level 2 experience").Complete = true;
+			Assert.True(tasks.IsVisible("Reach level 4 experience"));
+		}
+
+		[Fact]
+		public void LevelThreeIntelligenceTaskNeedsLevelThree()
+		{
+			var tasks = new TaskSystem(Sim);
+			tasks.SetContextData(new TaskSystemContext());
+			tasks.Init();
+			var task = tasks.TaskDefinitions.GetTaskDefinition("Reach level 3 intelligence");
+
+			tasks._systemContext.OnLevelUp(CharacterProperties.LevelType.Intelligence, 2, DateTime.Now);
+			Assert.False(task.Condition(tasks._systemContext));
+			tasks._systemContext.OnLevelUp(CharacterProperties.LevelType.Intelligence, 3, DateTime.Now);
+			Assert.True(task.Condition(tasks._systemContext));
+		}
+
+		[Fact]
+		public void SelectItemAbortsTheActivityWhenNoItemMatches()
+		{
+			Assert.NotNull(Create("Relax"));
+			Assert.Null(Create("Study"));
+		}
+
+		[Fact]
+		public void SubActivityRunsInItsParentAndAbortsWithIt()
+		{
+			Activity runaway = Create("CharacterTouched3");
+			Scheduler.ScheduleActivity(runaway, Trigger.Automatic, true);
+			Assert.True(RunUntil(() => CharacterState == "Wave", 60));
+
+			Scheduler.ScheduleActivity("CharacterTouched2", Trigger.Automatic, true, Activity.ActivityClassType.NotApplicable);
+			Sim.Update(1.0);
+			Assert.True(runaway.Complete);
+			Assert.Equal("Idle", CharacterState);
+		}
+	}
+}

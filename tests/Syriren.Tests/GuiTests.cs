@@ -1,0 +1,294 @@
+/*
+ * The stand-alone game with its GUI on the shipped data, started as the host starts it: Activity1
+ * is created and resumed, its view gets a surface, the simulation ticks on the main looper (run by
+ * the test) and taps reach the view as touches at the screen place of a GUI element or of the world.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.OS;
+using Android.Views;
+using Android.Content;
+using Microsoft.Xna.Framework;
+using MonoAndroidApplication1.AndroidOS;
+using MonoAndroidApplication1.House;
+using Syriren.AndroidOS;
+using Syriren.Audio;
+using Syriren.GUI.States;
+using Syriren.GUI.Tutorials;
+using Syriren.Simulation;
+using Syriren.Simulation.Databases;
+using Syriren.Simulation.GameData;
+using TalmeTia.Elements;
+using TalmeTia.Utilities;
+using Xunit;
+
+namespace Syriren.Tests
+{
+	public class GuiTests : IDisposable
+	{
+		readonly Activity1 mActivity;
+		readonly GLView mView;
+		readonly HouseImpl mHouse;
+
+		public GuiTests()
+		{
+			TestData.UseShippedAssets();
+			TutorialManager.Instance.CurrentStage = null;
+			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
+			mActivity = new Activity1();
+			mActivity.PerformCreate(null);
+			mActivity.PerformResume();
+			mView = (GLView)mActivity.ContentViews[0];
+			((SurfaceHolder)mView.Holder).CreateSurface(480, 800);
+			mHouse = Private<ServiceClient>(Private<object>(mView, "mHousedraw"), "mServiceConnection").LockSimulation();
+			var until = DateTime.UtcNow.AddSeconds(60);
+			while (!mHouse.IsReady())
+			{
+				Assert.True(DateTime.UtcNow < until, "the game did not start");
+				Thread.Sleep(20);
+			}
+		}
+
+		public void Dispose()
+		{
+			mActivity.PerformPause();
+			((SurfaceHolder)mView.Holder).DestroySurface();
+			mActivity.PerformDestroy();
+			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
+		}
+
+		static T Private<T>(object o, string name)
+		{
+			var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+			var field = o.GetType().GetField(name, flags);
+			return (T)(field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o));
+		}
+
+		App App { get { return Private<App>(mHouse, "mMyApp"); } }
+		Simulator Sim { get { return App.Simulator; } }
+		TalmeTia.Management.GuiManager Gui { get { return App.GuiManager; } }
+
+		void Run(double seconds)
+		{
+			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
+		}
+
+		// The screens shown, bottom first, with their data contexts.
+		List<object> ScreenRecords { get { return ((IList)Private<object>(Gui, "ActiveScreens")).Cast<object>().ToList(); } }
+		List<string> Screens { get { return ScreenRecords.Select(s => Private<string>(s, "Name")).ToList(); } }
+		T Context<T>(string screen) { return (T)Private<object>(ScreenRecords.Last(s => Private<string>(s, "Name") == screen), "DataContext"); }
+
+		UIElement Element(string screen, string name)
+		{
+			var root = Sim.Database.GuiSolution.Projects[0].Project.FindFile(screen).Root;
+			return GuiUtils.FindElement(root, name);
+		}
+
+		void TapScreen(Vector2 p)
+		{
+			long down = SystemClock.UptimeMillis();
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
+		}
+
+		// Design size and screen size are both 480x800, so layout places are screen places.
+		void Tap(string screen, string name)
+		{
+			var r = Element(screen, name).LayoutRectangle;
+			TapScreen(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2));
+			Run(1.0);
+		}
+
+		void TapWorld(Vector2 world)
+		{
+			TapScreen(Vector2.Transform(world, App.Camera.WorldToScreen));
+			Run(0.2);
+		}
+
+		// Skips the opening: the HUD of a game whose character is chosen, with no tutorial.
+		void StartInGame()
+		{
+			TutorialManager.Instance.DirtyHackyDisableTutorials = true;
+			Sim.CurrentGameData.CharacterData.Type = CharacterData.CharacterType.Male;
+			Run(0.2);
+			Gui.MoveToState("Splash", "Game");
+			Run(1.0);
+			Assert.Contains("NewHUD", Screens);
+		}
+
+		[Fact]
+		public void OpensOnTheSplashThenFadesInAndAsksForTheCharacterOnAFirstRun()
+		{
+			Run(0.5);
+			Assert.Equal(new[] { "SplashScreen" }, Screens);
+			Assert.Equal(ViewStates.Gone, Private<View>(mActivity, "mSplash").Visibility);
+
+			Run(6.5);
+			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
+		}
+
+		[Fact]
+		public void ChoosingFemaleSavesTheChoiceGivesHerLookAndShowsTheHud()
+		{
+			Gui.MoveToState("Splash", "FadeInGame");
+			Run(3.0);
+			Tap("ChooseCharacter", "FemaleButton");
+
+			Assert.Equal(CharacterData.CharacterType.Female, Sim.CurrentGameData.CharacterData.Type);
+			Assert.Equal(CharacterData.CharacterType.Female, GameData.Load(Simulator.gameDataFilename).CharacterData.Type);
+			Assert.Contains("NewHUD", Screens);
+			var look = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance").GraphicalEntityName;
+			Assert.Contains(Sim.Database.GetContentByName("FemaleCharacter").States, s => s.StateInstance.GraphicalEntityName == look);
+		}
+
+		[Fact]
+		public void HudFollowsCoinsDollarsEnergyAndMeters()
+		{
+			StartInGame();
+			var finance = Sim.CurrentGameData.FinanceData;
+			finance.NumCoins = 123;
+			finance.NumDollars = 45;
+			Sim.CurrentGameData.PersonalityData.Energy = 50;
+			Run(0.3);
+
+			Assert.Equal("123", ((TextBlock)Element("NewHUD", "CoinsText")).Text);
+			Assert.Equal("45", ((TextBlock)Element("NewHUD", "DollarsText")).Text);
+			Assert.Equal("50", ((TextBlock)Element("NewHUD", "EnergyText")).Text);
+			var meter = (CompositeTransform)Element("NewHUD", "EnergyMeter").RenderTransform;
+			Assert.Equal(50f / Sim.Database.SimulatorTweaks.EnergyCapacity, meter.ScaleX, 2);
+		}
+
+		[Fact]
+		public void HudButtonsOpenSettingsTasksDecorateAndEnergyTopUp()
+		{
+			StartInGame();
+			Tap("NewHUD", "SettingsButton");
+			Assert.Equal(new[] { "Options" }, Screens);
+			Tap("Options", "BackButton");
+			Tap("NewHUD", "TasksButton");
+			Assert.Equal(new[] { "Tasks" }, Screens);
+			Tap("Tasks", "BackButton");
+			Tap("NewHUD", "DecorateHouseButton");
+			Assert.Equal(new[] { "DecorateHouse" }, Screens);
+			Tap("DecorateHouse", "BackButton");
+			Tap("NewHUD", "TopupEnergyButton");
+			Assert.Equal(new[] { "NewHUD", "TopupEnergy" }, Screens);
+		}
+
+		[Fact]
+		public void HudTogglesTheHouseFrontCollectsDueRentAndExplainsAMeter()
+		{
+			StartInGame();
+			bool front = Sim.HouseManager.DrawFrontOfHouse;
+			Tap("NewHUD", "ToggleHouseFrontButton");
+			Assert.Equal(!front, Sim.HouseManager.DrawFrontOfHouse);
+			Assert.Equal(!front, Sim.CurrentGameData.HouseData.DisplayHouseFront);
+
+			var finance = Sim.CurrentGameData.FinanceData;
+			finance.LastBanked = Sim.SimulationTime.WorldTime - Sim.Database.SimulatorTweaks.RentCollectionTime - TimeSpan.FromMinutes(1);
+			Run(0.3);
+			int dollars = finance.NumDollars, rent = finance.Rent;
+			Tap("NewHUD", "CollectRentButton");
+			Assert.Equal(dollars + rent, finance.NumDollars);
+			Assert.True(Sim.HouseManager.RentalSystem.NextRentalTime() > 0);
+
+			Tap("NewHUD", "XPMeterButton");
+			Assert.Equal("DialogBoxWithLeftImage", Screens.Last());
+			Assert.Equal("XP Meter", Context<GuiState_DialogBox.DataContext>("DialogBoxWithLeftImage").Title);
+		}
+
+		[Fact]
+		public void LevelUpShowsABlankDialogThatClosesItselfAfterThreeSeconds()
+		{
+			StartInGame();
+			var personality = Sim.Character.Personality;
+			personality.GetType().GetMethod("LevelUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(personality, null);
+			Run(1.0);
+			Assert.Equal("LEVELLED UP!", Context<GuiState_DialogBox.DataContext>("DialogBox").Title);
+			Assert.False(Context<GuiState_DialogBox.DataContext>("DialogBox").OKButtonAvailable);
+
+			Run(3.5);
+			Assert.DoesNotContain("DialogBox", Screens);
+		}
+
+		[Fact]
+		public void DialogButtonsAnswerYesNoOrOkToTheHandler()
+		{
+			StartInGame();
+			var answers = new List<GuiState_DialogBox.Result>();
+			GuiState_DialogBox.ShowDialogBox(Gui, "Q", "Yes?", GuiState_DialogBox.Buttons.YesNo, answers.Add);
+			Run(1.0);
+			Tap("DialogBox", "YesButton");
+			GuiState_DialogBox.ShowDialogBox(Gui, "Q", "No?", GuiState_DialogBox.Buttons.YesNo, answers.Add);
+			Run(1.0);
+			Tap("DialogBox", "NoButton");
+			GuiState_DialogBox.ShowDialogBox(Gui, "Note", "OK", GuiState_DialogBox.Buttons.OK, answers.Add);
+			Run(1.0);
+			Tap("DialogBox", "DialogButton");
+
+			Assert.Equal(new[] { GuiState_DialogBox.Result.Yes, GuiState_DialogBox.Result.No, GuiState_DialogBox.Result.OK }, answers);
+			Assert.Equal(new[] { "NewHUD" }, Screens);
+		}
+
+		[Fact]
+		public void SettingsToggleMusicAndSoundShowCreditsAndOpenTheWallpaperChooserAndWebPages()
+		{
+			StartInGame();
+			Tap("NewHUD", "SettingsButton");
+			bool music = AudioInterface.Instance.MusicEnabled, sound = AudioInterface.Instance.SFXEnabled;
+			Tap("Options", "MusicButton");
+			Tap("Options", "SoundButton");
+			Assert.Equal(!music, AudioInterface.Instance.MusicEnabled);
+			Assert.Equal(!sound, AudioInterface.Instance.SFXEnabled);
+
+			Tap("Options", "LiveWallpaperButton");
+			Tap("Options", "FacebookButton");
+			Tap("Options", "ThumbstarButton");
+			var intents = mActivity.StartedIntents;
+			Assert.Equal(3, intents.Count);
+			Assert.Equal(Intent.ActionSetWallpaper, intents[0].Target.Action);
+			Assert.Equal(Intent.ActionView, intents[1].Action);
+			Assert.Equal("http://www.facebook.com/", intents[1].Data.ToString());
+			Assert.Equal(Intent.ActionView, intents[2].Action);
+
+			Tap("Options", "CreditsButton");
+			Assert.Equal(new[] { "Credits" }, Screens);
+			Tap("Credits", "BackButton");
+			Assert.Equal(new[] { "Options" }, Screens);
+		}
+
+		[Fact]
+		public void SettingsResetAfterYesStartsAgainWithTheCharacterChoice()
+		{
+			StartInGame();
+			Sim.CurrentGameData.FinanceData.NumCoins = 9999;
+			Tap("NewHUD", "SettingsButton");
+			Tap("Options", "ResetGameButton");
+			Tap("DialogBox", "YesButton");
+			Assert.NotEqual(9999, Sim.CurrentGameData.FinanceData.NumCoins);
+			Assert.Equal("GAME RESET", Context<GuiState_DialogBox.DataContext>("DialogBox").Title);
+
+			Tap("DialogBox", "DialogButton");
+			Run(3.0);
+			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
+		}
+
+		[Fact]
+		public void WorldTapsBesideTheHudReachTheCharacterContentAndRooms()
+		{
+			StartInGame();
+			var scheduler = Sim.GetCharacterScheduler();
+			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			App.SetWallPaperOffset(0.5f);
+			Run(0.2);
+			TapWorld(character.RuntimeLocation + character.Size / 2);
+			Assert.StartsWith("CharacterTouched", scheduler.GetCurrentActivity().Name);
+
+			Assert.True(false, "content and room taps to do");
+		}
+	}
+}

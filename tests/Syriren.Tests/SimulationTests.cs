@@ -1,0 +1,272 @@
+/*
+ * The house simulation on the shipped data: the simulator is created and initialised as App does
+ * it, with files read through FileWrapper as HouseImpl sets it up.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Microsoft.Xna.Framework;
+using Syriren.Device;
+using Syriren.OSSpecific;
+using Syriren.Simulation;
+using Syriren.Simulation.Databases;
+using Syriren.Simulation.PathPlanning;
+using Syriren.Simulation.Worlds;
+using Xunit;
+using ContentSlot = Syriren.Simulation.Databases.RoomTemplate.ContentSlot;
+using Path = Syriren.Simulation.PathPlanning.Path;
+
+namespace Syriren.Tests
+{
+	public class SimulationTests
+	{
+		static Simulator StartSimulator(string filesDir = null, string assetsDir = null)
+		{
+			TestData.UseShippedAssets(filesDir);
+			Android.HostEnvironment.AssetsDir = assetsDir ?? TestData.AssetsDir;
+			FileWrapper.UseSDCard(false);
+			FileWrapper.WorkingDirectory = "";
+			FileWrapper.Context = new Context();
+			TalmeTia.Loaders.FileSystem.Interface = new App.GuiFileSystem();
+			var sim = new Simulator();
+			sim.HouseManager = new HouseManager();
+			sim.Initialise("", new Random(1), null, true);
+			sim.RebuildScene();
+			return sim;
+		}
+
+		static SlotState Slot(Room room, ContentSlot slot)
+		{
+			return room.CurrentState.SlotStates[(int)slot];
+		}
+
+		[Fact]
+		public void DatabaseLoadsTheShippedFiles()
+		{
+			Database db = StartSimulator().Database;
+
+			Assert.Equal(10f, db.SimulatorTweaks.EnergyChangePerHour);
+			Assert.Equal(new Vector2(16, 12), db.WorldProperties.WorldDimensions);
+			Assert.NotNull(db.GetContentByName("Character"));
+			Assert.NotNull(db.GetContentByName("FemaleCharacter").GetState("Idle"));
+			Assert.Equal(new[] { "Floor1Room1", "Floor1Room2" }, db.GetRoomNameList(false).Cast<string>());
+			Assert.NotNull(db.GetRoomTemplate("Basic"));
+			Assert.NotNull(db.GetGraphicalEntityInstanceByName("housecontents"));
+			Assert.NotNull(db.GraphicsDatabase.Atlases.GetAtlas("ui_atlas.xml").GetSprite("ui_padlock"));
+			Assert.NotNull(db.ActivityDescriptions);
+			Assert.NotNull(db.SubScenes);
+			Assert.NotNull(db.Audio);
+			Assert.NotNull(db.Behaviours.BehaviourCollections);
+		}
+
+		[Fact]
+		public void NewGameBuildsTheHouseWithDefaultContentAndPlacesTheCharacter()
+		{
+			Simulator sim = StartSimulator();
+			Room living = sim.World.FindRoom("Floor1Room1");
+			Room bedroom = sim.World.FindRoom("Floor1Room2");
+
+			Assert.False(living.CurrentState.Locked);
+			Assert.True(bedroom.CurrentState.Locked);
+			Assert.Equal(8, bedroom.LocationX);
+			Assert.Equal("wallpaper_plain", Slot(living, ContentSlot.Wallpaper).SlotInstance.ContentType);
+			Assert.Equal("sofa_basic", living.GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
+			Assert.Equal(OccupancyType.Empty, Slot(living, ContentSlot.ContentSlot1).SlotOccupancy.type);
+			Assert.Equal(4, sim.World.Content.Content.Count);
+			Assert.Equal(4, sim.Database.GetGraphicalEntityInstanceByName("housecontents").ChildInstances.Count);
+			Assert.Same(living, sim.Character.CurrentLocation.ParentRoom);
+
+			// the character can walk from one room into the other through the door
+			Path path = new PathPlanner().GeneratePath(sim.World, living.GetCell(0, 3), bedroom.GetCell(7, 3));
+			Assert.Equal(Path.State.GenerationSucceeded, path.CurrentState);
+		}
+
+		[Fact]
+		public void SceneColourAndPeriodFollowTheTimeOfDay()
+		{
+			Simulator sim = StartSimulator();
+			sim.Update(0.1);
+
+			SimulationTime.ePOD period = sim.SimulationTime.GetPeriodOfDay();
+			Assert.Equal(sim.SimulationTime.GetPeriodName(), sim.GlobalVariables["periodofday"]);
+			Assert.Equal(period == SimulationTime.ePOD.Night ? "true" : "false", sim.GlobalVariables["lightsRequired"]);
+			Vector4 colour = sim.SceneProperties.SceneColour;
+			if (period == SimulationTime.ePOD.Day)
+				Assert.Equal(sim.Database.WorldProperties.dayColour.ToVector4(), colour);
+			if (period == SimulationTime.ePOD.Night)
+				Assert.Equal(sim.Database.WorldProperties.nightColour.ToVector4(), colour);
+
+			// without a location the periods are fixed hours
+			var day = new DateTime(2026, 6, 21);
+			Assert.Equal(SimulationTime.ePOD.Dawn, new SimulationTime(day.AddHours(6.5)).GetPeriodOfDay());
+			Assert.Equal(SimulationTime.ePOD.Day, new SimulationTime(day.AddHours(12)).GetPeriodOfDay());
+			Assert.Equal(SimulationTime.ePOD.Dusk, new SimulationTime(day.AddHours(20.5)).GetPeriodOfDay());
+			Assert.Equal(SimulationTime.ePOD.Night, new SimulationTime(day.AddHours(2)).GetPeriodOfDay());
+		}
+
+		[Fact]
+		public void PeriodsFollowTheSunTimesOfAKnownLocation()
+		{
+			TestData.UseShippedAssets();
+			Android.HostEnvironment.LastKnownLocation = new Android.Locations.Location("network") { Latitude = 51.5, Longitude = 0 };
+			try
+			{
+				DeviceFeatures.Init(new Context());
+				// in London the sun is up at 06:30 at midsummer and has set by 16:15 at midwinter
+				Assert.Equal(SimulationTime.ePOD.Day, new SimulationTime(new DateTime(2026, 6, 21, 6, 30, 0)).GetPeriodOfDay());
+				Assert.Equal(SimulationTime.ePOD.Dusk, new SimulationTime(new DateTime(2026, 12, 21, 16, 15, 0)).GetPeriodOfDay());
+			}
+			finally
+			{
+				Android.HostEnvironment.LastKnownLocation = null;
+				DeviceFeatures.Init(new Context());
+			}
+		}
+
+		[Fact]
+		public void BuyingARoomDeliversItAndCollectingUnlocksIt()
+		{
+			Simulator sim = StartSimulator();
+			HouseManager house = sim.HouseManager;
+			Room bedroom = sim.World.FindRoom("Floor1Room2");
+
+			int cost, hours;
+			house.GetRoomPurchaseData(bedroom, out cost, out hours);
+			Assert.True(cost > 0);
+			Assert.Equal(24, hours);
+
+			house.DeliverUnlocked(bedroom, hours * 3600, false);
+			Assert.Equal(OccupancyType.AwaitingDelivery, bedroom.CurrentState.RoomOccupancy.type);
+			sim.Update(hours * 3600 + 1);
+			Assert.Equal(OccupancyType.AwaitingCollection, bedroom.CurrentState.RoomOccupancy.type);
+
+			house.CollectDelivery(bedroom);
+			Assert.False(bedroom.CurrentState.Locked);
+			Assert.Equal(OccupancyType.Occupied, bedroom.CurrentState.RoomOccupancy.type);
+			Assert.Null(bedroom.GetContent(ContentSlot.ContentSlot0));
+		}
+
+		[Fact]
+		public void DeliveredContentIsPlacedInItsSlotWhenCollected()
+		{
+			Simulator sim = StartSimulator();
+			Room living = sim.World.FindRoom("Floor1Room1");
+
+			sim.HouseManager.DeliverItem(living, ContentSlot.ContentSlot1, "table_basic", 3600);
+			Assert.Equal(OccupancyType.AwaitingDelivery, Slot(living, ContentSlot.ContentSlot1).SlotOccupancy.type);
+			sim.Update(1800);
+			Assert.Equal(OccupancyType.AwaitingDelivery, Slot(living, ContentSlot.ContentSlot1).SlotOccupancy.type);
+			sim.Update(1801);
+			Assert.Equal(OccupancyType.AwaitingCollection, Slot(living, ContentSlot.ContentSlot1).SlotOccupancy.type);
+
+			sim.HouseManager.CollectDelivery(living, ContentSlot.ContentSlot1);
+			Assert.Equal(OccupancyType.Occupied, Slot(living, ContentSlot.ContentSlot1).SlotOccupancy.type);
+			Assert.Equal("table_basic", living.GetContent(ContentSlot.ContentSlot1).InstanceDesc.ContentType);
+		}
+
+		[Fact]
+		public void RentIsPaidOnlyAfterItsCollectionTime()
+		{
+			Simulator sim = StartSimulator();
+			var finance = sim.CurrentGameData.FinanceData;
+			sim.Update(0.1);
+			Assert.Equal(400, finance.Rent);   // one one-star sofa in the unlocked room
+
+			int dollars = finance.NumDollars;
+			Assert.Equal(400, sim.HouseManager.RentalSystem.CollectRent());
+			Assert.Equal(dollars + 400, finance.NumDollars);
+			Assert.Equal(0, sim.HouseManager.RentalSystem.CollectRent());
+			Assert.True(sim.HouseManager.RentalSystem.NextRentalTime() > 11 * 3600);
+
+			finance.LastBanked = DateTime.Now.AddHours(-13);
+			Assert.Equal(400, sim.HouseManager.RentalSystem.CollectRent());
+		}
+
+		[Fact]
+		public void ASavedGameStartsAgainWithTheSameHouse()
+		{
+			Simulator sim = StartSimulator();
+			string filesDir = Android.HostEnvironment.FilesDir;
+			Room bedroom = sim.World.FindRoom("Floor1Room2");
+			sim.HouseManager.DeliverUnlocked(bedroom, 10, false);
+			sim.Update(11);
+			sim.HouseManager.CollectDelivery(bedroom);
+			sim.HouseManager.DeliverItem(bedroom, ContentSlot.ContentSlot0, "sofa_fancy", 10);
+			sim.Update(11);
+			sim.HouseManager.CollectDelivery(bedroom, ContentSlot.ContentSlot0);
+			sim.CurrentGameData.FinanceData.NumCoins = 99;
+			sim.CurrentGameData.Save();
+			Assert.True(File.Exists(System.IO.Path.Combine(filesDir, Simulator.gameDataFilename)));
+
+			Simulator again = StartSimulator(filesDir);
+			Assert.Equal(99, again.CurrentGameData.FinanceData.NumCoins);
+			Room restored = again.World.FindRoom("Floor1Room2");
+			Assert.False(restored.CurrentState.Locked);
+			Assert.Equal("sofa_fancy", restored.GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
+			Assert.Equal("sofa_basic", again.World.FindRoom("Floor1Room1").GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
+			Assert.Equal(typeof(Syriren.GUI.Tutorials.TutorialStart), again.CurrentGameData.TutorialData.CurrentTutorialStage);
+		}
+
+		[Fact]
+		public void ResetGameStartsANewHouse()
+		{
+			Simulator sim = StartSimulator();
+			Room bedroom = sim.World.FindRoom("Floor1Room2");
+			sim.HouseManager.DeliverUnlocked(bedroom, 10, false);
+			sim.Update(11);
+			sim.HouseManager.CollectDelivery(bedroom);
+			sim.CurrentGameData.FinanceData.NumCoins = 99;
+
+			sim.ResetGameData();
+			Assert.True(sim.World.FindRoom("Floor1Room2").CurrentState.Locked);
+			Assert.Equal(28, sim.CurrentGameData.FinanceData.NumCoins);
+			Assert.Empty(sim.CurrentGameData.HouseData.RoomData);
+
+			// and so does the next start from the files folder
+			sim.CurrentGameData.Save();
+			Assert.True(StartSimulator(Android.HostEnvironment.FilesDir).World.FindRoom("Floor1Room2").CurrentState.Locked);
+		}
+
+		[Fact]
+		public void MissingOptionalFilesGiveDefaultsAndMissingNamesAreNull()
+		{
+			string assets = TestData.NewTempDir();
+			foreach (string file in Directory.GetFiles(TestData.AssetsDir))
+			{
+				if (!file.EndsWith("simulator.xml") && !file.EndsWith("world.xml"))
+					File.Copy(file, System.IO.Path.Combine(assets, System.IO.Path.GetFileName(file)));
+			}
+			Simulator sim = StartSimulator(null, assets);
+
+			Assert.Equal(0f, sim.Database.SimulatorTweaks.EnergyChangePerHour);
+			Assert.Equal(new Vector2(64, 40), sim.Database.WorldProperties.WorldDimensions);
+			Assert.Null(sim.World.FindRoom("NoSuchRoom"));
+			Assert.Null(sim.Database.GetContentByName("NoSuchContent"));
+			Assert.Null(sim.Database.GetContentByName("Character").GetState("NoSuchState"));
+			Assert.Throws<FileNotFoundException>(() => FileWrapper.OpenReadStream("NoSuchFile.xml"));
+		}
+
+		[Fact]
+		public void APrivateFileWinsOverTheAssetOfTheSameName()
+		{
+			StartSimulator();
+			using (var writer = new StreamWriter(FileWrapper.OpenWriteStream("layout.xml")))
+				writer.Write("private");
+			using (var reader = new StreamReader(FileWrapper.OpenReadStream("layout.xml")))
+				Assert.Equal("private", reader.ReadToEnd());
+			Assert.True(FileWrapper.Exists("content.xml"));
+		}
+
+		[Fact]
+		public void SelectedTargetsAreNotAddedTwice()
+		{
+			Simulator sim = StartSimulator();
+			var target = new HouseQueries.SelectedContent { ParentRoom = sim.World.FindRoom("Floor1Room1"), Slot = ContentSlot.ContentSlot0 };
+
+			var selected = sim.HouseManager.Queries.SelectContents(new[] { target }.ToList(),
+				HouseQueries.RoomSelectFilter.Unlocked, HouseQueries.ContentSelectFilter.Occupied);
+			Assert.Single(selected);
+		}
+	}
+}
