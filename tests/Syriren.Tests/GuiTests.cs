@@ -103,12 +103,6 @@ namespace Syriren.Tests
 			Run(1.0);
 		}
 
-		void TapWorld(Vector2 world)
-		{
-			TapScreen(Vector2.Transform(world, App.Camera.WorldToScreen));
-			Run(0.2);
-		}
-
 		// Skips the opening: the HUD of a game whose character is chosen, with no tutorial.
 		void StartInGame()
 		{
@@ -277,18 +271,47 @@ namespace Syriren.Tests
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
+		// Scrolls the view until the world place lies between the HUD's bars, and taps it there.
+		void TapWorld(Vector2 world)
+		{
+			foreach (float offset in new[] { 0.5f, 0f, 1f })
+			{
+				App.SetWallPaperOffset(offset);
+				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
+				if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
+				{
+					TapScreen(p);
+					Run(1.0);
+					return;
+				}
+			}
+			Assert.Fail("no view shows " + world);
+		}
+
+		static Vector2 Centre(Vector2[] rect)
+		{
+			return (rect[0] + rect[1]) / 2;
+		}
+
 		[Fact]
 		public void WorldTapsBesideTheHudReachTheCharacterContentAndRooms()
 		{
 			StartInGame();
-			var scheduler = Sim.GetCharacterScheduler();
+			Sim.HouseManager.DrawFrontOfHouse = false;
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			App.SetWallPaperOffset(0.5f);
-			Run(0.2);
 			TapWorld(character.RuntimeLocation + character.Size / 2);
-			Assert.StartsWith("CharacterTouched", scheduler.GetCurrentActivity().Name);
+			Assert.StartsWith("CharacterTouched", Sim.GetCharacterScheduler().GetCurrentActivity().Name);
 
-			Assert.True(false, "content and room taps to do");
+			var rooms = Sim.World.Floors.SelectMany(f => f.Rooms).ToList();
+			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
+			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { rooms.First(r => !r.CurrentState.Locked), RoomTemplate.ContentSlot.Furniture1 });
+			TapWorld(Centre(sofa));
+			Assert.Equal("StartActivity", Screens.Last());
+			Tap("StartActivity", "BackButton");
+
+			var locked = rooms.First(r => r.CurrentState.Locked);
+			TapWorld(new Vector2(locked.LocationX + locked.Width / 2, locked.Floor.WorldHeight + locked.Floor.FloorHeight / 2));
+			Assert.Equal("PurchaseRoom", Screens.Last());
 		}
 	}
 }

@@ -151,17 +151,23 @@ namespace Syriren.Tests
 		public void FrameDrawsOneQuadPerSpriteInViewAndBindsEachTextureOncePerBatch()
 		{
 			StartHouse();
-			mHouse.SetWallpaperOffset(0f);
-			RunSim();
 			var frame = DrawFrame();
 
-			var world = WorldList();
-			float left, right;
-			ViewX(world, out left, out right);
-			var drawn = Sprites(world).Where(s => InView(s, left, right)).ToList();
-			Assert.True(drawn.Count > 0 && drawn.Count < world.m_Sprites.Size, "some sprites lie outside the view");
+			// Only the world camera culls; each list starts its own batches.
+			int sprites = 0, batches = 0;
+			var drawn = new List<Sprite2D>();
+			foreach (var list in mHouse.GetSpriteLists().Select(l => (DroidSpriteBuilder)l.PlatformBuilder))
+			{
+				float left, right;
+				ViewX(list, out left, out right);
+				var shown = Sprites(list).Where(s => !list.GetCameraDetails().isDudeCam || InView(s, left, right)).ToList();
+				sprites += list.m_Sprites.Size;
+				batches += shown.Where((s, i) => i == 0 || s.textureID != shown[i - 1].textureID || s.BlendState != shown[i - 1].BlendState).Count();
+				drawn.AddRange(shown);
+			}
+			Assert.InRange(drawn.Count, 1, sprites - 1);
 			Assert.Equal(drawn.Count, frame.Quads);
-			int batches = drawn.Where((s, i) => i == 0 || s.textureID != drawn[i - 1].textureID || s.BlendState != drawn[i - 1].BlendState).Count();
+			Assert.InRange(batches, 1, drawn.Count - 1);
 			Assert.Equal(batches, frame.TextureBinds);
 			Assert.Equal(drawn.Select(s => s.textureID).Distinct().Count(), frame.Textures.Count);
 		}

@@ -10,6 +10,8 @@ using Microsoft.Xna.Framework;
 using Syriren.Device;
 using Syriren.OSSpecific;
 using Syriren.Simulation;
+using Syriren.Simulation.Activities;
+using Syriren.Simulation.Activities.Scheduling;
 using Syriren.Simulation.Databases;
 using Syriren.Simulation.PathPlanning;
 using Syriren.Simulation.Worlds;
@@ -226,6 +228,16 @@ namespace Syriren.Tests
 			// and so does the next start from the files folder
 			sim.CurrentGameData.Save();
 			Assert.True(StartSimulator(Android.HostEnvironment.FilesDir).World.FindRoom("Floor1Room2").CurrentState.Locked);
+		}
+
+		[Fact]
+		public void CharacterHandlersAreRegisteredOnceAfterANewGameAndAReset()
+		{
+			Simulator sim = StartSimulator();
+			sim.ResetGameData();
+			sim.GetCharacterScheduler().ScheduleActivity("LevelUp", Scheduler.SchedulerTrigger.Automatic, true, Activity.ActivityClassType.NotApplicable);
+			sim.Update(0.1);
+			Assert.InRange(sim.CurrentGameData.PersonalityData.BoredomLevels["LevelUp"].BoredomLevel, 0.5f, 1f);   // one start, one handler
 		}
 
 		[Fact]

@@ -63,9 +63,22 @@ namespace Syriren.Audio
             InitialiseSample(sample);
         }
 
+        /// <summary>
+        /// Loads the sample's clip from its file. A file that cannot be read is reported once and
+        /// the sample stays silent.
+        /// </summary>
         private void InitialiseSample(AudioSample sample)
         {
-
+            AudioDescription description = new AudioDescription();
+            sample.PlatformData = description;
+            try
+            {
+                description.Data = new AudioClip(sample.Filename);
+            }
+            catch (System.Exception ex)
+            {
+                Utils.Log("Audio", "Cannot load sample '" + sample.Name + "' from '" + sample.Filename + "': " + ex.Message);
+            }
         }
 
         public void PlaySample(string sampleName)
@@ -75,6 +88,11 @@ namespace Syriren.Audio
 
         public void PlaySample(string sampleName, bool looped)
         {
+            AudioSample sample = Database.GetAudioSampleByName(sampleName);
+            if (sample != null)
+            {
+                PlaySample(sample, looped);
+            }
         }
 
         public void PlaySample(AudioSample sample)
@@ -82,12 +100,37 @@ namespace Syriren.Audio
             PlaySample(sample, false);
         }
 
+        /// <summary>
+        /// Plays only while its switch is on: music for background music, sound effects for the
+        /// rest. The clip is loaded on first use. A clip plays once; the background music scheduler
+        /// starts the music again when it ends.
+        /// </summary>
         public void PlaySample(AudioSample sample, bool looped)
         {
+            if (!(sample.IsBackgroundMusic ? MusicEnabled : SFXEnabled))
+                return;
+
+            if (sample.PlatformData == null)
+                InitialiseSample(sample);
+
+            AudioClip clip = ((AudioDescription)sample.PlatformData).Data as AudioClip;
+            if (clip != null)
+            {
+                clip.Play();
+            }
         }
 
         public void StopSample(AudioSample sample)
         {
+            AudioDescription description = sample.PlatformData as AudioDescription;
+            if (description != null)
+            {
+                AudioClip clip = description.Data as AudioClip;
+                if (clip != null)
+                {
+                    clip.Stop();
+                }
+            }
         }
 
         public bool IsPlaying(AudioSample sample)
@@ -167,6 +210,9 @@ namespace Syriren.Audio
 
         public float GetLength(AudioSample sample)
         {
+            if (sample.PlatformData == null)
+                InitialiseSample(sample);
+
             AudioDescription description = sample.PlatformData as AudioDescription;
             if (description != null && description.Data != null)
             {

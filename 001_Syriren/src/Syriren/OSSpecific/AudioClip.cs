@@ -59,7 +59,7 @@ namespace Syriren.OSSpecific
 
 		public float GetLength()
 		{
-			return 5.0f;
+			return _dragonAudio.Length;
 		}
 
 		readonly DragonOgg.Interactive.AudioClip _dragonAudio;

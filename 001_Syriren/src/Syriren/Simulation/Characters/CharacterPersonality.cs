@@ -172,6 +172,11 @@ namespace Syriren.Simulation.Characters
                 record.BoredomLevel += 1;
 
                 CurrentTrigger = trigger;
+                // Levels gained after the previous activity finished are reported before the flags clear.
+                if (levelUpDuringActivity)
+                {
+                    LevelUp();
+                }
                 levelUpDuringActivity = false;
                 _leveledStatus.Reset();
 

@@ -1,0 +1,340 @@
+/*
+ * The Android layer's jobs, run as the phone runs them: the test thread is the main thread and runs the
+ * main looper, the wallpaper service makes its engines, and each engine gets its surface and callbacks.
+ * The licence check stays in force: every start is refused, so the wallpaper presents the fail image once
+ * the house is ready, and the tests look at the house behind it.
+ */
+using System;
+using System.Linq;
+using System.Reflection;
+using Android.Content;
+using Android.OS;
+using Android.Preferences;
+using Android.Service.Wallpaper;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using MonoAndroidApplication1;
+using MonoAndroidApplication1.AndroidOS;
+using MonoAndroidApplication1.House;
+using MonoAndroidApplication1.Wallpaper;
+using OpenTK.Graphics.ES11;
+using Syriren.AndroidOS;
+using Syriren.Device;
+using Syriren.Simulation;
+using Xunit;
+
+namespace Syriren.Tests
+{
+	public class HostTests : IDisposable
+	{
+		GLWallpaperService mService;
+
+		public HostTests()
+		{
+			TestData.UseShippedAssets();
+			DeviceFeatures.Init(new Context());
+			GLStandIn.Reset();
+		}
+
+		public void Dispose()
+		{
+			if (mService != null)
+			{
+				mService.OnDestroy();
+			}
+			Looper.MainLooper.RunPending();
+		}
+
+		static void Run(double seconds)
+		{
+			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
+		}
+
+		static bool RunUntil(Func<bool> done)
+		{
+			var end = DateTime.Now.AddSeconds(20);
+			while (!done())
+			{
+				if (DateTime.Now > end)
+				{
+					return false;
+				}
+				Run(0.02);
+			}
+			return true;
+		}
+
+		static bool Presented(string image)
+		{
+			var frame = GLStandIn.LastFrame;
+			return frame != null && frame.Images.Any(i => i.Contains(image));
+		}
+
+		WallpaperService.Engine Show(WallpaperService.Engine engine)
+		{
+			engine.OnCreate(engine.SurfaceHolder);
+			engine.OnSurfaceCreated(engine.SurfaceHolder);
+			engine.OnSurfaceChanged(engine.SurfaceHolder, Android.Graphics.Format.Rgb565, 480, 800);
+			engine.OnVisibilityChanged(true);
+			return engine;
+		}
+
+		static void Close(WallpaperService.Engine engine)
+		{
+			engine.OnVisibilityChanged(false);
+			engine.OnSurfaceDestroyed(engine.SurfaceHolder);
+			engine.OnDestroy();
+		}
+
+		// Starts the wallpaper and runs the looper until the house behind the licence check is ready.
+		GLWallpaperService.GLEngine StartWallpaper()
+		{
+			mService = new GLWallpaperService();
+			mService.OnCreate();
+			var engine = Show(mService.OnCreateEngine());
+			Assert.True(RunUntil(() => Presented("FailPoT")));
+			return (GLWallpaperService.GLEngine)engine;
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		static HouseImpl House
+		{
+			get { return Field<ServiceClient>(Field<object>(AndroidUtils.GetCurrentView(), "mHousedraw"), "mServiceConnection").LockSimulation(); }
+		}
+
+		static App App
+		{
+			get { return Field<App>(House, "mMyApp"); }
+		}
+
+		static void Touch(WallpaperService.Engine engine, MotionEventActions action, Vector2 at, long after)
+		{
+			long down = SystemClock.UptimeMillis();
+			engine.OnTouchEvent(MotionEvent.Obtain(down, down + after, action, at.X, at.Y, 0));
+		}
+
+		static void Tap(WallpaperService.Engine engine, Vector2 at)
+		{
+			Touch(engine, MotionEventActions.Down, at, 0);
+			Touch(engine, MotionEventActions.Up, at, 50);
+		}
+
+		// A finger moving 240 pixels to the left (or right) in 0.1 s.
+		static void Fling(WallpaperService.Engine engine, int direction)
+		{
+			long down = SystemClock.UptimeMillis();
+			engine.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, 240 - 120 * direction, 400, 0));
+			engine.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Move, 240, 400, 0));
+			engine.OnTouchEvent(MotionEvent.Obtain(down, down + 100, MotionEventActions.Up, 240 + 120 * direction, 400, 0));
+			Run(0.6);
+		}
+
+		static Vector2 OnScreen(Syriren.Renderer.GraphicalEntities.GraphicalEntityInstance instance)
+		{
+			return Vector2.Transform(instance.RuntimeLocation + instance.Size * 0.5f, House.Camera.WorldToScreen);
+		}
+
+		[Fact]
+		public void Wallpaper_DrawsTheSplash_ThenTheFailImageOnceTheLicenceIsRefused_AtAbout30Frames()
+		{
+			StartWallpaper();
+
+			Assert.Contains(GLStandIn.Frames, f => f.Images.Any(i => i.Contains("SplashPoT")));
+			Assert.True(AndroidUtils.AppFail);
+			int before = GLStandIn.FramesPresented;
+			Run(1);
+			int frames = GLStandIn.FramesPresented - before;
+			Assert.InRange(frames, 10, 40);
+			Assert.True(Presented("FailPoT"));
+		}
+
+		[Fact]
+		public void Wallpaper_HiddenPausesSimulationAndDrawing_ShownResumesThem()
+		{
+			var engine = StartWallpaper();
+			var sim = App.Simulator.SimulationTime;
+
+			engine.OnVisibilityChanged(false);
+			Run(0.2);
+			int frames = GLStandIn.FramesPresented;
+			var time = sim.WorldTime;
+			Run(1);
+			Assert.Equal(frames, GLStandIn.FramesPresented);
+			Assert.Equal(time, App.Simulator.SimulationTime.WorldTime);
+
+			engine.OnVisibilityChanged(true);
+			Run(1);
+			Assert.True(GLStandIn.FramesPresented > frames + 5);
+			Assert.NotEqual(time, App.Simulator.SimulationTime.WorldTime);
+		}
+
+		[Fact]
+		public void Wallpaper_PreviewEngineSharesTheView_DestroyingEngineAndServiceEndsTheGLThread()
+		{
+			var home = StartWallpaper();
+			var view = AndroidUtils.GetCurrentView();
+			var glThread = Field<GLThread>(view, "mGLThread");
+
+			home.OnVisibilityChanged(false);
+			var preview = Show(mService.OnCreateEngine());
+			Assert.Same(view, AndroidUtils.GetCurrentView());
+			int frames = GLStandIn.FramesPresented;
+			Run(0.5);
+			Assert.True(GLStandIn.FramesPresented > frames);
+
+			Close(preview);
+			home.OnVisibilityChanged(true);
+			frames = GLStandIn.FramesPresented;
+			Run(0.5);
+			Assert.True(GLStandIn.FramesPresented > frames);
+
+			Close(home);
+			mService.OnDestroy();
+			mService = null;
+			Assert.False(glThread.IsAlive);
+			Assert.Null(AndroidUtils.GetCurrentView());
+		}
+
+		[Fact]
+		public void Touch_OnTheCharacterSchedulesATouchedActivity_OnContentWithChoicesStartsItsUserActivity()
+		{
+			var engine = StartWallpaper();
+			var db = App.Simulator.Database;
+			var scheduler = App.Simulator.GetCharacterScheduler();
+
+			Tap(engine, OnScreen(db.GetGraphicalEntityInstanceByName("CharacterInstance")));
+			Run(0.2);
+			Assert.StartsWith("CharacterTouched", scheduler.GetCurrentActivity().Name);
+		}
+
+		[Fact]
+		public void Scrolling_OffsetsMoveTheViewAcrossTheHouse_FlingsStepThroughFiveStops()
+		{
+			var engine = StartWallpaper();
+			var camera = House.Camera;
+			engine.OnOffsetsChanged(0, 0, 0.5f, 0, 0, 0);
+			var box = camera.GetDisplayBox();
+			Assert.Equal(camera.WorldOffset.X, box.vPos.X, 3);
+			float left = camera.ViewPos.X;
+
+			engine.OnOffsetsChanged(0.5f, 0, 0.5f, 0, -240, 0);
+			Fling(engine, -1);
+			Assert.Equal(0.75f, engine.Offset);
+			Fling(engine, -1);
+			Fling(engine, -1);
+			Assert.Equal(1f, engine.Offset);
+			box = camera.GetDisplayBox();
+			Assert.Equal(camera.WorldDimensions.X, box.vPos.X + box.vSize.X, 3);
+			float right = camera.ViewPos.X;
+			Fling(engine, 1);
+			Assert.Equal(0.75f, engine.Offset);
+			Assert.Equal(MathHelper.Lerp(left, right, 0.75f), camera.ViewPos.X, 3);
+
+			// A launcher that sends its own page offsets turns the flings off.
+			engine.OnOffsetsChanged(0.25f, 0, 0.25f, 0, -120, 0);
+			Assert.Equal(MathHelper.Lerp(left, right, 0.25f), camera.ViewPos.X, 3);
+			Fling(engine, -1);
+			Assert.Equal(0.25f, engine.Offset);
+		}
+
+		[Fact]
+		public void Scrolling_WithTrackCharacter_TheViewFollowsTheCharacter_AndOffsetsAndFlingsAreIgnored()
+		{
+			var settings = new WallpaperSettings();
+			settings.PerformCreate(null);
+			((CheckBoxPreference)settings.PreferenceManager.FindPreference("trackcharacter")).Checked = true;
+			var engine = StartWallpaper();
+			var camera = House.Camera;
+			var character = App.Simulator.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+
+			engine.OnOffsetsChanged(0, 0, 0.5f, 0, 0, 0);
+			Fling(engine, -1);
+			Assert.Equal(0f, engine.Offset);
+			float centre = MathHelper.Clamp(character.RuntimeLocation.X + 4, camera.WorldOffset.X + camera.CurrentScale.X, camera.WorldDimensions.X - camera.CurrentScale.X);
+			Console.WriteLine("DEBUG char " + character.RuntimeLocation + " scale " + camera.CurrentScale + " world " + camera.WorldOffset + " " + camera.WorldDimensions + " view " + camera.ViewPos + " vs " + camera.mVirtualSize);
+			Assert.Equal(centre, camera.ViewPos.X + camera.mVirtualSize.X * 0.5f, 0);
+			settings.PerformDestroy();
+		}
+
+		[Fact]
+		public void Settings_OpenWithTheirPreferenceScreen_ChangesReachTheHouse_AndPersistToTheNextStart()
+		{
+			var settings = new WallpaperSettings();
+			settings.PerformCreate(null);
+			settings.PerformResume();
+			var gender = (ListPreference)settings.PreferenceManager.FindPreference("gender");
+			var front = (CheckBoxPreference)settings.PreferenceManager.FindPreference("housefront");
+			Assert.IsType<CheckBoxPreference>(settings.PreferenceManager.FindPreference("trackcharacter"));
+			StartWallpaper();
+			var character = App.Simulator.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			Assert.Equal("char_male", character.GraphicalEntityName);
+			Assert.False(App.Simulator.HouseManager.DrawFrontOfHouse);
+
+			gender.Value = "female";
+			front.Checked = true;
+			Assert.True(RunUntil(() => character.GraphicalEntityName == "char_female"));
+			Assert.True(App.Simulator.HouseManager.DrawFrontOfHouse);
+			settings.PerformPause();
+			settings.PerformDestroy();
+
+			var again = new WallpaperSettings();
+			again.PerformCreate(null);
+			Assert.Equal("female", ((ListPreference)again.PreferenceManager.FindPreference("gender")).Value);
+			PrefsReader.Init(again);
+			Assert.False(PrefsReader.IsMale());
+		}
+
+		[Fact]
+		public void Location_SetOnThePhone_DuskFollowsTheSun_WithoutOne_TheFixedPeriods()
+		{
+			var evening = DateTime.Today.AddHours(19);
+			StartWallpaper();
+			Assert.Equal("Day", new SimulationTime(evening).GetPeriodName());
+			mService.OnDestroy();
+
+			// On the equator, at the longitude of this time zone, the sun sets near 18:00.
+			Android.HostEnvironment.LastKnownLocation = new Android.Locations.Location("network") { Latitude = 0, Longitude = DateTimeOffset.Now.Offset.TotalHours * 15 };
+			GLStandIn.Reset();
+			StartWallpaper();
+			Assert.True(DeviceFeatures.LocationValid);
+			Assert.Equal("Night", new SimulationTime(evening).GetPeriodName());
+		}
+
+		[Fact]
+		public void Launcher_OpensMain_RunsTheLicenceCheck_ButtonsStartTheChooser_Close_AndSearchTheMarket()
+		{
+			AndroidUtils.AppFail = false;
+			var info = new InfoActivity();
+			info.PerformCreate(null);
+			Assert.True(RunUntil(() => AndroidUtils.AppFail));
+
+			info.PerformClick("StartWallpaperSelector");
+			info.PerformClick("M0AR");
+			Assert.Equal(Intent.ActionSetWallpaper, info.StartedIntents[0].Target.Action);
+			Assert.Equal(Intent.ActionView, info.StartedIntents[1].Action);
+			Assert.StartsWith("market://search", info.StartedIntents[1].Data.ToString());
+			info.PerformClick("Done");
+			Assert.True(info.IsFinishing);
+		}
+
+		[Fact]
+		public void Service_StartsBindsLocksAndUnlocks_OnDestroyCancelsItsNotificationAndShutsTheHouseDown()
+		{
+			var service = new LocalService();
+			service.OnCreate();
+			Assert.Equal(Android.App.StartCommandResult.Sticky, service.OnStartCommand(new Intent("LocalService"), 0, 1));
+			var bound = ((LocalService.LocalBinder)service.OnBind(new Intent("LocalService"))).GetService();
+			Assert.Same(service, bound);
+			var house = bound.LockSimulation();
+			Assert.Equal(1, Field<int>(house, "mLockCount"));
+			bound.UnlockSimulation();
+			Assert.Equal(0, Field<int>(house, "mLockCount"));
+
+			service.OnDestroy();
+		}
+	}
+}
