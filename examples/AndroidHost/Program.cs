@@ -126,6 +126,7 @@ namespace AndroidHost
 					System.Threading.Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
 					continue;
 				}
+				string command = line;
 				handler.Post(new Java.Lang.Runnable(() =>
 				{
 					if (sMode.Finished)
@@ -134,11 +135,12 @@ namespace AndroidHost
 					}
 					try
 					{
+						Log.Info("host", "> " + command);
 						sMode.Command(words);
 					}
 					catch (Exception e)
 					{
-						Log.Error("host", line + ": " + e.Message);
+						Log.Error("host", command + ": " + e.Message);
 					}
 				}));
 			}
@@ -351,10 +353,12 @@ namespace AndroidHost
 			if (pref is CheckBoxPreference)
 			{
 				((CheckBoxPreference)pref).Checked = bool.Parse(w[2]);
+				Say(w[1] + " is " + ((CheckBoxPreference)pref).Checked);
 			}
 			else if (pref is ListPreference)
 			{
 				((ListPreference)pref).Value = w[2];
+				Say(w[1] + " is " + ((ListPreference)pref).Value);
 			}
 			else
 			{

@@ -271,26 +271,23 @@ namespace Syriren.Tests
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
-		// Scrolls the view until the world place lies between the HUD's bars, and taps it there.
-		void TapWorld(Vector2 world)
+		// Scrolls the view until part of the world rectangle lies below the HUD, and taps there.
+		void TapWorld(Vector2 min, Vector2 max)
 		{
 			foreach (float offset in new[] { 0.5f, 0f, 1f })
 			{
 				App.SetWallPaperOffset(offset);
-				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
-				if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
+				var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
+				var margin = Vector2.Min(new Vector2(0.1f), (max - min) / 2);
+				var p = Vector2.Transform(Vector2.Clamp(aim, min + margin, max - margin), App.Camera.WorldToScreen);
+				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
 				{
 					TapScreen(p);
 					Run(1.0);
 					return;
 				}
 			}
-			Assert.Fail("no view shows " + world);
-		}
-
-		static Vector2 Centre(Vector2[] rect)
-		{
-			return (rect[0] + rect[1]) / 2;
+			Assert.Fail("no view shows " + min + " - " + max);
 		}
 
 		[Fact]
@@ -299,18 +296,24 @@ namespace Syriren.Tests
 			StartInGame();
 			Sim.HouseManager.DrawFrontOfHouse = false;
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			TapWorld(character.RuntimeLocation + character.Size / 2);
+			// The character takes taps a unit inside its sprite, once it stands in the house.
+			for (int i = 0; i < 50 && character.RuntimeLocation.X + 1 < 0; i++)
+			{
+				Console.Error.WriteLine("DBG " + character.RuntimeLocation + " " + Sim.Character.Location + " " + Sim.Character.CharacterInstance.ContentState + " " + Sim.GetCharacterScheduler().GetCurrentActivity()?.Name + " world " + App.Camera.WorldOffset + App.Camera.WorldDimensions);
+				Run(0.2);
+			}
+			TapWorld(character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One);
 			Assert.StartsWith("CharacterTouched", Sim.GetCharacterScheduler().GetCurrentActivity().Name);
 
 			var rooms = Sim.World.Floors.SelectMany(f => f.Rooms).ToList();
 			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
 			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { rooms.First(r => !r.CurrentState.Locked), RoomTemplate.ContentSlot.Furniture1 });
-			TapWorld(Centre(sofa));
+			TapWorld(sofa[0], sofa[1]);
 			Assert.Equal("StartActivity", Screens.Last());
 			Tap("StartActivity", "BackButton");
 
 			var locked = rooms.First(r => r.CurrentState.Locked);
-			TapWorld(new Vector2(locked.LocationX + locked.Width / 2, locked.Floor.WorldHeight + locked.Floor.FloorHeight / 2));
+			TapWorld(new Vector2(locked.LocationX, locked.Floor.WorldHeight), new Vector2(locked.LocationX + locked.Width, locked.Floor.WorldHeight + locked.Floor.FloorHeight));
 			Assert.Equal("PurchaseRoom", Screens.Last());
 		}
 	}

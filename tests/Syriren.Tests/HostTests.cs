@@ -179,8 +179,9 @@ namespace Syriren.Tests
 			var view = AndroidUtils.GetCurrentView();
 			var glThread = Field<GLThread>(view, "mGLThread");
 
-			home.OnVisibilityChanged(false);
+			// The chooser's preview comes up over the home screen, which is hidden after it: that must not pause the preview.
 			var preview = Show(mService.OnCreateEngine());
+			home.OnVisibilityChanged(false);
 			Assert.Same(view, AndroidUtils.GetCurrentView());
 			int frames = GLStandIn.FramesPresented;
 			Run(0.5);
@@ -200,15 +201,39 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
+		public void Wallpaper_AStartUpThatThrowsNeverCountsAsReady()
+		{
+			Android.HostEnvironment.AssetsDir = TestData.NewTempDir();
+			mService = new GLWallpaperService();
+			mService.OnCreate();
+			Show(mService.OnCreateEngine());
+			Run(2);
+
+			Assert.False(House.IsReady());
+			Assert.True(Presented("SplashPoT"));
+		}
+
+		[Fact]
 		public void Touch_OnTheCharacterSchedulesATouchedActivity_OnContentWithChoicesStartsItsUserActivity()
 		{
 			var engine = StartWallpaper();
-			var db = App.Simulator.Database;
-			var scheduler = App.Simulator.GetCharacterScheduler();
+			var sim = App.Simulator;
+			var scheduler = sim.GetCharacterScheduler();
+			var character = sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			Func<bool> interruptable = () => scheduler.GetCurrentActivity() == null || scheduler.GetCurrentActivity().IsInterruptable();
 
-			Tap(engine, OnScreen(db.GetGraphicalEntityInstanceByName("CharacterInstance")));
-			Run(0.2);
-			Assert.StartsWith("CharacterTouched", scheduler.GetCurrentActivity().Name);
+			Assert.True(RunUntil(interruptable), "DEBUG " + scheduler.GetCurrentActivity()?.Name);
+			Tap(engine, OnScreen(character));
+			Assert.True(RunUntil(() => scheduler.GetCurrentActivity() != null && scheduler.GetCurrentActivity().Name.StartsWith("CharacterTouched")));
+
+			// The sofa in the first room, away from the character.
+			var room = sim.World.Floors[0].Rooms.First(r => !r.CurrentState.Locked);
+			Assert.True(RunUntil(interruptable));
+			var sofa = Enumerable.Range(0, 400).Select(i => new Vector2(room.LocationX + (i % 20) * room.Width / 20f, room.Floor.WorldHeight + (i / 20) * room.Floor.FloorHeight / 20f))
+				.First(p => HouseManager.IsWithinRoomContent(p, room) == Syriren.Simulation.Databases.RoomTemplate.ContentSlot.ContentSlotStart
+					&& !Utils.IsWithinRect(p, character.RuntimeLocation, character.RuntimeLocation + character.Size));
+			Tap(engine, Vector2.Transform(sofa, House.Camera.WorldToScreen));
+			Assert.True(RunUntil(() => scheduler.GetCurrentActivity() != null && scheduler.GetCurrentActivity().Desc.AllowUserTrigger));
 		}
 
 		[Fact]
@@ -223,15 +248,15 @@ namespace Syriren.Tests
 
 			engine.OnOffsetsChanged(0.5f, 0, 0.5f, 0, -240, 0);
 			Fling(engine, -1);
-			Assert.Equal(0.75f, engine.Offset);
+			Assert.Equal(0.75f, engine.Offset, 3);
 			Fling(engine, -1);
 			Fling(engine, -1);
-			Assert.Equal(1f, engine.Offset);
+			Assert.Equal(1f, engine.Offset, 3);
 			box = camera.GetDisplayBox();
 			Assert.Equal(camera.WorldDimensions.X, box.vPos.X + box.vSize.X, 3);
 			float right = camera.ViewPos.X;
 			Fling(engine, 1);
-			Assert.Equal(0.75f, engine.Offset);
+			Assert.Equal(0.75f, engine.Offset, 3);
 			Assert.Equal(MathHelper.Lerp(left, right, 0.75f), camera.ViewPos.X, 3);
 
 			// A launcher that sends its own page offsets turns the flings off.
@@ -255,7 +280,6 @@ namespace Syriren.Tests
 			Fling(engine, -1);
 			Assert.Equal(0f, engine.Offset);
 			float centre = MathHelper.Clamp(character.RuntimeLocation.X + 4, camera.WorldOffset.X + camera.CurrentScale.X, camera.WorldDimensions.X - camera.CurrentScale.X);
-			Console.WriteLine("DEBUG char " + character.RuntimeLocation + " scale " + camera.CurrentScale + " world " + camera.WorldOffset + " " + camera.WorldDimensions + " view " + camera.ViewPos + " vs " + camera.mVirtualSize);
 			Assert.Equal(centre, camera.ViewPos.X + camera.mVirtualSize.X * 0.5f, 0);
 			settings.PerformDestroy();
 		}

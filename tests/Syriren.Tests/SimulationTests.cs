@@ -198,6 +198,10 @@ namespace Syriren.Tests
 			sim.Update(11);
 			sim.HouseManager.CollectDelivery(bedroom, ContentSlot.ContentSlot0);
 			sim.CurrentGameData.FinanceData.NumCoins = 99;
+			var relax = sim.HouseManager.TestForUserActivity(sim.World.FindRoom("Floor1Room1"), ContentSlot.ContentSlot0);
+			Activity running = sim.HouseManager.DoUserPromptedAction(relax, Activity.ActivityClassType.Short);
+			for (int i = 0; i < 30 && sim.GetCharacterScheduler().GetCurrentActivity() != running; i++)
+				sim.Update(1);
 			sim.CurrentGameData.Save();
 			Assert.True(File.Exists(System.IO.Path.Combine(filesDir, Simulator.gameDataFilename)));
 
@@ -208,6 +212,10 @@ namespace Syriren.Tests
 			Assert.Equal("sofa_fancy", restored.GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
 			Assert.Equal("sofa_basic", again.World.FindRoom("Floor1Room1").GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
 			Assert.Equal(typeof(Syriren.GUI.Tutorials.TutorialStart), again.CurrentGameData.TutorialData.CurrentTutorialStage);
+			again.Update(0.1);   // the user activity that was running goes on
+			again.Update(0.1);
+			Assert.Equal(Scheduler.SchedulerTrigger.User, again.GetCharacterScheduler().CurrentActivityTrigger);
+			Assert.Equal(running.Name, again.GetCharacterScheduler().GetCurrentActivity().Name);
 		}
 
 		[Fact]

@@ -165,7 +165,8 @@ namespace Syriren
 
                 Simulator.HouseManager.Simulator.GetCharacterScheduler().ScheduleActivity("CharacterTouched" + (randomBehaviourIndex + 1),
                                                                                           Scheduler.SchedulerTrigger.Automatic, true, Simulation.Activities.Activity.ActivityClassType.NotApplicable);
-
+                // The tap is the character's, so the content behind it is not tapped too.
+                args.Handled = true;
             }
         }
 

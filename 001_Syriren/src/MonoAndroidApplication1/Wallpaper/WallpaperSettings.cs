@@ -19,6 +19,8 @@ namespace MonoAndroidApplication1.Wallpaper
         protected override void OnCreate(Bundle icicle)
         {
             base.OnCreate(icicle);
+            // Opened from the launcher, the screen may run before any wallpaper engine has read the preferences.
+            PrefsReader.Init(this);
             PreferenceManager.SharedPreferencesName = WallpaperSettings.SHARED_PREFS_NAME;
             mPrefs = PreferenceManager.SharedPreferences;
 

@@ -160,12 +160,14 @@ namespace Syriren.GUI.States
 		{
 			var id = "coins.pack" + num;
 			GuiManager.PushState("Waiting");
+			BillingService.RequestPurchase(id, this);
 		}
 
 		private void PurchaseDollars(int num)
 		{
 			var id = "dollars.pack" + num;
 			GuiManager.PushState("Waiting");
+			BillingService.RequestPurchase(id, this);
 		}
 
 		public override void Update()
@@ -204,7 +206,7 @@ namespace Syriren.GUI.States
 
 						GuiState_DialogBox.ShowDialogBox(GuiManager, "In-App Purchase", "Your purchase succeeded!", GuiState_DialogBox.Buttons.OK);
 
-						Syriren.Analytics.SyrirenAnalytics.Currency.Purchase(ReasonToBeHere, Simulation.Worlds.WorldContentDescription.TypeOfCurrency.Cash, num);
+						Syriren.Analytics.SyrirenAnalytics.Currency.Purchase(ReasonToBeHere, Simulation.Worlds.WorldContentDescription.TypeOfCurrency.Tokens, num);
 					}
 					else if (itemID.StartsWith(dollarString))
 					{
@@ -216,7 +218,7 @@ namespace Syriren.GUI.States
 
 						GuiState_DialogBox.ShowDialogBox(GuiManager, "In-App Purchase", "Your purchase succeeded!", GuiState_DialogBox.Buttons.OK);
 
-						Syriren.Analytics.SyrirenAnalytics.Currency.Purchase(ReasonToBeHere, Simulation.Worlds.WorldContentDescription.TypeOfCurrency.Tokens, num);
+						Syriren.Analytics.SyrirenAnalytics.Currency.Purchase(ReasonToBeHere, Simulation.Worlds.WorldContentDescription.TypeOfCurrency.Cash, num);
 					}
 					break;
 				case PurchaseResponse.Cancelled:

@@ -207,7 +207,7 @@ namespace Syriren.GUI.States
 			HouseManager.Simulator.CurrentGameData.Save ();
 			
 			// Deliver the object.
-			HouseManager.DeliverItem(SelectedRoom, SelectedSlot, SelectedContent.Name, SelectedContent.BuildTime, false);
+			HouseManager.DeliverItem(SelectedRoom, SelectedSlot, SelectedContent.Name, SelectedContent.BuildTime * 60 * 60, false);
 			
 			// Jump back.
 			GuiManager.MoveToState( this, "Game" );

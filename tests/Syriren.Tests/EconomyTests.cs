@@ -1,0 +1,308 @@
+/*
+ * The decorating and economy screens of the stand-alone game on the shipped data: the game is
+ * started as the host starts it, the test runs the main looper and taps the screen where a GUI
+ * element or a place of the world is shown.
+ */
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.OS;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using MonoAndroidApplication1.AndroidOS;
+using MonoAndroidApplication1.House;
+using Syriren.AndroidOS;
+using Syriren.GUI.States;
+using Syriren.GUI.Tutorials;
+using Syriren.InAppBilling;
+using Syriren.Simulation;
+using Syriren.Simulation.Databases;
+using Syriren.Simulation.GameData;
+using Syriren.Simulation.Worlds;
+using Syriren.Simulation.Worlds.WorldContentCategories;
+using TalmeTia.Elements;
+using TalmeTia.Utilities;
+using Xunit;
+
+namespace Syriren.Tests
+{
+	public class EconomyTests : IDisposable
+	{
+		readonly Activity1 mActivity;
+		readonly GLView mView;
+		readonly HouseImpl mHouse;
+
+		public EconomyTests()
+		{
+			TestData.UseShippedAssets();
+			TutorialManager.Instance.CurrentStage = null;
+			TutorialManager.Instance.DirtyHackyDisableTutorials = true;
+			mActivity = new Activity1();
+			mActivity.PerformCreate(null);
+			mActivity.PerformResume();
+			mView = (GLView)mActivity.ContentViews[0];
+			((SurfaceHolder)mView.Holder).CreateSurface(480, 800);
+			mHouse = Private<ServiceClient>(Private<object>(mView, "mHousedraw"), "mServiceConnection").LockSimulation();
+			var until = DateTime.UtcNow.AddSeconds(60);
+			while (!mHouse.IsReady())
+			{
+				Assert.True(DateTime.UtcNow < until, "the game did not start");
+				Thread.Sleep(20);
+			}
+			// The HUD of a game whose character is chosen, with no tutorial.
+			Sim.CurrentGameData.CharacterData.Type = CharacterData.CharacterType.Male;
+			Run(0.2);
+			Gui.MoveToState("Splash", "Game");
+			Run(1.0);
+			Sim.HouseManager.DrawFrontOfHouse = false;
+		}
+
+		public void Dispose()
+		{
+			mActivity.PerformPause();
+			((SurfaceHolder)mView.Holder).DestroySurface();
+			mActivity.PerformDestroy();
+			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
+		}
+
+		static T Private<T>(object o, string name)
+		{
+			var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+			var field = o.GetType().GetField(name, flags);
+			return (T)(field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o));
+		}
+
+		App App { get { return Private<App>(mHouse, "mMyApp"); } }
+		Simulator Sim { get { return App.Simulator; } }
+		TalmeTia.Management.GuiManager Gui { get { return App.GuiManager; } }
+		FinanceData Finance { get { return Sim.CurrentGameData.FinanceData; } }
+		Room UnlockedRoom { get { return Sim.World.Floors.SelectMany(f => f.Rooms).First(r => !r.CurrentState.Locked); } }
+
+		void Run(double seconds)
+		{
+			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
+		}
+
+		string[] Screens { get { return ((IList)Private<object>(Gui, "ActiveScreens")).Cast<object>().Select(s => Private<string>(s, "Name")).ToArray(); } }
+
+		UIElement Root(string screen)
+		{
+			return Sim.Database.GuiSolution.Projects[0].Project.FindFile(screen).Root;
+		}
+
+		void TapAt(Vector2 p, double seconds = 1.0)
+		{
+			long down = SystemClock.UptimeMillis();
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
+			Run(seconds);
+		}
+
+		void TapElement(UIElement e, double seconds = 1.0)
+		{
+			var r = e.LayoutRectangle;
+			TapAt(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2), seconds);
+		}
+
+		// Design size and screen size are both 480x800, so layout places are screen places.
+		void Tap(string screen, string name)
+		{
+			TapElement(GuiUtils.FindElement(Root(screen), name));
+		}
+
+		// The list or grid entry whose data context has the property of that value.
+		object Item(string screen, string property, object value)
+		{
+			return GuiUtils.FindAllElementsOfType<Button>(Root(screen)).Select(b => b.DataContext)
+				.First(dc => dc != null && dc.GetType().GetProperty(property) != null && Equals(Private<object>(dc, property), value));
+		}
+
+		void TapItem(string screen, string property, object value, double seconds = 1.0)
+		{
+			var item = Item(screen, property, value);
+			TapElement(GuiUtils.FindAllElementsOfType<Button>(Root(screen)).First(b => b.DataContext == item), seconds);
+		}
+
+		// Scrolls the view until part of the world rectangle lies below the HUD's top, and taps there.
+		void TapWorld(string rectOf, params object[] args)
+		{
+			var rect = (Vector2[])typeof(HouseManager).GetMethod(rectOf, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+			foreach (float offset in new[] { 0.5f, 0f, 1f })
+			{
+				App.SetWallPaperOffset(offset);
+				var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
+				var p = Vector2.Transform(Vector2.Clamp(aim, rect[0] + new Vector2(0.1f), rect[1] - new Vector2(0.1f)), App.Camera.WorldToScreen);
+				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
+				{
+					TapAt(p);
+					return;
+				}
+			}
+			Assert.Fail("no view shows " + rect[0] + " - " + rect[1]);
+		}
+
+		void TapSlot(Room room, RoomTemplate.ContentSlot slot)
+		{
+			TapWorld("GetContentRect", room, slot);
+		}
+
+		void TapRoom(Room room)
+		{
+			TapWorld("FillRoomRect", room, new Vector2[2]);
+		}
+
+		string Title(string dialog)
+		{
+			return Private<string>(Private<object>(Root(dialog), "DataContext"), "Title");
+		}
+
+		Occupancy SofaSlot { get { return UnlockedRoom.CurrentState.SlotStates[(int)RoomTemplate.ContentSlot.Furniture1].SlotOccupancy; } }
+
+		[Fact]
+		public void DecoratingLeadsThroughCategoryAndContentToASlotThenPaysStoresTheOldItemAndDelivers()
+		{
+			Finance.NumDollars = 1000;
+			Tap("NewHUD", "DecorateHouseButton");
+			Tap("DecorateHouse", "DecorateItemsButton");
+			Assert.Equal(new[] { "BrowseCategories" }, Screens);
+			TapItem("BrowseCategories", "Category", ContentCategory.Items_LivingRoom);
+			Assert.Equal(new[] { "BrowseContent" }, Screens);
+			Assert.True(Private<bool>(Item("BrowseContent", "Content", Sim.Database.GetContentByName("table_fancy")), "Locked"));
+			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("table_fancy"));
+			Assert.Equal(new[] { "BrowseContent" }, Screens);
+
+			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("sofa_fancy"));
+			Assert.Equal(new[] { "GenericBack" }, Screens);
+			TapSlot(UnlockedRoom, RoomTemplate.ContentSlot.Furniture1);
+
+			Assert.Equal(new[] { "NewHUD" }, Screens);
+			Assert.Equal(800, Finance.NumDollars);
+			Assert.Equal(OccupancyType.AwaitingDelivery, SofaSlot.type);
+			Assert.Equal("sofa_fancy", SofaSlot.PendingContent);
+			Assert.Contains("sofa_basic", Sim.CurrentGameData.StoreData.StoredContent);
+		}
+
+		[Fact]
+		public void WallpaperWithoutTheDollarsOffersTheShop()
+		{
+			Finance.NumDollars = 0;
+			Tap("NewHUD", "DecorateHouseButton");
+			Tap("DecorateHouse", "DecorateWallpaperButton");
+			TapItem("BrowseCategories", "Category", ContentCategory.Wallpaper_Patterned);
+			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("wallpaper_stripes"));
+			TapRoom(UnlockedRoom);
+
+			Assert.Equal("NO DOLLARS", Title("DialogBox"));
+			Tap("DialogBox", "YesButton");
+			Assert.Equal(new[] { "GenericBack", "CurrencyShop" }, Screens);
+		}
+
+		[Fact]
+		public void AStoredItemIsPlacedBackIntoAFittingSlotAndLeavesTheStorage()
+		{
+			Sim.CurrentGameData.StoreData.StoredContent.Add("sofa_fancy");
+			Tap("NewHUD", "DecorateHouseButton");
+			Tap("DecorateHouse", "StorageButton");
+			TapItem("Storage", "Content", Sim.Database.GetContentByName("sofa_fancy"));
+			Assert.Equal(new[] { "GenericBack" }, Screens);
+			TapSlot(UnlockedRoom, RoomTemplate.ContentSlot.Furniture1);
+
+			Assert.Equal(new[] { "NewHUD" }, Screens);
+			Assert.Equal(new[] { "sofa_basic" }, Sim.CurrentGameData.StoreData.StoredContent);
+			Assert.Equal("sofa_fancy", SofaSlot.PendingContent);
+			// Build time is given in hours.
+			Assert.Equal(3600f, SofaSlot.TimeRequired);
+		}
+
+		[Fact]
+		public void ALockedRoomIsBoughtWithDollarsThenItsDeliveryIsFinishedForCoinsAndCollected()
+		{
+			var room = Sim.World.Floors.SelectMany(f => f.Rooms).First(r => r.CurrentState.Locked);
+			Finance.NumDollars = 0;
+			TapRoom(room);
+			Tap("PurchaseRoom", "PurchaseRoomYesButton");
+			Tap("DialogBox", "YesButton");
+			Assert.Equal(new[] { "NewHUD", "PurchaseRoom", "CurrencyShop" }, Screens);
+			Tap("CurrencyShop", "BackButton");
+
+			Finance.NumDollars = 100000;
+			Tap("PurchaseRoom", "PurchaseRoomYesButton");
+			Assert.True(Finance.NumDollars < 100000);
+			Assert.Equal(OccupancyType.AwaitingDelivery, room.CurrentState.RoomOccupancy.type);
+
+			Finance.NumCoins = 10;
+			TapRoom(room);
+			Assert.Equal("DeliveryInfo", Screens.Last());
+			Assert.True(Private<int>(Private<object>(Root("DeliveryInfo"), "DataContext"), "RemainingTime") > 0);
+			Tap("DeliveryInfo", "CompleteDeliveryButton");
+			Assert.Equal(10 - Sim.Database.SimulatorTweaks.NumCoinsToSkipRoomConstruction, Finance.NumCoins);
+			Assert.Equal(new[] { "NewHUD" }, Screens);
+			Assert.Equal(OccupancyType.AwaitingCollection, room.CurrentState.RoomOccupancy.type);
+
+			TapRoom(room);
+			Assert.False(room.CurrentState.Locked);
+		}
+
+		[Fact]
+		public void StartingAnActivityWithoutEnergySendsToTheTopUpWhichSellsEnergyForCoins()
+		{
+			Finance.NumCoins = 100;
+			Sim.CurrentGameData.PersonalityData.Energy = 0;
+			TapSlot(UnlockedRoom, RoomTemplate.ContentSlot.Furniture1);
+			Tap("StartActivity", "StartShortActivityButton");
+			Assert.Equal(new[] { "NewHUD", "StartActivity", "TopupEnergy" }, Screens);
+
+			Tap("TopupEnergy", "TopEnergySmallButton");
+			Assert.Equal(97, Finance.NumCoins);
+			Assert.Equal(25, Sim.CurrentGameData.PersonalityData.Energy, 0);
+			Tap("TopupEnergy", "TopEnergyMediumButton");
+			Tap("TopupEnergy", "TopEnergyLargeButton");
+			Assert.Equal(70, Finance.NumCoins);
+			Assert.Equal(375, Sim.CurrentGameData.PersonalityData.Energy, 0);
+			Tap("TopupEnergy", "BackButton");
+
+			Tap("StartActivity", "StartShortActivityButton");
+			Assert.Equal(new[] { "NewHUD" }, Screens);
+			Assert.Equal(350, Sim.CurrentGameData.PersonalityData.Energy, 0);
+			Assert.Equal(Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.User, Sim.GetCharacterScheduler().CurrentActivityTrigger);
+		}
+
+		[Fact]
+		public void AShopPackWaitsForTheStoreWhoseCancelledAnswerShowsTheFailureAndCreditsNothing()
+		{
+			Finance.NumCoins = 10;
+			Tap("NewHUD", "ShopButton");
+			Assert.Equal(6, ((IList)Private<object>(Private<object>(Root("CurrencyShop"), "DataContext"), "CoinPacks")).Count);
+			TapItem("CurrencyShop", "NumCoins", 20, 0.3);
+			Assert.Equal("Spinner", Screens.Last());
+
+			Run(1.5);
+			Assert.Equal(new[] { "NewHUD", "CurrencyShop", "DialogBox" }, Screens);
+			Assert.Equal("Your purchase failed. Please try again later.", Private<string>(Private<object>(Root("DialogBox"), "DataContext"), "Body"));
+			Assert.Equal(10, Finance.NumCoins);
+		}
+
+		[Fact]
+		public void APaidPackIsCreditedAndSaved()
+		{
+			var answer = BillingService.Answer;
+			BillingService.Answer = id => Constants.PurchaseResponse.Purchased;
+			try
+			{
+				int dollars = Finance.NumDollars;
+				Tap("NewHUD", "ShopButton");
+				TapItem("CurrencyShop", "NumDollars", 750, 2.0);
+
+				Assert.Equal(dollars + 750, Finance.NumDollars);
+				Assert.Equal(dollars + 750, GameData.Load(Simulator.gameDataFilename).FinanceData.NumDollars);
+				Assert.Equal(new[] { "NewHUD", "DialogBox" }, Screens);
+			}
+			finally
+			{
+				BillingService.Answer = answer;
+			}
+		}
+	}
+}

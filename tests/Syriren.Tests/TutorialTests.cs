@@ -1,0 +1,309 @@
+/*
+ * The tutorial of the stand-alone game, from a new game on the shipped data: Activity1 is started as
+ * the host starts it, the main looper runs the frames, and the player's taps reach the view at the
+ * screen place of a GUI button or of a place in the world.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.OS;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using MonoAndroidApplication1.AndroidOS;
+using MonoAndroidApplication1.House;
+using Syriren.AndroidOS;
+using Syriren.GUI.States;
+using Syriren.GUI.Tutorials;
+using Syriren.Simulation;
+using Syriren.Simulation.Databases;
+using Syriren.Simulation.GameData;
+using Syriren.Simulation.Worlds;
+using TalmeTia.Utilities;
+using Xunit;
+
+namespace Syriren.Tests
+{
+	public class TutorialTests : IDisposable
+	{
+		Activity1 mActivity;
+		GLView mView;
+		HouseImpl mHouse;
+		readonly string mFilesDir;
+
+		public TutorialTests()
+		{
+			mFilesDir = TestData.UseShippedAssets();
+			Start();
+		}
+
+		// What a start of the app process does: the tutorial manager is new, the game loads the save.
+		void Start()
+		{
+			TestData.UseShippedAssets(mFilesDir);
+			TutorialManager.Instance.CurrentStage = null;
+			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
+			mActivity = new Activity1();
+			mActivity.PerformCreate(null);
+			mActivity.PerformResume();
+			mView = (GLView)mActivity.ContentViews[0];
+			((SurfaceHolder)mView.Holder).CreateSurface(480, 800);
+			mHouse = Private<ServiceClient>(Private<object>(mView, "mHousedraw"), "mServiceConnection").LockSimulation();
+			var until = DateTime.UtcNow.AddSeconds(60);
+			while (!mHouse.IsReady())
+			{
+				Assert.True(DateTime.UtcNow < until, "the game did not start");
+				Thread.Sleep(20);
+			}
+		}
+
+		public void Dispose()
+		{
+			mActivity.PerformPause();
+			((SurfaceHolder)mView.Holder).DestroySurface();
+			mActivity.PerformDestroy();
+		}
+
+		static T Private<T>(object o, string name)
+		{
+			var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+			var field = o.GetType().GetField(name, flags);
+			return (T)(field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o));
+		}
+
+		App App { get { return Private<App>(mHouse, "mMyApp"); } }
+		Simulator Sim { get { return App.Simulator; } }
+		TutorialBase Stage { get { return TutorialManager.Instance.CurrentStage; } }
+
+		void Run(double seconds)
+		{
+			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
+		}
+
+		List<object> ScreenRecords { get { return ((IList)Private<object>(App.GuiManager, "ActiveScreens")).Cast<object>().ToList(); } }
+		string TopScreen { get { return Private<string>(ScreenRecords.Last(), "Name"); } }
+
+		// Runs the frames until the screen shows and no state is entering or leaving (touches wait for that).
+		void Settle(string screen)
+		{
+			var until = DateTime.UtcNow.AddSeconds(15);
+			while (!ScreenRecords.Any(s => Private<string>(s, "Name") == screen)
+				|| ScreenRecords.Any(s => Private<object>(Private<object>(s, "OwningState"), "CurrentTransition") != null))
+			{
+				Assert.True(DateTime.UtcNow < until, screen + " is not shown");
+				Run(0.1);
+			}
+		}
+
+		void TapScreen(Vector2 p)
+		{
+			long down = SystemClock.UptimeMillis();
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
+			Run(1.0);
+		}
+
+		// Design size and screen size are both 480x800, so layout places are screen places.
+		void Tap(string screen, string name)
+		{
+			Settle(screen);
+			var root = Sim.Database.GuiSolution.Projects[0].Project.FindFile(screen).Root;
+			var r = GuiUtils.FindElement(root, name).LayoutRectangle;
+			TapScreen(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2));
+		}
+
+		// Scrolls the view until a place of the world rectangle lies between the HUD's bars, and taps it there.
+		void TapWorld(Vector2 from, Vector2 to)
+		{
+			Settle(TopScreen);
+			foreach (float offset in new[] { 0.5f, 0f, 1f })
+			{
+				App.SetWallPaperOffset(offset);
+				for (int i = 0; i < 25; i++)
+				{
+					var world = from + (to - from) * new Vector2(0.1f + (i % 5) * 0.2f, 0.1f + (i / 5) * 0.2f);
+					var p = Vector2.Transform(world, App.Camera.WorldToScreen);
+					if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
+					{
+						TapScreen(p);
+						return;
+					}
+				}
+			}
+			Assert.Fail("no view shows " + from + " to " + to);
+		}
+
+		Room Room(bool locked)
+		{
+			return Sim.World.Floors.SelectMany(f => f.Rooms).First(r => r.CurrentState.Locked == locked);
+		}
+
+		void TapRoom(Room room)
+		{
+			var rect = (Vector2[])typeof(HouseManager).GetMethod("GetRoomRect", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { room });
+			TapWorld(rect[0], rect[1]);
+		}
+
+		void TapSlot(Room room, RoomTemplate.ContentSlot slot)
+		{
+			var rect = (Vector2[])typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static)
+				.Invoke(null, new object[] { room, slot });
+			TapWorld(rect[0], rect[1]);
+		}
+
+		// Closes the stage's dialog with its OK button.
+		void Ok()
+		{
+			Run(0.2);
+			Assert.StartsWith("DialogBox", TopScreen);
+			Tap(TopScreen, "DialogButton");
+		}
+
+		// Lets the frames run until the tutorial stands at stage T, no longer than the stage delays allow.
+		void Expect<T>(double seconds = 6)
+		{
+			var until = DateTime.UtcNow.AddSeconds(seconds);
+			while (!(Stage is T) && DateTime.UtcNow < until)
+				Run(0.2);
+			Assert.IsType<T>(Stage);
+		}
+
+		void NewGameToFirstStage()
+		{
+			Settle("ChooseCharacter");
+			Assert.IsType<TutorialStart>(Stage);
+			Tap("ChooseCharacter", "FemaleButton");
+			Expect<Tutorial_EnterDecorateMenu>();
+		}
+
+		[Fact]
+		public void AfterTheCharacterChoiceTheFirstDialogShowsAndOnlyItsButtonWorks()
+		{
+			NewGameToFirstStage();
+			Assert.Equal("DialogBoxWithLeftImage", TopScreen);
+			Assert.Equal("BUY A NEW SOFA", Private<GuiState_DialogBox.DataContext>(ScreenRecords.Last(), "DataContext").Title);
+			Ok();
+
+			Tap("NewHUD", "SettingsButton");
+			Assert.Equal("NewHUD", TopScreen);
+			Tap("NewHUD", "DecorateHouseButton");
+			Assert.Equal("DecorateHouse", TopScreen);
+		}
+
+		[Fact]
+		public void EachStageCompletionLeadsToTheNextStage()
+		{
+			NewGameToFirstStage();
+			var living = Room(false);
+			Ok();
+			Tap("NewHUD", "DecorateHouseButton");
+			Expect<Tutorial_ChooseChairMenu>();
+			Tap("DecorateHouse", "DecorateItemsButton");
+			Expect<Tutorial_ChooseChair>();
+			Tap("BrowseCategories", "HighlightedItem");
+			Tap("BrowseContent", "HighlightedItem");
+			Expect<Tutorial_ChooseSlotForLeChair>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.Furniture1);
+			Expect<Tutorial_Inventory>();
+			Assert.Contains("sofa_basic", Sim.CurrentGameData.StoreData.StoredContent);
+			Ok();
+			Expect<Tutorial_Timeskip_LeChair>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.Furniture1);
+			Expect<Tutorial_Deliver>();
+			Tap(TopScreen, "CompleteDeliveryButton");
+			Expect<Tutorial_AcceptLeChair>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.Furniture1);
+			Expect<Tutorial_Activity7>();
+			Assert.Equal("furniture_sofa_ID0087_content", living.GetContent(RoomTemplate.ContentSlot.Furniture1).InstanceDesc.ContentType);
+			Ok();
+
+			Expect<Tutorial_EnterDecorateMenuTV>();
+			Ok();
+			Tap("NewHUD", "DecorateHouseButton");
+			Expect<Tutorial_ChooseTVMenu>();
+			Tap("DecorateHouse", "DecorateItemsButton");
+			Expect<Tutorial_ChooseTV>();
+			Tap("BrowseCategories", "HighlightedItem");
+			Tap("BrowseContent", "HighlightedItem");
+			Expect<Tutorial_ChooseSlotForTV>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.ContentSlot1);
+			Expect<Tutorial_Timeskip_TV>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.ContentSlot1);
+			Expect<Tutorial_Skipping_TV>();
+			Tap(TopScreen, "CompleteDeliveryButton");
+			Expect<Tutorial_AcceptTV>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.ContentSlot1);
+			Expect<Tutorial_WallP>();
+
+			Expect<Tutorial_HappinessAndXP>();
+			Ok();
+			Expect<Tutorial_Wallz>();
+			Ok();
+			Tap("NewHUD", "DecorateHouseButton");
+			Expect<Tutorial_ChooseWall>();
+			Tap("DecorateHouse", "DecorateWallpaperButton");
+			Expect<Tutorial_ChooseWallpaperCategory>();
+			Tap("BrowseCategories", "HighlightedItem");
+			Tap("BrowseContent", "HighlightedItem");
+			Expect<Tutorial_ChooseRoomForWallpaper>();
+			Ok();
+			TapRoom(living);
+			Expect<Tutorial_AcceptWallpaper>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.Wallpaper);
+			Expect<Tutorial_Activity3>();
+			Ok();
+
+			Expect<Tutorial_ActivityWatch>();
+			Ok();
+			TapSlot(living, RoomTemplate.ContentSlot.ContentSlot1);
+			Expect<Tutorial_EarningC>();
+			Tap("StartActivity", "StartShortActivityButton");
+			Expect<Tutorial_KKP>();
+			Sim.SimulatorDebug.BonusTime = TimeSpan.FromSeconds(40);
+			Expect<Tutorial_EnterDecorateMenuForItemTutorialEnd>();
+			Ok();
+			Expect<Tutorial_EnterDecorateMenuForItemTutorialEnd2>();
+			Ok();
+			Expect<Tutorial_EnergyReplenishment>();
+			Tap("NewHUD", "TopupEnergyButton");
+			Expect<Tutorial_EnergyReplenished>();
+			Tap("TopupEnergy", "TopEnergyMediumButton");
+			Expect<Tutorial_RoomUnlock>();
+			Ok();
+			Expect<Tutorial_NewRoom>();
+			Ok();
+
+			var bedroom = Room(true);
+			Expect<Tutorial_RoomUnlock2>();
+			TapRoom(bedroom);
+			Expect<Tutorial_RoomUnlockConfirm>();
+			Tap("PurchaseRoom", "PurchaseRoomYesButton");
+			Expect<Tutorial_TimeskipRoom>();
+			Ok();
+			TapRoom(bedroom);
+			Expect<Tutorial_UnlockFast>();
+			Tap(TopScreen, "CompleteDeliveryButton");
+			Expect<Tutorial_AcceptR>();
+			Ok();
+			TapRoom(bedroom);
+			Expect<Tutorial_POP>();
+			Assert.False(bedroom.CurrentState.Locked);
+			Ok();
+			Expect<Tutorial_CollectRent>();
+			Ok();
+			Sim.SimulatorDebug.BonusTime = Sim.Database.SimulatorTweaks.RentCollectionTime;
+			Run(0.5);
+			Tap("NewHUD", "CollectRentButton");
+			Expect<Tutorial_Congratulations>();
+		}
+	}
+}
