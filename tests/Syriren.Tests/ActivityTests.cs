@@ -66,7 +66,7 @@ namespace Syriren.Tests
 		void RunIdle()
 		{
 			Scheduler.ScheduleActivity("Idle", Trigger.Automatic, true, Activity.ActivityClassType.NotApplicable);
-			Assert.True(RunUntil(() => Scheduler.GetCurrentActivity() != null && Scheduler.GetCurrentActivity().Name == "Idle", 30));
+			Assert.True(RunUntil(() => Scheduler.GetCurrentActivity() != null && Scheduler.GetCurrentActivity().Name == "Idle"));
 		}
 
 		Activity StartRelax(Activity.ActivityClassType nrg)
@@ -151,7 +151,7 @@ namespace Syriren.Tests
 		public void InterruptedActivityBringsTheCharacterBackOnResume()
 		{
 			Activity relax = StartRelax(Activity.ActivityClassType.NotApplicable);
-			Assert.True(RunUntil(() => CharacterState == "Use"));
+			Assert.True(RunUntil(() => mStarted.Contains("Relax") && CharacterState == "Use"));
 			Cell atSofa = Sim.Character.CurrentLocation;
 			Assert.True(relax.IsInterruptable());
 
@@ -257,7 +257,7 @@ namespace Syriren.Tests
 		{
 			Activity runaway = Create("CharacterTouched3");
 			Scheduler.ScheduleActivity(runaway, Trigger.Automatic, true);
-			Assert.True(RunUntil(() => CharacterState == "Wave", 60));
+			Assert.True(RunUntil(() => CharacterState == "Wave"));
 
 			Scheduler.ScheduleActivity("CharacterTouched2", Trigger.Automatic, true, Activity.ActivityClassType.NotApplicable);
 			Assert.True(RunUntil(() => runaway.Complete, 3));

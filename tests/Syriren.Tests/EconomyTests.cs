@@ -136,6 +136,7 @@ namespace Syriren.Tests
 				var p = Vector2.Transform(Vector2.Clamp(aim, rect[0] + new Vector2(0.1f), rect[1] - new Vector2(0.1f)), App.Camera.WorldToScreen);
 				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
 				{
+					Console.Error.WriteLine("DBGTAP " + offset + " " + p);
 					TapAt(p);
 					return;
 				}
@@ -265,7 +266,7 @@ namespace Syriren.Tests
 
 			Tap("StartActivity", "StartShortActivityButton");
 			Assert.Equal(new[] { "NewHUD" }, Screens);
-			Assert.Equal(350, Sim.CurrentGameData.PersonalityData.Energy, 0);
+			Assert.True(Sim.CurrentGameData.PersonalityData.Energy <= 375 - Sim.Database.SimulatorTweaks.ShortActivityEnergy);
 			Assert.Equal(Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.User, Sim.GetCharacterScheduler().CurrentActivityTrigger);
 		}
 

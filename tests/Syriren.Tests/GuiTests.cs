@@ -17,6 +17,7 @@ using MonoAndroidApplication1.AndroidOS;
 using MonoAndroidApplication1.House;
 using Syriren.AndroidOS;
 using Syriren.Audio;
+using Syriren.GUI.Renderer;
 using Syriren.GUI.States;
 using Syriren.GUI.Tutorials;
 using Syriren.Simulation;
@@ -120,6 +121,9 @@ namespace Syriren.Tests
 			Run(0.5);
 			Assert.Equal(new[] { "SplashScreen" }, Screens);
 			Assert.Equal(ViewStates.Gone, Private<View>(mActivity, "mSplash").Visibility);
+			// Its image and its title's letters, drawn as GUI sprites.
+			var drawn = Private<SyrirenGuiRenderer>(App, "GuiPlatformRenderer").InstanceLists.SelectMany(l => l.Instances).ToList();
+			Assert.Equal(1 + "TINY PHONE PEOPLE".Length, drawn.Count);
 
 			Run(6.5);
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
@@ -295,19 +299,10 @@ namespace Syriren.Tests
 		{
 			StartInGame();
 			Sim.HouseManager.DrawFrontOfHouse = false;
-			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			// The character takes taps a unit inside its sprite, once it stands in the house.
-			for (int i = 0; i < 50 && character.RuntimeLocation.X + 1 < 0; i++)
-			{
-				Console.Error.WriteLine("DBG " + character.RuntimeLocation + " " + Sim.Character.Location + " " + Sim.Character.CharacterInstance.ContentState + " " + Sim.GetCharacterScheduler().GetCurrentActivity()?.Name + " world " + App.Camera.WorldOffset + App.Camera.WorldDimensions);
-				Run(0.2);
-			}
-			TapWorld(character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One);
-			Assert.StartsWith("CharacterTouched", Sim.GetCharacterScheduler().GetCurrentActivity().Name);
-
 			var rooms = Sim.World.Floors.SelectMany(f => f.Rooms).ToList();
+			var open = rooms.First(r => !r.CurrentState.Locked);
 			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
-			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { rooms.First(r => !r.CurrentState.Locked), RoomTemplate.ContentSlot.Furniture1 });
+			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { open, RoomTemplate.ContentSlot.Furniture1 });
 			TapWorld(sofa[0], sofa[1]);
 			Assert.Equal("StartActivity", Screens.Last());
 			Tap("StartActivity", "BackButton");
@@ -315,6 +310,14 @@ namespace Syriren.Tests
 			var locked = rooms.First(r => r.CurrentState.Locked);
 			TapWorld(new Vector2(locked.LocationX, locked.Floor.WorldHeight), new Vector2(locked.LocationX + locked.Width, locked.Floor.WorldHeight + locked.Floor.FloorHeight));
 			Assert.Equal("PurchaseRoom", Screens.Last());
+			Tap("PurchaseRoom", "PurchaseRoomNoButton");
+
+			// The running activity decides where the character stands; the tap wants it in the open room.
+			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			character.RuntimeLocation = new Vector2(open.LocationX + 1, open.Floor.WorldHeight);
+			// It takes taps a unit inside its sprite.
+			TapWorld(character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One);
+			Assert.StartsWith("CharacterTouched", Sim.GetCharacterScheduler().GetCurrentActivity().Name);
 		}
 	}
 }

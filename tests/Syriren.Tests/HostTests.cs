@@ -28,6 +28,7 @@ namespace Syriren.Tests
 	public class HostTests : IDisposable
 	{
 		GLWallpaperService mService;
+		readonly System.Collections.Generic.List<WallpaperService.Engine> mEngines = new System.Collections.Generic.List<WallpaperService.Engine>();
 
 		public HostTests()
 		{
@@ -38,11 +39,18 @@ namespace Syriren.Tests
 
 		public void Dispose()
 		{
+			foreach (var engine in mEngines.ToArray())
+			{
+				Close(engine);
+			}
 			if (mService != null)
 			{
 				mService.OnDestroy();
 			}
 			Looper.MainLooper.RunPending();
+			TestData.UseShippedAssets();
+			PrefsReader.Init(new Context());
+			DeviceFeatures.Init(new Context());
 		}
 
 		static void Run(double seconds)
@@ -76,11 +84,13 @@ namespace Syriren.Tests
 			engine.OnSurfaceCreated(engine.SurfaceHolder);
 			engine.OnSurfaceChanged(engine.SurfaceHolder, Android.Graphics.Format.Rgb565, 480, 800);
 			engine.OnVisibilityChanged(true);
+			mEngines.Add(engine);
 			return engine;
 		}
 
-		static void Close(WallpaperService.Engine engine)
+		void Close(WallpaperService.Engine engine)
 		{
+			mEngines.Remove(engine);
 			engine.OnVisibilityChanged(false);
 			engine.OnSurfaceDestroyed(engine.SurfaceHolder);
 			engine.OnDestroy();
@@ -201,6 +211,25 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
+		public void Wallpaper_TheSurfaceSizeAndOffsetGivenWhileTheHouseStarts_ReachItOnceReady()
+		{
+			mService = new GLWallpaperService();
+			mService.OnCreate();
+			var engine = mService.OnCreateEngine();
+			engine.OnCreate(engine.SurfaceHolder);
+			engine.OnSurfaceCreated(engine.SurfaceHolder);
+			engine.OnSurfaceChanged(engine.SurfaceHolder, Android.Graphics.Format.Rgb565, 960, 800);
+			engine.OnOffsetsChanged(0, 0, 0.5f, 0, 0, 0);
+			engine.OnVisibilityChanged(true);
+			mEngines.Add(engine);
+			Assert.True(RunUntil(() => Presented("FailPoT")));
+
+			var camera = House.Camera;
+			Assert.Equal(960, camera.GetViewportBox().vSize.X);
+			Assert.Equal(camera.WorldOffset.X, camera.GetDisplayBox().vPos.X, 3);
+		}
+
+		[Fact]
 		public void Wallpaper_AStartUpThatThrowsNeverCountsAsReady()
 		{
 			Android.HostEnvironment.AssetsDir = TestData.NewTempDir();
@@ -220,15 +249,15 @@ namespace Syriren.Tests
 			var sim = App.Simulator;
 			var scheduler = sim.GetCharacterScheduler();
 			var character = sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			Func<bool> interruptable = () => scheduler.GetCurrentActivity() == null || scheduler.GetCurrentActivity().IsInterruptable();
 
-			Assert.True(RunUntil(interruptable), "DEBUG " + scheduler.GetCurrentActivity()?.Name);
+			// A tap never cuts into an uninterruptable activity (sleep): start from a character doing nothing.
+			scheduler.Reset();
 			Tap(engine, OnScreen(character));
 			Assert.True(RunUntil(() => scheduler.GetCurrentActivity() != null && scheduler.GetCurrentActivity().Name.StartsWith("CharacterTouched")));
 
 			// The sofa in the first room, away from the character.
 			var room = sim.World.Floors[0].Rooms.First(r => !r.CurrentState.Locked);
-			Assert.True(RunUntil(interruptable));
+			scheduler.Reset();
 			var sofa = Enumerable.Range(0, 400).Select(i => new Vector2(room.LocationX + (i % 20) * room.Width / 20f, room.Floor.WorldHeight + (i / 20) * room.Floor.FloorHeight / 20f))
 				.First(p => HouseManager.IsWithinRoomContent(p, room) == Syriren.Simulation.Databases.RoomTemplate.ContentSlot.ContentSlotStart
 					&& !Utils.IsWithinRect(p, character.RuntimeLocation, character.RuntimeLocation + character.Size));
@@ -318,6 +347,7 @@ namespace Syriren.Tests
 			var evening = DateTime.Today.AddHours(19);
 			StartWallpaper();
 			Assert.Equal("Day", new SimulationTime(evening).GetPeriodName());
+			Close(mEngines[0]);
 			mService.OnDestroy();
 
 			// On the equator, at the longitude of this time zone, the sun sets near 18:00.

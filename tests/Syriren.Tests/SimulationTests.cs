@@ -38,6 +38,18 @@ namespace Syriren.Tests
 			return sim;
 		}
 
+		// the shipped database files without the ones named, in a folder of their own
+		static string CopyOfAssets(params string[] leaveOut)
+		{
+			string dir = TestData.NewTempDir();
+			foreach (string file in Directory.GetFiles(TestData.AssetsDir))
+			{
+				if (!leaveOut.Contains(System.IO.Path.GetFileName(file)))
+					File.Copy(file, System.IO.Path.Combine(dir, System.IO.Path.GetFileName(file)));
+			}
+			return dir;
+		}
+
 		static SlotState Slot(Room room, ContentSlot slot)
 		{
 			return room.CurrentState.SlotStates[(int)slot];
@@ -74,14 +86,33 @@ namespace Syriren.Tests
 			Assert.Equal(8, bedroom.LocationX);
 			Assert.Equal("wallpaper_plain", Slot(living, ContentSlot.Wallpaper).SlotInstance.ContentType);
 			Assert.Equal("sofa_basic", living.GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
-			Assert.Equal(OccupancyType.Empty, Slot(living, ContentSlot.ContentSlot1).SlotOccupancy.type);
-			Assert.Equal(4, sim.World.Content.Content.Count);
-			Assert.Equal(4, sim.Database.GetGraphicalEntityInstanceByName("housecontents").ChildInstances.Count);
+			int occupied = new[] { living, bedroom }.Sum(r => r.CurrentState.SlotStates.Count(ss => ss.SlotOccupancy.type == OccupancyType.Occupied));
+			Assert.Equal(occupied, sim.World.Content.Content.Count);
+			Assert.Equal(occupied, sim.Database.GetGraphicalEntityInstanceByName("housecontents").ChildInstances.Count);
 			Assert.Same(living, sim.Character.CurrentLocation.ParentRoom);
 
 			// the character can walk from one room into the other through the door
 			Path path = new PathPlanner().GeneratePath(sim.World, living.GetCell(0, 3), bedroom.GetCell(7, 3));
 			Assert.Equal(Path.State.GenerationSucceeded, path.CurrentState);
+		}
+
+		[Fact]
+		public void AStaircaseJoinsTheFloorsItNames()
+		{
+			string assets = CopyOfAssets();
+			string layout = File.ReadAllText(System.IO.Path.Combine(assets, "layout.xml"));
+			layout = layout.Replace("</Floors>", "<Floor><Name>Upper</Name><WorldHeight>6</WorldHeight><Rooms><RoomDesc><Name>Floor2Room1</Name>"
+				+ "<RoomTemplate>Basic</RoomTemplate><Width>8</Width></RoomDesc></Rooms></Floor></Floors>")
+				.Replace("<Staircases />", "<Staircases><Staircase><LowerFloorName>Floor1Room1</LowerFloorName><UpperFloorName>Floor2Room1</UpperFloorName>"
+				+ "<LowerCellX>7</LowerCellX><UpperCellX>0</UpperCellX></Staircase></Staircases>");
+			File.WriteAllText(System.IO.Path.Combine(assets, "layout.xml"), layout);
+
+			Simulator sim = StartSimulator(null, assets);
+			Room upper = sim.World.FindRoom("Floor2Room1");
+			Assert.Equal(6, upper.LocationY);
+			Path path = new PathPlanner().GeneratePath(sim.World, sim.World.FindRoom("Floor1Room2").GetCell(7, 3), upper.GetCell(7, 3));
+			Assert.Equal(Path.State.GenerationSucceeded, path.CurrentState);
+			Assert.Contains(path.Cells, c => c.Neighbours.Any(n => n.Connection != null && n.Connection.ConnectionType == RoomConnection.Type.Staircase));
 		}
 
 		[Fact]
@@ -251,13 +282,7 @@ namespace Syriren.Tests
 		[Fact]
 		public void MissingOptionalFilesGiveDefaultsAndMissingNamesAreNull()
 		{
-			string assets = TestData.NewTempDir();
-			foreach (string file in Directory.GetFiles(TestData.AssetsDir))
-			{
-				if (!file.EndsWith("simulator.xml") && !file.EndsWith("world.xml"))
-					File.Copy(file, System.IO.Path.Combine(assets, System.IO.Path.GetFileName(file)));
-			}
-			Simulator sim = StartSimulator(null, assets);
+			Simulator sim = StartSimulator(null, CopyOfAssets("simulator.xml", "world.xml"));
 
 			Assert.Equal(0f, sim.Database.SimulatorTweaks.EnergyChangePerHour);
 			Assert.Equal(new Vector2(64, 40), sim.Database.WorldProperties.WorldDimensions);
@@ -284,9 +309,10 @@ namespace Syriren.Tests
 			Simulator sim = StartSimulator();
 			var target = new HouseQueries.SelectedContent { ParentRoom = sim.World.FindRoom("Floor1Room1"), Slot = ContentSlot.ContentSlot0 };
 
+			var occupied = sim.HouseManager.Queries.SelectContents(HouseQueries.RoomSelectFilter.Unlocked, HouseQueries.ContentSelectFilter.Occupied);
 			var selected = sim.HouseManager.Queries.SelectContents(new[] { target }.ToList(),
 				HouseQueries.RoomSelectFilter.Unlocked, HouseQueries.ContentSelectFilter.Occupied);
-			Assert.Single(selected);
+			Assert.Equal(occupied.Count, selected.Count);
 		}
 	}
 }

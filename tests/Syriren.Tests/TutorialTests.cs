@@ -214,7 +214,7 @@ namespace Syriren.Tests
 			Ok();
 			TapSlot(living, RoomTemplate.ContentSlot.Furniture1);
 			Expect<Tutorial_Deliver>();
-			Tap(TopScreen, "CompleteDeliveryButton");
+			Tap("DeliveryInfo", "CompleteDeliveryButton");
 			Expect<Tutorial_AcceptLeChair>();
 			Ok();
 			TapSlot(living, RoomTemplate.ContentSlot.Furniture1);
@@ -237,7 +237,7 @@ namespace Syriren.Tests
 			Ok();
 			TapSlot(living, RoomTemplate.ContentSlot.ContentSlot1);
 			Expect<Tutorial_Skipping_TV>();
-			Tap(TopScreen, "CompleteDeliveryButton");
+			Tap("DeliveryInfo", "CompleteDeliveryButton");
 			Expect<Tutorial_AcceptTV>();
 			Ok();
 			TapSlot(living, RoomTemplate.ContentSlot.ContentSlot1);
@@ -268,7 +268,9 @@ namespace Syriren.Tests
 			Expect<Tutorial_EarningC>();
 			Tap("StartActivity", "StartShortActivityButton");
 			Expect<Tutorial_KKP>();
-			Sim.SimulatorDebug.BonusTime = TimeSpan.FromSeconds(40);
+			// The world clock is the real one: the stage's 37 seconds are taken as gone.
+			var timerStart = typeof(TutorialManager).GetProperty("StageTimerStart", BindingFlags.NonPublic | BindingFlags.Instance);
+			timerStart.SetValue(TutorialManager.Instance, (DateTime)timerStart.GetValue(TutorialManager.Instance) - Stage.TimeDelay);
 			Expect<Tutorial_EnterDecorateMenuForItemTutorialEnd>();
 			Ok();
 			Expect<Tutorial_EnterDecorateMenuForItemTutorialEnd2>();
@@ -291,7 +293,7 @@ namespace Syriren.Tests
 			Ok();
 			TapRoom(bedroom);
 			Expect<Tutorial_UnlockFast>();
-			Tap(TopScreen, "CompleteDeliveryButton");
+			Tap("DeliveryInfo", "CompleteDeliveryButton");
 			Expect<Tutorial_AcceptR>();
 			Ok();
 			TapRoom(bedroom);
@@ -300,8 +302,7 @@ namespace Syriren.Tests
 			Ok();
 			Expect<Tutorial_CollectRent>();
 			Ok();
-			Sim.SimulatorDebug.BonusTime = Sim.Database.SimulatorTweaks.RentCollectionTime;
-			Run(0.5);
+			Sim.CurrentGameData.FinanceData.LastBanked -= Sim.Database.SimulatorTweaks.RentCollectionTime;
 			Tap("NewHUD", "CollectRentButton");
 			Expect<Tutorial_Congratulations>();
 		}
