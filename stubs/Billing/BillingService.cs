@@ -1,7 +1,7 @@
 // Stand-in for the phone's in-app billing service (the app store's purchase flow). No store can be
 // reached from here, so every purchase request is answered Cancelled (unpaid) through the app's
-// IPurchaseObserver. As from a store, the answer comes a moment later on the main thread. It is
-// built into the game's assembly because it answers through the game's own observer and types.
+// IPurchaseObserver, at once and on the caller's (GUI) thread. It is built into the game's assembly
+// because it answers through the game's own observer and response types.
 using System;
 
 namespace Syriren.InAppBilling
@@ -13,14 +13,10 @@ namespace Syriren.InAppBilling
 
 		public static void RequestPurchase(string itemID, IPurchaseObserver observer)
 		{
-			Android.Util.Log.Info("Billing", "purchase request " + itemID);
-			new Android.OS.Handler().PostDelayed(new Java.Lang.Runnable(() =>
-			{
-				var response = Answer(itemID);
-				Android.Util.Log.Info("Billing", itemID + ": " + response);
-				observer.OnRequestPurchaseResponse();
-				observer.OnPurchaseStateChange(response, itemID);
-			}), 1000);
+			var response = Answer(itemID);
+			Android.Util.Log.Info("Billing", "purchase request " + itemID + ": " + response);
+			observer.OnRequestPurchaseResponse();
+			observer.OnPurchaseStateChange(response, itemID);
 		}
 	}
 }

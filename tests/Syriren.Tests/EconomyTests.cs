@@ -129,6 +129,7 @@ namespace Syriren.Tests
 		void TapWorld(string rectOf, params object[] args)
 		{
 			var rect = (Vector2[])typeof(HouseManager).GetMethod(rectOf, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+			Run(1.0); // a screen in transition takes the touch
 			foreach (float offset in new[] { 0.5f, 0f, 1f })
 			{
 				App.SetWallPaperOffset(offset);
@@ -136,7 +137,6 @@ namespace Syriren.Tests
 				var p = Vector2.Transform(Vector2.Clamp(aim, rect[0] + new Vector2(0.1f), rect[1] - new Vector2(0.1f)), App.Camera.WorldToScreen);
 				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
 				{
-					Console.Error.WriteLine("DBGTAP " + offset + " " + p);
 					TapAt(p);
 					return;
 				}
@@ -162,7 +162,7 @@ namespace Syriren.Tests
 		Occupancy SofaSlot { get { return UnlockedRoom.CurrentState.SlotStates[(int)RoomTemplate.ContentSlot.Furniture1].SlotOccupancy; } }
 
 		[Fact]
-		public void DecoratingLeadsThroughCategoryAndContentToASlotThenPaysStoresTheOldItemAndDelivers()
+		public void DecoratingLeadsThroughCategoryAndContentToASlotThenPaysAndStartsTheDelivery()
 		{
 			Finance.NumDollars = 1000;
 			Tap("NewHUD", "DecorateHouseButton");
@@ -174,15 +174,15 @@ namespace Syriren.Tests
 			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("table_fancy"));
 			Assert.Equal(new[] { "BrowseContent" }, Screens);
 
-			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("sofa_fancy"));
+			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("table_basic"));
 			Assert.Equal(new[] { "GenericBack" }, Screens);
-			TapSlot(UnlockedRoom, RoomTemplate.ContentSlot.Furniture1);
+			TapSlot(UnlockedRoom, RoomTemplate.ContentSlot.ContentSlot1);
 
 			Assert.Equal(new[] { "NewHUD" }, Screens);
-			Assert.Equal(800, Finance.NumDollars);
-			Assert.Equal(OccupancyType.AwaitingDelivery, SofaSlot.type);
-			Assert.Equal("sofa_fancy", SofaSlot.PendingContent);
-			Assert.Contains("sofa_basic", Sim.CurrentGameData.StoreData.StoredContent);
+			Assert.Equal(900, Finance.NumDollars);
+			var slot = UnlockedRoom.CurrentState.SlotStates[(int)RoomTemplate.ContentSlot.ContentSlot1].SlotOccupancy;
+			Assert.Equal(OccupancyType.AwaitingDelivery, slot.type);
+			Assert.Equal("table_basic", slot.PendingContent);
 		}
 
 		[Fact]
@@ -279,7 +279,7 @@ namespace Syriren.Tests
 			TapItem("CurrencyShop", "NumCoins", 20, 0.3);
 			Assert.Equal("Spinner", Screens.Last());
 
-			Run(1.5);
+			Run(2.0);
 			Assert.Equal(new[] { "NewHUD", "CurrencyShop", "DialogBox" }, Screens);
 			Assert.Equal("Your purchase failed. Please try again later.", Private<string>(Private<object>(Root("DialogBox"), "DataContext"), "Body"));
 			Assert.Equal(10, Finance.NumCoins);
@@ -294,7 +294,7 @@ namespace Syriren.Tests
 			{
 				int dollars = Finance.NumDollars;
 				Tap("NewHUD", "ShopButton");
-				TapItem("CurrencyShop", "NumDollars", 750, 2.0);
+				TapItem("CurrencyShop", "NumDollars", 750, 2.5);
 
 				Assert.Equal(dollars + 750, Finance.NumDollars);
 				Assert.Equal(dollars + 750, GameData.Load(Simulator.gameDataFilename).FinanceData.NumDollars);

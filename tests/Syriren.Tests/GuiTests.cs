@@ -78,6 +78,18 @@ namespace Syriren.Tests
 			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
 		}
 
+		// Runs until the GUI has carried out every state change asked for (transitions included).
+		void Settle()
+		{
+			var pending = (ICollection)Private<object>(Private<object>(Gui, "StateMachine"), "PendingActions");
+			var until = DateTime.UtcNow.AddSeconds(10);
+			do
+			{
+				Run(0.1);
+			}
+			while (pending.Count > 0 && DateTime.UtcNow < until);
+		}
+
 		// The screens shown, bottom first, with their data contexts.
 		List<object> ScreenRecords { get { return ((IList)Private<object>(Gui, "ActiveScreens")).Cast<object>().ToList(); } }
 		List<string> Screens { get { return ScreenRecords.Select(s => Private<string>(s, "Name")).ToList(); } }
@@ -101,7 +113,7 @@ namespace Syriren.Tests
 		{
 			var r = Element(screen, name).LayoutRectangle;
 			TapScreen(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2));
-			Run(1.0);
+			Settle();
 		}
 
 		// Skips the opening: the HUD of a game whose character is chosen, with no tutorial.
@@ -111,7 +123,7 @@ namespace Syriren.Tests
 			Sim.CurrentGameData.CharacterData.Type = CharacterData.CharacterType.Male;
 			Run(0.2);
 			Gui.MoveToState("Splash", "Game");
-			Run(1.0);
+			Settle();
 			Assert.Contains("NewHUD", Screens);
 		}
 
@@ -133,7 +145,7 @@ namespace Syriren.Tests
 		public void ChoosingFemaleSavesTheChoiceGivesHerLookAndShowsTheHud()
 		{
 			Gui.MoveToState("Splash", "FadeInGame");
-			Run(3.0);
+			Settle();
 			Tap("ChooseCharacter", "FemaleButton");
 
 			Assert.Equal(CharacterData.CharacterType.Female, Sim.CurrentGameData.CharacterData.Type);
@@ -205,11 +217,14 @@ namespace Syriren.Tests
 			StartInGame();
 			var personality = Sim.Character.Personality;
 			personality.GetType().GetMethod("LevelUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(personality, null);
-			Run(1.0);
+			Settle();
 			Assert.Equal("LEVELLED UP!", Context<GuiState_DialogBox.DataContext>("DialogBox").Title);
 			Assert.False(Context<GuiState_DialogBox.DataContext>("DialogBox").OKButtonAvailable);
 
-			Run(3.5);
+			Run(2.5);
+			Assert.Contains("DialogBox", Screens);
+			Run(0.7);
+			Settle();
 			Assert.DoesNotContain("DialogBox", Screens);
 		}
 
@@ -219,13 +234,13 @@ namespace Syriren.Tests
 			StartInGame();
 			var answers = new List<GuiState_DialogBox.Result>();
 			GuiState_DialogBox.ShowDialogBox(Gui, "Q", "Yes?", GuiState_DialogBox.Buttons.YesNo, answers.Add);
-			Run(1.0);
+			Settle();
 			Tap("DialogBox", "YesButton");
 			GuiState_DialogBox.ShowDialogBox(Gui, "Q", "No?", GuiState_DialogBox.Buttons.YesNo, answers.Add);
-			Run(1.0);
+			Settle();
 			Tap("DialogBox", "NoButton");
 			GuiState_DialogBox.ShowDialogBox(Gui, "Note", "OK", GuiState_DialogBox.Buttons.OK, answers.Add);
-			Run(1.0);
+			Settle();
 			Tap("DialogBox", "DialogButton");
 
 			Assert.Equal(new[] { GuiState_DialogBox.Result.Yes, GuiState_DialogBox.Result.No, GuiState_DialogBox.Result.OK }, answers);
@@ -271,7 +286,7 @@ namespace Syriren.Tests
 			Assert.Equal("GAME RESET", Context<GuiState_DialogBox.DataContext>("DialogBox").Title);
 
 			Tap("DialogBox", "DialogButton");
-			Run(3.0);
+			Settle();
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
@@ -287,7 +302,7 @@ namespace Syriren.Tests
 				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
 				{
 					TapScreen(p);
-					Run(1.0);
+					Settle();
 					return;
 				}
 			}

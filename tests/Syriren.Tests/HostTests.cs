@@ -166,12 +166,11 @@ namespace Syriren.Tests
 		public void Wallpaper_HiddenPausesSimulationAndDrawing_ShownResumesThem()
 		{
 			var engine = StartWallpaper();
-			var sim = App.Simulator.SimulationTime;
 
 			engine.OnVisibilityChanged(false);
 			Run(0.2);
 			int frames = GLStandIn.FramesPresented;
-			var time = sim.WorldTime;
+			var time = App.Simulator.SimulationTime.WorldTime;
 			Run(1);
 			Assert.Equal(frames, GLStandIn.FramesPresented);
 			Assert.Equal(time, App.Simulator.SimulationTime.WorldTime);
@@ -236,7 +235,8 @@ namespace Syriren.Tests
 			mService = new GLWallpaperService();
 			mService.OnCreate();
 			Show(mService.OnCreateEngine());
-			Run(2);
+			Assert.True(RunUntil(() => Field<System.Threading.Tasks.Task>(House, "AppInit") != null && Field<System.Threading.Tasks.Task>(House, "AppInit").IsFaulted));
+			Run(0.5);
 
 			Assert.False(House.IsReady());
 			Assert.True(Presented("SplashPoT"));
@@ -388,7 +388,18 @@ namespace Syriren.Tests
 			bound.UnlockSimulation();
 			Assert.Equal(0, Field<int>(house, "mLockCount"));
 
-			service.OnDestroy();
+			var log = new System.IO.StringWriter();
+			var stdout = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				service.OnDestroy();
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+			}
+			Assert.Contains("cancel " + Resource.String.local_service_started, log.ToString());
 		}
 	}
 }

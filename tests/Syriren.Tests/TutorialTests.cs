@@ -85,11 +85,12 @@ namespace Syriren.Tests
 		List<object> ScreenRecords { get { return ((IList)Private<object>(App.GuiManager, "ActiveScreens")).Cast<object>().ToList(); } }
 		string TopScreen { get { return Private<string>(ScreenRecords.Last(), "Name"); } }
 
-		// Runs the frames until the screen shows and no state is entering or leaving (touches wait for that).
+		// Runs the frames until the screen shows (null: any) and no state is entering or leaving
+		// (touches wait for that).
 		void Settle(string screen)
 		{
 			var until = DateTime.UtcNow.AddSeconds(15);
-			while (!ScreenRecords.Any(s => Private<string>(s, "Name") == screen)
+			while ((screen != null && !ScreenRecords.Any(s => Private<string>(s, "Name").StartsWith(screen)))
 				|| ScreenRecords.Any(s => Private<object>(Private<object>(s, "OwningState"), "CurrentTransition") != null))
 			{
 				Assert.True(DateTime.UtcNow < until, screen + " is not shown");
@@ -102,7 +103,7 @@ namespace Syriren.Tests
 			long down = SystemClock.UptimeMillis();
 			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
 			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
-			Run(1.0);
+			Run(0.3);
 		}
 
 		// Design size and screen size are both 480x800, so layout places are screen places.
@@ -117,7 +118,7 @@ namespace Syriren.Tests
 		// Scrolls the view until a place of the world rectangle lies between the HUD's bars, and taps it there.
 		void TapWorld(Vector2 from, Vector2 to)
 		{
-			Settle(TopScreen);
+			Settle(null);
 			foreach (float offset in new[] { 0.5f, 0f, 1f })
 			{
 				App.SetWallPaperOffset(offset);
@@ -156,18 +157,23 @@ namespace Syriren.Tests
 		// Closes the stage's dialog with its OK button.
 		void Ok()
 		{
-			Run(0.2);
-			Assert.StartsWith("DialogBox", TopScreen);
+			Settle("DialogBox");
 			Tap(TopScreen, "DialogButton");
 		}
 
-		// Lets the frames run until the tutorial stands at stage T, no longer than the stage delays allow.
-		void Expect<T>(double seconds = 6)
+		// Lets the frames run until the tutorial stands at the stage (null: it has ended), no longer
+		// than the stage delays allow.
+		void Expect(Type stage, double seconds = 6)
 		{
 			var until = DateTime.UtcNow.AddSeconds(seconds);
-			while (!(Stage is T) && DateTime.UtcNow < until)
+			while ((Stage == null ? null : Stage.GetType()) != stage && DateTime.UtcNow < until)
 				Run(0.2);
-			Assert.IsType<T>(Stage);
+			Assert.Equal(stage, Stage == null ? null : Stage.GetType());
+		}
+
+		void Expect<T>(double seconds = 6)
+		{
+			Expect(typeof(T), seconds);
 		}
 
 		void NewGameToFirstStage()
@@ -182,14 +188,15 @@ namespace Syriren.Tests
 		public void AfterTheCharacterChoiceTheFirstDialogShowsAndOnlyItsButtonWorks()
 		{
 			NewGameToFirstStage();
-			Assert.Equal("DialogBoxWithLeftImage", TopScreen);
+			Settle("DialogBoxWithLeftImage");
 			Assert.Equal("BUY A NEW SOFA", Private<GuiState_DialogBox.DataContext>(ScreenRecords.Last(), "DataContext").Title);
 			Ok();
 
 			Tap("NewHUD", "SettingsButton");
+			Run(1.0);
 			Assert.Equal("NewHUD", TopScreen);
 			Tap("NewHUD", "DecorateHouseButton");
-			Assert.Equal("DecorateHouse", TopScreen);
+			Settle("DecorateHouse");
 		}
 
 		[Fact]
@@ -302,9 +309,47 @@ namespace Syriren.Tests
 			Ok();
 			Expect<Tutorial_CollectRent>();
 			Ok();
-			Sim.CurrentGameData.FinanceData.LastBanked -= Sim.Database.SimulatorTweaks.RentCollectionTime;
 			Tap("NewHUD", "CollectRentButton");
 			Expect<Tutorial_Congratulations>();
+		}
+
+		[Fact]
+		public void ARestartResumesFromTheLastRestartableStage()
+		{
+			NewGameToFirstStage();
+			Ok();
+			Tap("NewHUD", "DecorateHouseButton");
+			Expect<Tutorial_ChooseChairMenu>();
+			Assert.False(Stage.IsRestartableFromHere);
+
+			Dispose();
+			Start();
+			Expect<Tutorial_EnterDecorateMenu>(15);
+			Settle("DialogBoxWithLeftImage");
+			Assert.Equal("BUY A NEW SOFA", Private<GuiState_DialogBox.DataContext>(ScreenRecords.Last(), "DataContext").Title);
+		}
+
+		[Fact]
+		public void TheLastStageEndsTheTutorialAndLiftsTheButtonRestrictions()
+		{
+			NewGameToFirstStage();
+			Sim.CurrentGameData.TutorialData.CurrentTutorialStage = typeof(Tutorial_CollectRent);
+			Sim.CurrentGameData.Save();
+			Dispose();
+			Start();
+			Expect<Tutorial_CollectRent>(15);
+			Ok();
+			Tap("NewHUD", "SettingsButton");
+			Run(1.0);
+			Assert.Equal("NewHUD", TopScreen);
+
+			Tap("NewHUD", "CollectRentButton");
+			Expect<Tutorial_Congratulations>();
+			Ok();
+			Expect(null);
+			Assert.Null(GameData.Load(Simulator.gameDataFilename).TutorialData.CurrentTutorialStage);
+			Tap("NewHUD", "SettingsButton");
+			Settle("Options");
 		}
 	}
 }
