@@ -137,7 +137,8 @@ namespace Syriren.Tests
 			var drawn = Private<SyrirenGuiRenderer>(App, "GuiPlatformRenderer").InstanceLists.SelectMany(l => l.Instances).ToList();
 			Assert.Equal(1 + "TINY PHONE PEOPLE".Length, drawn.Count);
 
-			Run(6.5);
+			Run(5.8);
+			Settle();
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
