@@ -12,6 +12,7 @@ using Syriren.OSSpecific;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
 using Syriren.Simulation.Activities.Scheduling;
+using Syriren.Simulation.Characters;
 using Syriren.Simulation.Databases;
 using Syriren.Simulation.Tasks;
 using Syriren.Simulation.Worlds;
@@ -140,6 +141,9 @@ namespace Syriren.Tests
 			Assert.Equal(coins + 1, finance.NumCoins);
 			Assert.True(finance.NumDollars > dollars);
 			Assert.True(personality.XP > 0);
+			// the sofa builds creativity, not intellect
+			Assert.True(personality.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Creativity] > 0);
+			Assert.Equal(0, personality.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Intellect]);
 
 			personality.Energy = 5;
 			StartRelax(Activity.ActivityClassType.NotApplicable);
