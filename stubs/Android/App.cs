@@ -141,15 +141,12 @@ namespace Android.App
 
 	public enum StartCommandResult
 	{
-		NotSticky = 2,
 		Sticky = 1
 	}
 
 	[Flags]
 	public enum StartCommandFlags
 	{
-		Redelivery = 1,
-		Retry = 2
 	}
 
 	public abstract class Service : Context

@@ -8,19 +8,14 @@ namespace Android.Locations
 	{
 		public Location(string provider)
 		{
-			Provider = provider;
 		}
 
-		public string Provider { get; private set; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 	}
 
 	public enum Availability
 	{
-		OutOfService = 0,
-		TemporarilyUnavailable = 1,
-		Available = 2
 	}
 
 	public interface ILocationListener : Android.Runtime.IJavaObject

@@ -20,16 +20,14 @@ namespace Android.Views
 	{
 		readonly float[] mX, mY;
 
-		MotionEvent(long downTime, long eventTime, MotionEventActions action, float[] x, float[] y)
+		MotionEvent(long eventTime, MotionEventActions action, float[] x, float[] y)
 		{
-			DownTime = downTime;
 			EventTime = eventTime;
 			Action = action;
 			mX = x;
 			mY = y;
 		}
 
-		public long DownTime { get; private set; }
 		public long EventTime { get; private set; }
 		public MotionEventActions Action { get; private set; }
 		public int PointerCount { get { return mX.Length; } }
@@ -41,13 +39,7 @@ namespace Android.Views
 
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
 		{
-			return new MotionEvent(downTime, eventTime, action, new[] { x }, new[] { y });
-		}
-
-		// Stand-in only: an event with several pointers down (x[i], y[i]), as for a pinch.
-		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float[] x, float[] y)
-		{
-			return new MotionEvent(downTime, eventTime, action, x, y);
+			return new MotionEvent(eventTime, action, new[] { x }, new[] { y });
 		}
 	}
 
@@ -60,14 +52,12 @@ namespace Android.Views
 
 		public View(Context context)
 		{
-			Context = context;
 		}
 
 		public View(Context context, IAttributeSet attrs) : this(context)
 		{
 		}
 
-		public Context Context { get; private set; }
 		public ViewStates Visibility { get; set; }
 
 		public virtual bool OnTouchEvent(MotionEvent e)
@@ -101,7 +91,6 @@ namespace Android.Views
 	public enum ViewStates
 	{
 		Visible = 0,
-		Invisible = 4,
 		Gone = 8
 	}
 
@@ -113,12 +102,7 @@ namespace Android.Views
 
 			public LayoutParams(int width, int height)
 			{
-				Width = width;
-				Height = height;
 			}
-
-			public int Width { get; set; }
-			public int Height { get; set; }
 		}
 
 		protected ViewGroup(Context context) : base(context)

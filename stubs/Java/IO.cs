@@ -22,10 +22,5 @@ namespace Java.IO
 		public abstract void Close();
 		public abstract void Flush();
 		public abstract void Write(char[] buf, int offset, int count);
-
-		public virtual void Write(string str)
-		{
-			Write(str.ToCharArray(), 0, str.Length);
-		}
 	}
 }

@@ -28,7 +28,6 @@ namespace Java.Lang
 	{
 		public Throwable() { }
 		public Throwable(string message) : base(message) { }
-		public Throwable(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class Exception : Throwable
@@ -51,14 +50,11 @@ namespace Java.Lang
 
 	public class IllegalStateException : RuntimeException
 	{
-		public IllegalStateException() { }
 		public IllegalStateException(string message) : base(message) { }
 	}
 
 	public class InterruptedException : Exception
 	{
-		public InterruptedException() { }
-		public InterruptedException(string message) : base(message) { }
 	}
 
 	public interface IRunnable

@@ -70,6 +70,16 @@ namespace Syriren.Tests
 			Assert.True(RunUntil(() => Scheduler.GetCurrentActivity() != null && Scheduler.GetCurrentActivity().Name == "Idle"));
 		}
 
+		// Taps the living room's sofa while the character idles at the room's far end, clear of the sofa.
+		void TapSofa()
+		{
+			RunIdle();
+			Sim.Character.CurrentLocation = LivingRoom.GetCell(7, 0);
+			Sim.Character.Location = new Vector2(LivingRoom.LocationX + 7 - 3, LivingRoom.Floor.WorldHeight - 1);
+			Sim.Update(0.1);
+			Tap(new Vector2(LivingRoom.LocationX + 3.5f, LivingRoom.Floor.WorldHeight + 1.1f));
+		}
+
 		Activity StartRelax(Activity.ActivityClassType nrg)
 		{
 			var context = Sim.HouseManager.TestForUserActivity(LivingRoom, RoomTemplate.ContentSlot.Furniture1);
@@ -172,14 +182,14 @@ namespace Syriren.Tests
 		{
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
 			RunIdle();
-			Tap(character.RuntimeLocation + new Vector2(1, 2));
+			Tap(character.RuntimeLocation + character.Size * 0.5f);
 			Assert.True(RunUntil(() => mStarted.Any(n => n.StartsWith("CharacterTouched")), 30));
 			Assert.Contains(mStarted.Last(), new[] { "CharacterTouched1", "CharacterTouched2" });
 
 			mStarted.Clear();
 			Scheduler.ScheduleActivity("LevelUp", Trigger.User, true, Activity.ActivityClassType.NotApplicable);
 			Assert.True(RunUntil(() => CharacterState == "Dance", 30));
-			Tap(character.RuntimeLocation + new Vector2(1, 2));
+			Tap(character.RuntimeLocation + character.Size * 0.5f);
 			Assert.True(RunUntil(() => mFinished.Contains("LevelUp"), 30));
 			Sim.Update(1.0);
 			Assert.DoesNotContain(mStarted, n => n.StartsWith("CharacterTouched"));
@@ -188,11 +198,20 @@ namespace Syriren.Tests
 		[Fact]
 		public void TappingContentWithAChoiceStartsItsUserActivity()
 		{
-			RunIdle();
-			Tap(new Vector2(LivingRoom.LocationX + 2.6f, LivingRoom.Floor.WorldHeight + 1.1f));
+			TapSofa();
 			Assert.True(RunUntil(() => mStarted.Contains("Relax"), 30));
 			Sim.Update(1.0);
 			Assert.Equal(Trigger.User, Scheduler.CurrentActivityTrigger);
+		}
+
+		[Fact]
+		public void SavingBeforeATappedUserActivityBeginsStoresItFromWhereTheCharacterStands()
+		{
+			TapSofa();
+			Sim.CurrentGameData.Save();
+			Assert.Equal("Relax", Sim.CurrentGameData.CharActivity.Desc.Name);
+			Assert.Equal(LivingRoom.Name, Sim.CurrentGameData.CharActivity.CharacterStartCell.Room);
+			Assert.Equal(7, Sim.CurrentGameData.CharActivity.CharacterStartCell.X);
 		}
 
 		[Fact]

@@ -154,9 +154,10 @@ namespace Syriren.Tests
 			TapWorld("FillRoomRect", room, new Vector2[2]);
 		}
 
-		string Title(string dialog)
+		// A property of the data context the screen shows.
+		T Shown<T>(string screen, string property)
 		{
-			return Private<string>(Private<object>(Root(dialog), "DataContext"), "Title");
+			return Private<T>(Private<object>(Root(screen), "DataContext"), property);
 		}
 
 		Occupancy SofaSlot { get { return UnlockedRoom.CurrentState.SlotStates[(int)RoomTemplate.ContentSlot.Furniture1].SlotOccupancy; } }
@@ -195,7 +196,7 @@ namespace Syriren.Tests
 			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("wallpaper_stripes"));
 			TapRoom(UnlockedRoom);
 
-			Assert.Equal("NO DOLLARS", Title("DialogBox"));
+			Assert.Equal("NO DOLLARS", Shown<string>("DialogBox", "Title"));
 			Tap("DialogBox", "YesButton");
 			Assert.Equal(new[] { "GenericBack", "CurrencyShop" }, Screens);
 		}
@@ -236,7 +237,7 @@ namespace Syriren.Tests
 			Finance.NumCoins = 10;
 			TapRoom(room);
 			Assert.Equal("DeliveryInfo", Screens.Last());
-			Assert.True(Private<int>(Private<object>(Root("DeliveryInfo"), "DataContext"), "RemainingTime") > 0);
+			Assert.True(Shown<int>("DeliveryInfo", "RemainingTime") > 0);
 			Tap("DeliveryInfo", "CompleteDeliveryButton");
 			Assert.Equal(10 - Sim.Database.SimulatorTweaks.NumCoinsToSkipRoomConstruction, Finance.NumCoins);
 			Assert.Equal(new[] { "NewHUD" }, Screens);
@@ -275,13 +276,13 @@ namespace Syriren.Tests
 		{
 			Finance.NumCoins = 10;
 			Tap("NewHUD", "ShopButton");
-			Assert.Equal(6, ((IList)Private<object>(Private<object>(Root("CurrencyShop"), "DataContext"), "CoinPacks")).Count);
+			Assert.Equal(6, Shown<IList>("CurrencyShop", "CoinPacks").Count);
 			TapItem("CurrencyShop", "NumCoins", 20, 0.3);
 			Assert.Equal("Spinner", Screens.Last());
 
 			Run(2.0);
 			Assert.Equal(new[] { "NewHUD", "CurrencyShop", "DialogBox" }, Screens);
-			Assert.Equal("Your purchase failed. Please try again later.", Private<string>(Private<object>(Root("DialogBox"), "DataContext"), "Body"));
+			Assert.Equal("Your purchase failed. Please try again later.", Shown<string>("DialogBox", "Body"));
 			Assert.Equal(10, Finance.NumCoins);
 		}
 

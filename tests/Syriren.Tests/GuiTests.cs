@@ -319,6 +319,12 @@ namespace Syriren.Tests
 			var open = rooms.First(r => !r.CurrentState.Locked);
 			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
 			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { open, RoomTemplate.ContentSlot.Furniture1 });
+			// The character, in front of content, takes the tap: it idles at the open room's first cell, clear of the sofa.
+			Sim.GetCharacterScheduler().ScheduleActivity("Idle", Syriren.Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.Automatic, true, Syriren.Simulation.Activities.Activity.ActivityClassType.NotApplicable);
+			Run(0.5);
+			Sim.Character.CurrentLocation = open.GetCell(0, 0);
+			Sim.Character.Location = new Vector2(open.LocationX - 3, open.Floor.WorldHeight - 1);
+			Run(0.2);
 			TapWorld(sofa[0], sofa[1]);
 			Assert.Equal("StartActivity", Screens.Last());
 			Tap("StartActivity", "BackButton");
@@ -328,10 +334,8 @@ namespace Syriren.Tests
 			Assert.Equal("PurchaseRoom", Screens.Last());
 			Tap("PurchaseRoom", "PurchaseRoomNoButton");
 
-			// The running activity decides where the character stands; the tap wants it in the open room.
+			// The character takes taps a unit inside its sprite, wherever its activity has taken it.
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			character.RuntimeLocation = new Vector2(open.LocationX + 1, open.Floor.WorldHeight);
-			// It takes taps a unit inside its sprite.
 			TapWorld(character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One);
 			Assert.StartsWith("CharacterTouched", Sim.GetCharacterScheduler().GetCurrentActivity().Name);
 		}

@@ -11,9 +11,7 @@ namespace Android.Content
 	public enum FileCreationMode
 	{
 		Private = 0,
-		WorldReadable = 1,
-		WorldWriteable = 2,
-		Append = 32768
+		WorldWriteable = 2
 	}
 
 	public class Context : Java.Lang.Object
@@ -58,8 +56,7 @@ namespace Android.Content
 
 		public Stream OpenFileOutput(string name, FileCreationMode mode)
 		{
-			var fileMode = (mode & FileCreationMode.Append) != 0 ? FileMode.Append : FileMode.Create;
-			return new FileStream(Path.Combine(FilesDir.Path, name), fileMode, FileAccess.Write);
+			return new FileStream(Path.Combine(FilesDir.Path, name), FileMode.Create, FileAccess.Write);
 		}
 
 		public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)

@@ -4,8 +4,6 @@ namespace Android.Graphics
 {
 	public enum Format
 	{
-		Unknown = 0,
-		Rgba8888 = 1,
 		Rgb565 = 4
 	}
 

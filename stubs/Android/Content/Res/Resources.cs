@@ -23,15 +23,6 @@ namespace Android.Content.Res
 				throw new FileNotFoundException("asset not found: " + fileName, fileName);
 			return File.OpenRead(path);
 		}
-
-		// The names of the files and folders in an assets folder; none for a missing folder.
-		public string[] List(string path)
-		{
-			string dir = Path.Combine(mRoot, path);
-			if (!Directory.Exists(dir))
-				return new string[0];
-			return Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
-		}
 	}
 
 	public class Resources : Java.Lang.Object

@@ -277,7 +277,7 @@ namespace Syriren.GUI.States
                 int arraySize = 3;
                 int activityIndex = HouseManager.Simulator.RandomNumberGenerator.Next() % arraySize;
                 HouseManager.Simulator.GetCharacterScheduler().ScheduleActivity("CharacterTouched" + (activityIndex + 1).ToString(), Scheduler.SchedulerTrigger.Automatic, true, Activity.ActivityClassType.NotApplicable);
-
+                args.Handled = true;
             }
         }
 
