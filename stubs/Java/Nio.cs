@@ -40,6 +40,16 @@ namespace Java.Nio
 
 		public int Limit() { return mLimit; }
 
+		public Buffer Limit(int newLimit)
+		{
+			if (newLimit < 0 || newLimit > mCapacity)
+				throw new Java.Lang.IllegalArgumentException();
+			mLimit = newLimit;
+			if (mPosition > newLimit)
+				mPosition = newLimit;
+			return this;
+		}
+
 		public IntPtr GetDirectBufferAddress()
 		{
 			return Marshal.UnsafeAddrOfPinnedArrayElement(mMemory, mOffset);

@@ -11,7 +11,6 @@ namespace OpenTK.Graphics.ES11
 		TriangleFan = 0x0006,
 		DepthBufferBit = 0x0100,
 		Less = 0x0201,
-		Lequal = 0x0203,
 		SrcAlpha = 0x0302,
 		OneMinusSrcAlpha = 0x0303,
 		DstColor = 0x0306,

@@ -77,7 +77,7 @@ namespace Syriren.Tests
 			Sim.Character.CurrentLocation = LivingRoom.GetCell(7, 0);
 			Sim.Character.Location = new Vector2(LivingRoom.LocationX + 7 - 3, LivingRoom.Floor.WorldHeight - 1);
 			Sim.Update(0.1);
-			Tap(new Vector2(LivingRoom.LocationX + 3.5f, LivingRoom.Floor.WorldHeight + 1.1f));
+			Tap(new Vector2(LivingRoom.LocationX + 2.6f, LivingRoom.Floor.WorldHeight + 1.1f));
 		}
 
 		Activity StartRelax(Activity.ActivityClassType nrg)

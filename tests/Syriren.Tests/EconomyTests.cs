@@ -134,7 +134,12 @@ namespace Syriren.Tests
 			{
 				App.SetWallPaperOffset(offset);
 				var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
-				var p = Vector2.Transform(Vector2.Clamp(aim, rect[0] + new Vector2(0.1f), rect[1] - new Vector2(0.1f)), App.Camera.WorldToScreen);
+				var world = Vector2.Clamp(aim, rect[0] + new Vector2(0.1f), rect[1] - new Vector2(0.1f));
+				// a tap on the character goes to him: the other end of the rectangle then
+				var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+				if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
+					world.X = world.X - rect[0].X > rect[1].X - world.X ? rect[0].X + 0.1f : rect[1].X - 0.1f;
+				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
 				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
 				{
 					TapAt(p);

@@ -260,7 +260,7 @@ namespace Syriren.Tests
 			scheduler.Reset();
 			var sofa = Enumerable.Range(0, 400).Select(i => new Vector2(room.LocationX + (i % 20) * room.Width / 20f, room.Floor.WorldHeight + (i / 20) * room.Floor.FloorHeight / 20f))
 				.First(p => HouseManager.IsWithinRoomContent(p, room) == Syriren.Simulation.Databases.RoomTemplate.ContentSlot.ContentSlotStart
-					&& !Utils.IsWithinRect(p, character.RuntimeLocation, character.RuntimeLocation + character.Size));
+					&& !Utils.IsWithinRect(p, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One));
 			Tap(engine, Vector2.Transform(sofa, House.Camera.WorldToScreen));
 			Assert.True(RunUntil(() => scheduler.GetCurrentActivity() != null && scheduler.GetCurrentActivity().Desc.AllowUserTrigger));
 		}

@@ -115,16 +115,20 @@ namespace Syriren.Tests
 			TapScreen(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2));
 		}
 
-		// Scrolls the view until a place of the world rectangle lies between the HUD's bars, and taps it there.
+		// Scrolls the view until a place of the world rectangle lies between the HUD's bars and beside
+		// the character (a tap on him goes to him), and taps it there.
 		void TapWorld(Vector2 from, Vector2 to)
 		{
 			Settle(null);
+			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
 			foreach (float offset in new[] { 0.5f, 0f, 1f })
 			{
 				App.SetWallPaperOffset(offset);
 				for (int i = 0; i < 25; i++)
 				{
 					var world = from + (to - from) * new Vector2(0.1f + (i % 5) * 0.2f, 0.1f + (i / 5) * 0.2f);
+					if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
+						continue;
 					var p = Vector2.Transform(world, App.Camera.WorldToScreen);
 					if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
 					{

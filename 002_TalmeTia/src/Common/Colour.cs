@@ -43,12 +43,8 @@ namespace TalmeTia.Common
 		public static Colour Black = new Colour (0.0f, 0.0f, 0.0f);
 		public static Colour Transparent = new Colour (0.0f, 0.0f, 0.0f, 0.0f);
 		public static Colour Red = new Colour (1.0f, 0.0f, 0.0f);
-		public static Colour Green = new Colour (0.0f, 0.5f, 0.0f);
-		public static Colour Blue = new Colour (0.0f, 0.0f, 1.0f);
-		public static Colour Yellow = new Colour (1.0f, 1.0f, 0.0f);
 		public static Colour Orange = new Colour (1.0f, 165.0f / 255.0f, 0.0f);
 		public static Colour LightGreen = new Colour (144.0f / 255.0f, 238.0f / 255.0f, 144.0f / 255.0f);
-		public static Colour Gray = new Colour (0.5f, 0.5f, 0.5f);
 
 		#endregion
 	}

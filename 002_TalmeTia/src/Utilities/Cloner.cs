@@ -9,8 +9,9 @@ namespace TalmeTia.Utilities
 {
 	public class Cloner : IDisposable
 	{
+
 		/// <summary>
-		/// A private copy of the source node, taken when the cloner is made, that clones are copied from.
+		/// The object that is cloned from.
 		/// </summary>
 		private Node SourceNode
 		{
@@ -26,8 +27,8 @@ namespace TalmeTia.Utilities
 		/// <param name="source"></param>
 		public Cloner(Node source)
 		{
-			//The copy must not climb to the parent; nodes outside the source's
-			//tree (e.g. resources of an ancestor) are shared, not copied.
+			//Serialised objects have their parent object stored also.
+			//Setting the parent to null clears this.
 			var originalParent = source.Parent;
 			source.Parent = null;
 

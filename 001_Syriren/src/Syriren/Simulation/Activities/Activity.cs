@@ -247,6 +247,13 @@ namespace Syriren.Simulation.Activities
         /// <returns></returns>
         public ActivitySerializationParameters GetSerializationParameters()
         {
+            if (CharacterStartCell == null)
+            {
+                // still queued: stored as beginning now, from where the character stands (Begin sets them again)
+                StartTime = Context.Simulator.SimulationTime.WorldTime;
+                CharacterStartPosition = Context.Simulator.Character.Location;
+                CharacterStartCell = Context.Simulator.Character.CurrentLocation;
+            }
             var parameters = new ActivitySerializationParameters();
             parameters.Desc = Desc;
             parameters.EnergyUseClass = EnergyUseClass;
