@@ -57,14 +57,12 @@ namespace NodeGraphControl
 		public string Name { get; private set; }
 		public NodeGraphNode Parent { get; private set; }
 		public ConnectorType Type { get; private set; }
-		public int Index { get; private set; }
 
-		public NodeGraphConnector(string name, NodeGraphNode parent, ConnectorType type, int index)
+		public NodeGraphConnector(string name, NodeGraphNode parent, ConnectorType type)
 		{
 			Name = name;
 			Parent = parent;
 			Type = type;
-			Index = index;
 		}
 
 		// An output gives its node's result; an input gives the result of the output linked to it.
@@ -123,7 +121,7 @@ namespace NodeGraphControl
 
 		protected void AddConnector(string p_Name, NodeGraphNode p_Parent, ConnectorType p_Type, int p_Index)
 		{
-			Connectors.Add(new NodeGraphConnector(p_Name, p_Parent, p_Type, p_Index));
+			Connectors.Add(new NodeGraphConnector(p_Name, p_Parent, p_Type));
 		}
 
 		// The values of the input connectors, in order.
@@ -148,7 +146,7 @@ namespace NodeGraphControl
 		// The element for this node, attached to p_Parent by the caller.
 		public virtual XmlTreeNode SerializeToXML(XmlTreeNode p_Parent)
 		{
-			var node = new XmlTreeNode(GetType().FullName, p_Parent);
+			var node = new XmlTreeNode(GetType().FullName);
 			node.AddParameter("Name", Name);
 			node.AddParameter("X", X.ToString(CultureInfo.InvariantCulture));
 			node.AddParameter("Y", Y.ToString(CultureInfo.InvariantCulture));
@@ -224,9 +222,9 @@ namespace NodeGraphControl
 
 		public XmlTreeNode SerializeToXML(XmlTreeNode p_Parent)
 		{
-			var result = new XmlTreeNode("NodeGraphContainer", p_Parent);
-			var nodes = new XmlTreeNode("NodeGraphNodeCollection", result);
-			var links = new XmlTreeNode("NodeGraphLinkCollection", result);
+			var result = new XmlTreeNode("NodeGraphContainer");
+			var nodes = new XmlTreeNode("NodeGraphNodeCollection");
+			var links = new XmlTreeNode("NodeGraphLinkCollection");
 			result.AddChild(nodes);
 			result.AddChild(links);
 			foreach (NodeGraphNode node in Nodes)
@@ -235,7 +233,7 @@ namespace NodeGraphControl
 			}
 			foreach (NodeGraphLink link in Links)
 			{
-				var element = new XmlTreeNode("Link", links);
+				var element = new XmlTreeNode("Link");
 				element.AddParameter("InputNodeId", Nodes.IndexOf(link.Input.Parent).ToString(CultureInfo.InvariantCulture));
 				element.AddParameter("InputNodeConnectorIdx", link.Input.Parent.Connectors.IndexOf(link.Input).ToString(CultureInfo.InvariantCulture));
 				element.AddParameter("OutputNodeId", Nodes.IndexOf(link.Output.Parent).ToString(CultureInfo.InvariantCulture));

@@ -10,14 +10,12 @@ namespace NodeGraphControl.Xml
 	public class XmlTreeNode
 	{
 		public string m_nodeName;
-		public XmlTreeNode m_parentNode;
 		public List<XmlTreeNode> m_childNodes = new List<XmlTreeNode>();
 		public Dictionary<string, string> m_attributes = new Dictionary<string, string>();
 
-		public XmlTreeNode(string p_Name, XmlTreeNode p_Parent)
+		public XmlTreeNode(string p_Name)
 		{
 			m_nodeName = p_Name;
-			m_parentNode = p_Parent;
 		}
 
 		// null when the attribute is absent
@@ -44,12 +42,12 @@ namespace NodeGraphControl.Xml
 
 		public XmlTree(string p_RootName)
 		{
-			m_rootNode = new XmlTreeNode(p_RootName, null);
+			m_rootNode = new XmlTreeNode(p_RootName);
 		}
 
 		public void LoadXML(Stream p_Stream)
 		{
-			m_rootNode = Read(XDocument.Load(p_Stream).Root, null);
+			m_rootNode = Read(XDocument.Load(p_Stream).Root);
 		}
 
 		public void SaveXML(string p_Path)
@@ -57,16 +55,16 @@ namespace NodeGraphControl.Xml
 			new XDocument(Write(m_rootNode)).Save(p_Path);
 		}
 
-		private static XmlTreeNode Read(XElement element, XmlTreeNode parent)
+		private static XmlTreeNode Read(XElement element)
 		{
-			var node = new XmlTreeNode(element.Name.LocalName, parent);
+			var node = new XmlTreeNode(element.Name.LocalName);
 			foreach (XAttribute attribute in element.Attributes())
 			{
 				node.AddParameter(attribute.Name.LocalName, attribute.Value);
 			}
 			foreach (XElement child in element.Elements())
 			{
-				node.AddChild(Read(child, node));
+				node.AddChild(Read(child));
 			}
 			return node;
 		}

@@ -4,6 +4,7 @@ using Android.Graphics;
 using Android.Views;
 using MonoAndroidApplication1.Wallpaper;
 using MonoAndroidApplication1;
+using AGLThread = MonoAndroidApplication1.GLThread;
 
 namespace Syriren 
 {
@@ -69,7 +70,7 @@ namespace Syriren
             if (mEGLWindowSurfaceFactory == null) {
                 mEGLWindowSurfaceFactory = new DefaultWindowSurfaceFactory();
             }
-            mGLThread = new MonoAndroidApplication1.GLThread(renderer, mEGLConfigChooser,
+            mGLThread = new AGLThread(renderer, mEGLConfigChooser,
                     mEGLContextFactory, mEGLWindowSurfaceFactory, mGLWrapper);
             mGLThread.Start();
         }
@@ -131,7 +132,7 @@ namespace Syriren
         }
 
         static string TAG = "GLRenderEngine";
-        private MonoAndroidApplication1.GLThread mGLThread;
+        private AGLThread mGLThread;
         private EGLConfigChooser mEGLConfigChooser;
         private EGLContextFactory mEGLContextFactory;
         private EGLWindowSurfaceFactory mEGLWindowSurfaceFactory;

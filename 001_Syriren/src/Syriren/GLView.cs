@@ -9,6 +9,7 @@ using Java.Lang;
 using System.Threading;
 using MonoAndroidApplication1.AndroidOS;
 using MonoAndroidApplication1.Wallpaper;
+using AGLThread = MonoAndroidApplication1.GLThread;
 
 namespace Syriren 
 {
@@ -17,7 +18,7 @@ namespace Syriren
 	{
         private IHouseScene mHousedraw;
 		private ISurfaceHolder mHolder;
-        private MonoAndroidApplication1.GLThread mGLThread;
+        private AGLThread mGLThread;
 		private float mOffset;
 		readonly Context _mycontext;
 
@@ -50,7 +51,7 @@ namespace Syriren
 
             lock (mHousedraw)
 			{
-                mGLThread = new MonoAndroidApplication1.GLThread(render);
+                mGLThread = new AGLThread(render);
                 setRenderer(render);
                 mGLThread.setRenderMode(GLRenderEngine.RENDERMODE_WHEN_DIRTY);
                 mOffset = 0.5f;
@@ -83,7 +84,7 @@ namespace Syriren
 
         public void setRenderer(GLSurfaceView.IRenderer renderer)
 		{
-            mGLThread = new MonoAndroidApplication1.GLThread(renderer);
+            mGLThread = new AGLThread(renderer);
 			mGLThread.Start();
 		}
 

@@ -30,7 +30,7 @@ namespace TalmeTia.Management
 		#endregion
 		
 		
-		public void SetupTransition(float time, bool fade, bool slide)
+		public void SetupTransition(float time, bool fade, bool slide = false)
 		{
 			// Setup the enter transition
 			Transitions[(int)TransitionState.Entering] = new GuiStateTransition {

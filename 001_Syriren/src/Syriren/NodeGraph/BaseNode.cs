@@ -8,16 +8,16 @@ using Syriren.Simulation.Databases;
 
 namespace Syriren.NodeGraph
 {
-	public class BaseNode
-	{
-		public string Name { get; set; }
+    public class BaseNode
+    {
+        public string Name { get; set; }
 
-		[XmlArrayItem("Entity", typeof(EntityNode)), XmlArrayItem("Behaviour", typeof(BehaviourNode)), XmlArrayItem("SubScene", typeof(SubSceneNode))]
-		public List<BaseNode> ChildNodes { get; set; }
+        [XmlArrayItem("Entity", typeof(EntityNode)), XmlArrayItem("Behaviour", typeof(BehaviourNode)), XmlArrayItem("SubScene", typeof(SubSceneNode))]
+        public List<BaseNode> ChildNodes { get; set; }
 
-		public BaseNode()
-		{
-			ChildNodes = new List<BaseNode>();
-		}
-	}
+        public BaseNode()
+        {
+            ChildNodes = new List<BaseNode>();
+        }
+    }
 }

@@ -69,7 +69,7 @@ namespace Syriren.GUI.States
 			CurrentDataContext.OKButtonAvailable = false;
 			Timer = null;
 
-			SetupTransition(0.5f, true, false);
+			SetupTransition(0.5f, true);
 		}
 
 		public void ConfigureAsOK()
@@ -82,7 +82,7 @@ namespace Syriren.GUI.States
 			CurrentDataContext.OKButtonAvailable = true;
 			Timer = null;
 
-			SetupTransition(0.5f, true, false);
+			SetupTransition(0.5f, true);
 		}
 
 		public void ConfigureAsBlank()
@@ -95,7 +95,7 @@ namespace Syriren.GUI.States
 			CurrentDataContext.OKButtonAvailable = false;
 			Timer = new Stopwatch();
 
-			SetupTransition(0.5f, true, false);
+			SetupTransition(0.5f, true);
 		}
 
 		public override void OnBeginEnterState()

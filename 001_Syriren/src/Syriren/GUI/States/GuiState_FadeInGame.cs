@@ -18,7 +18,7 @@ namespace Syriren.GUI.States
 		{
 			House = houseManager;
 
-			SetupTransition(2.0f, true, false);
+			SetupTransition(2.0f, true);
 			// The PopState entry is cleared, so no transition is set for popping this state.
 			Transitions[(int)TransitionState.Leaving] = null;
 		}

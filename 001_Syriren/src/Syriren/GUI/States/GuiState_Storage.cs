@@ -182,7 +182,7 @@ namespace Syriren.GUI.States
 			SelectedContent  = item.Content;	
 
 			if (SelectedSlot == ContentSlot.ContentSlotCount || SelectedRoom == null) {
-				// No slot selected or a floor slot select - Show the slot selector.
+				// No slot or no room selected - Show the slot selector.
 				SetMode (Mode.ChoosingSlot);
 			} else {
 				// Deliver the item to the selected slot.
