@@ -6,21 +6,15 @@
  */
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
-using Android.OS;
-using Android.Views;
 using Microsoft.Xna.Framework;
-using MonoAndroidApplication1.AndroidOS;
 using MonoAndroidApplication1.House;
 using MonoAndroidApplication1.Renderer.Android;
-using Syriren.AndroidOS;
 using Syriren.Audio;
 using Syriren.OSSpecific;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
 using Syriren.Simulation.Activities.Scheduling;
-using TalmeTia.Utilities;
 using Xunit;
 
 namespace Syriren.Tests
@@ -61,48 +55,36 @@ namespace Syriren.Tests
 			Assert.Equal(1.0f, Audio.GetLength(Sample("Hello")), 2);
 		}
 
-		static object Private(object o, string name)
+		// The game as the host starts it (Activity1 on a surface), on the ChooseCharacter screen.
+		class HostedGame : RunningGame
 		{
-			var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-			var field = o.GetType().GetField(name, flags);
-			return field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o);
+			public App Start()
+			{
+				TestData.UseShippedAssets();
+				StartGame(true);
+				Gui.MoveToState("Splash", "ChooseCharacter");
+				Settle("ChooseCharacter");
+				return App;
+			}
+
+			public void TapMaleButton()
+			{
+				TapScreen(Centre(Element("ChooseCharacter", "MaleButton")));
+				Run(0.2);
+			}
 		}
 
-		// The game as the host starts it (Activity1 on a surface), on the ChooseCharacter screen.
 		[Fact]
 		public void GuiButtonPressPlaysTheMappedGuiSample()
 		{
-			TestData.UseShippedAssets();
-			var activity = new Activity1();
-			activity.PerformCreate(null);
-			activity.PerformResume();
-			var view = (GLView)activity.ContentViews[0];
-			((SurfaceHolder)view.Holder).CreateSurface(480, 800);
-			try
+			using (var game = new HostedGame())
 			{
-				var house = ((ServiceClient)Private(Private(view, "mHousedraw"), "mServiceConnection")).LockSimulation();
-				var until = DateTime.UtcNow.AddSeconds(60);
-				while (!house.IsReady() && DateTime.UtcNow < until)
-					Thread.Sleep(20);
-				mApp = (App)Private(house, "mMyApp");
-				mApp.GuiManager.MoveToState("Splash", "ChooseCharacter");
-				Looper.MainLooper.RunFor(TimeSpan.FromSeconds(1));
-				var root = Sim.Database.GuiSolution.Projects[0].Project.FindFile("ChooseCharacter").Root;
-				var r = GuiUtils.FindElement(root, "MaleButton").LayoutRectangle;
+				mApp = game.Start();
 				Assert.False(Audio.IsPlaying(Sample("ButtonClick")));
 
-				long down = SystemClock.UptimeMillis();
-				view.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, r.X + r.Width / 2, r.Y + r.Height / 2, 0));
-				view.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, r.X + r.Width / 2, r.Y + r.Height / 2, 0));
-				Looper.MainLooper.RunFor(TimeSpan.FromSeconds(0.2));
+				game.TapMaleButton();
 
 				Assert.True(Audio.IsPlaying(Sample("ButtonClick")));
-			}
-			finally
-			{
-				activity.PerformPause();
-				((SurfaceHolder)view.Holder).DestroySurface();
-				activity.PerformDestroy();
 			}
 		}
 

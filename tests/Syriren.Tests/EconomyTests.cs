@@ -7,15 +7,9 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using Android.OS;
-using Android.Views;
 using Microsoft.Xna.Framework;
-using MonoAndroidApplication1.AndroidOS;
 using MonoAndroidApplication1.House;
-using Syriren.AndroidOS;
 using Syriren.GUI.States;
-using Syriren.GUI.Tutorials;
 using Syriren.InAppBilling;
 using Syriren.Simulation;
 using Syriren.Simulation.Databases;
@@ -28,89 +22,18 @@ using Xunit;
 
 namespace Syriren.Tests
 {
-	public class EconomyTests : IDisposable
+	public class EconomyTests : RunningGame
 	{
-		readonly Activity1 mActivity;
-		readonly GLView mView;
-		readonly HouseImpl mHouse;
-
 		public EconomyTests()
 		{
 			TestData.UseShippedAssets();
-			TutorialManager.Instance.CurrentStage = null;
-			TutorialManager.Instance.DirtyHackyDisableTutorials = true;
-			mActivity = new Activity1();
-			mActivity.PerformCreate(null);
-			mActivity.PerformResume();
-			mView = (GLView)mActivity.ContentViews[0];
-			((SurfaceHolder)mView.Holder).CreateSurface(480, 800);
-			mHouse = Private<ServiceClient>(Private<object>(mView, "mHousedraw"), "mServiceConnection").LockSimulation();
-			var until = DateTime.UtcNow.AddSeconds(60);
-			while (!mHouse.IsReady())
-			{
-				Assert.True(DateTime.UtcNow < until, "the game did not start");
-				Thread.Sleep(20);
-			}
-			// The HUD of a game whose character is chosen, with no tutorial.
-			Sim.CurrentGameData.CharacterData.Type = CharacterData.CharacterType.Male;
-			Run(0.2);
-			Gui.MoveToState("Splash", "Game");
-			Run(1.0);
+			StartGame(false);
+			StartInGame();
 			Sim.HouseManager.DrawFrontOfHouse = false;
 		}
 
-		public void Dispose()
-		{
-			mActivity.PerformPause();
-			((SurfaceHolder)mView.Holder).DestroySurface();
-			mActivity.PerformDestroy();
-			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
-		}
-
-		static T Private<T>(object o, string name)
-		{
-			var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-			var field = o.GetType().GetField(name, flags);
-			return (T)(field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o));
-		}
-
-		App App { get { return Private<App>(mHouse, "mMyApp"); } }
-		Simulator Sim { get { return App.Simulator; } }
-		TalmeTia.Management.GuiManager Gui { get { return App.GuiManager; } }
 		FinanceData Finance { get { return Sim.CurrentGameData.FinanceData; } }
 		Room UnlockedRoom { get { return Sim.World.Floors.SelectMany(f => f.Rooms).First(r => !r.CurrentState.Locked); } }
-
-		void Run(double seconds)
-		{
-			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
-		}
-
-		string[] Screens { get { return ((IList)Private<object>(Gui, "ActiveScreens")).Cast<object>().Select(s => Private<string>(s, "Name")).ToArray(); } }
-
-		UIElement Root(string screen)
-		{
-			return Sim.Database.GuiSolution.Projects[0].Project.FindFile(screen).Root;
-		}
-
-		void TapAt(Vector2 p, double seconds = 1.0)
-		{
-			long down = SystemClock.UptimeMillis();
-			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
-			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
-			Run(seconds);
-		}
-
-		void TapElement(UIElement e, double seconds = 1.0)
-		{
-			var r = e.LayoutRectangle;
-			TapAt(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2), seconds);
-		}
-
-		// Design size and screen size are both 480x800, so layout places are screen places.
-		void Tap(string screen, string name)
-		{
-			TapElement(GuiUtils.FindElement(Root(screen), name));
-		}
 
 		// The list or grid entry whose data context has the property of that value.
 		object Item(string screen, string property, object value)
@@ -119,17 +42,22 @@ namespace Syriren.Tests
 				.First(dc => dc != null && dc.GetType().GetProperty(property) != null && Equals(Private<object>(dc, property), value));
 		}
 
-		void TapItem(string screen, string property, object value, double seconds = 1.0)
+		Button ItemButton(string screen, string property, object value)
 		{
 			var item = Item(screen, property, value);
-			TapElement(GuiUtils.FindAllElementsOfType<Button>(Root(screen)).First(b => b.DataContext == item), seconds);
+			return GuiUtils.FindAllElementsOfType<Button>(Root(screen)).First(b => b.DataContext == item);
+		}
+
+		void TapItem(string screen, string property, object value)
+		{
+			TapElement(screen, ItemButton(screen, property, value));
 		}
 
 		// Scrolls the view until part of the world rectangle lies below the HUD's top, and taps there.
 		void TapWorld(string rectOf, params object[] args)
 		{
 			var rect = (Vector2[])typeof(HouseManager).GetMethod(rectOf, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-			Run(1.0); // a screen in transition takes the touch
+			Settle(); // a screen in transition takes the touch
 			foreach (float offset in new[] { 0.5f, 0f, 1f })
 			{
 				App.SetWallPaperOffset(offset);
@@ -142,7 +70,8 @@ namespace Syriren.Tests
 				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
 				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
 				{
-					TapAt(p);
+					TapScreen(p);
+					Settle();
 					return;
 				}
 			}
@@ -282,10 +211,12 @@ namespace Syriren.Tests
 			Finance.NumCoins = 10;
 			Tap("NewHUD", "ShopButton");
 			Assert.Equal(6, Shown<IList>("CurrencyShop", "CoinPacks").Count);
-			TapItem("CurrencyShop", "NumCoins", 20, 0.3);
+			Settle("CurrencyShop");
+			TapScreen(Centre(ItemButton("CurrencyShop", "NumCoins", 20)));
+			WaitUntil(() => Screens.Contains("Spinner"), "the spinner");
 			Assert.Equal("Spinner", Screens.Last());
 
-			Run(2.0);
+			Settle("DialogBox");
 			Assert.Equal(new[] { "NewHUD", "CurrencyShop", "DialogBox" }, Screens);
 			Assert.Equal("Your purchase failed. Please try again later.", Shown<string>("DialogBox", "Body"));
 			Assert.Equal(10, Finance.NumCoins);
@@ -300,7 +231,8 @@ namespace Syriren.Tests
 			{
 				int dollars = Finance.NumDollars;
 				Tap("NewHUD", "ShopButton");
-				TapItem("CurrencyShop", "NumDollars", 750, 2.5);
+				TapItem("CurrencyShop", "NumDollars", 750);
+				Settle("DialogBox");
 
 				Assert.Equal(dollars + 750, Finance.NumDollars);
 				Assert.Equal(dollars + 750, GameData.Load(Simulator.gameDataFilename).FinanceData.NumDollars);

@@ -4,22 +4,16 @@
  * the test) and taps reach the view as touches at the screen place of a GUI element or of the world.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using Android.OS;
 using Android.Views;
 using Android.Content;
 using Microsoft.Xna.Framework;
-using MonoAndroidApplication1.AndroidOS;
 using MonoAndroidApplication1.House;
-using Syriren.AndroidOS;
 using Syriren.Audio;
 using Syriren.GUI.Renderer;
 using Syriren.GUI.States;
-using Syriren.GUI.Tutorials;
 using Syriren.Simulation;
 using Syriren.Simulation.Databases;
 using Syriren.Simulation.GameData;
@@ -29,102 +23,12 @@ using Xunit;
 
 namespace Syriren.Tests
 {
-	public class GuiTests : IDisposable
+	public class GuiTests : RunningGame
 	{
-		readonly Activity1 mActivity;
-		readonly GLView mView;
-		readonly HouseImpl mHouse;
-
 		public GuiTests()
 		{
 			TestData.UseShippedAssets();
-			TutorialManager.Instance.CurrentStage = null;
-			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
-			mActivity = new Activity1();
-			mActivity.PerformCreate(null);
-			mActivity.PerformResume();
-			mView = (GLView)mActivity.ContentViews[0];
-			((SurfaceHolder)mView.Holder).CreateSurface(480, 800);
-			mHouse = Private<ServiceClient>(Private<object>(mView, "mHousedraw"), "mServiceConnection").LockSimulation();
-			var until = DateTime.UtcNow.AddSeconds(60);
-			while (!mHouse.IsReady())
-			{
-				Assert.True(DateTime.UtcNow < until, "the game did not start");
-				Thread.Sleep(20);
-			}
-		}
-
-		public void Dispose()
-		{
-			mActivity.PerformPause();
-			((SurfaceHolder)mView.Holder).DestroySurface();
-			mActivity.PerformDestroy();
-			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
-		}
-
-		static T Private<T>(object o, string name)
-		{
-			var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-			var field = o.GetType().GetField(name, flags);
-			return (T)(field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o));
-		}
-
-		App App { get { return Private<App>(mHouse, "mMyApp"); } }
-		Simulator Sim { get { return App.Simulator; } }
-		TalmeTia.Management.GuiManager Gui { get { return App.GuiManager; } }
-
-		void Run(double seconds)
-		{
-			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
-		}
-
-		// Runs until the GUI has carried out every state change asked for (transitions included).
-		void Settle()
-		{
-			var pending = (ICollection)Private<object>(Private<object>(Gui, "StateMachine"), "PendingActions");
-			var until = DateTime.UtcNow.AddSeconds(10);
-			do
-			{
-				Run(0.1);
-			}
-			while (pending.Count > 0 && DateTime.UtcNow < until);
-		}
-
-		// The screens shown, bottom first, with their data contexts.
-		List<object> ScreenRecords { get { return ((IList)Private<object>(Gui, "ActiveScreens")).Cast<object>().ToList(); } }
-		List<string> Screens { get { return ScreenRecords.Select(s => Private<string>(s, "Name")).ToList(); } }
-		T Context<T>(string screen) { return (T)Private<object>(ScreenRecords.Last(s => Private<string>(s, "Name") == screen), "DataContext"); }
-
-		UIElement Element(string screen, string name)
-		{
-			var root = Sim.Database.GuiSolution.Projects[0].Project.FindFile(screen).Root;
-			return GuiUtils.FindElement(root, name);
-		}
-
-		void TapScreen(Vector2 p)
-		{
-			long down = SystemClock.UptimeMillis();
-			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
-			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
-		}
-
-		// Design size and screen size are both 480x800, so layout places are screen places.
-		void Tap(string screen, string name)
-		{
-			var r = Element(screen, name).LayoutRectangle;
-			TapScreen(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2));
-			Settle();
-		}
-
-		// Skips the opening: the HUD of a game whose character is chosen, with no tutorial.
-		void StartInGame()
-		{
-			TutorialManager.Instance.DirtyHackyDisableTutorials = true;
-			Sim.CurrentGameData.CharacterData.Type = CharacterData.CharacterType.Male;
-			Run(0.2);
-			Gui.MoveToState("Splash", "Game");
-			Settle();
-			Assert.Contains("NewHUD", Screens);
+			StartGame(true);
 		}
 
 		[Fact]
@@ -138,7 +42,7 @@ namespace Syriren.Tests
 			Assert.Equal(1 + "TINY PHONE PEOPLE".Length, drawn.Count);
 
 			Run(5.8);
-			Settle();
+			Settle("ChooseCharacter");
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
@@ -224,7 +128,7 @@ namespace Syriren.Tests
 
 			Run(2.5);
 			Assert.Contains("DialogBox", Screens);
-			Run(0.7);
+			WaitUntil(() => !Screens.Contains("DialogBox"), "the dialog to close");
 			Settle();
 			Assert.DoesNotContain("DialogBox", Screens);
 		}
@@ -337,6 +241,7 @@ namespace Syriren.Tests
 			// The character takes taps a unit inside its sprite, wherever its activity has taken it.
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
 			TapWorld(character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One);
+			WaitUntil(() => Sim.GetCharacterScheduler().GetCurrentActivity().Name.StartsWith("CharacterTouched"), "the touched activity");
 			Assert.StartsWith("CharacterTouched", Sim.GetCharacterScheduler().GetCurrentActivity().Name);
 		}
 	}

@@ -4,17 +4,10 @@
  * screen place of a GUI button or of a place in the world.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using Android.OS;
-using Android.Views;
 using Microsoft.Xna.Framework;
-using MonoAndroidApplication1.AndroidOS;
 using MonoAndroidApplication1.House;
-using Syriren.AndroidOS;
 using Syriren.GUI.States;
 using Syriren.GUI.Tutorials;
 using Syriren.Simulation;
@@ -26,11 +19,8 @@ using Xunit;
 
 namespace Syriren.Tests
 {
-	public class TutorialTests : IDisposable
+	public class TutorialTests : RunningGame
 	{
-		Activity1 mActivity;
-		GLView mView;
-		HouseImpl mHouse;
 		readonly string mFilesDir;
 
 		public TutorialTests()
@@ -43,77 +33,10 @@ namespace Syriren.Tests
 		void Start()
 		{
 			TestData.UseShippedAssets(mFilesDir);
-			TutorialManager.Instance.CurrentStage = null;
-			TutorialManager.Instance.DirtyHackyDisableTutorials = false;
-			mActivity = new Activity1();
-			mActivity.PerformCreate(null);
-			mActivity.PerformResume();
-			mView = (GLView)mActivity.ContentViews[0];
-			((SurfaceHolder)mView.Holder).CreateSurface(480, 800);
-			mHouse = Private<ServiceClient>(Private<object>(mView, "mHousedraw"), "mServiceConnection").LockSimulation();
-			var until = DateTime.UtcNow.AddSeconds(60);
-			while (!mHouse.IsReady())
-			{
-				Assert.True(DateTime.UtcNow < until, "the game did not start");
-				Thread.Sleep(20);
-			}
+			StartGame(true);
 		}
 
-		public void Dispose()
-		{
-			mActivity.PerformPause();
-			((SurfaceHolder)mView.Holder).DestroySurface();
-			mActivity.PerformDestroy();
-		}
-
-		static T Private<T>(object o, string name)
-		{
-			var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-			var field = o.GetType().GetField(name, flags);
-			return (T)(field != null ? field.GetValue(o) : o.GetType().GetProperty(name, flags).GetValue(o));
-		}
-
-		App App { get { return Private<App>(mHouse, "mMyApp"); } }
-		Simulator Sim { get { return App.Simulator; } }
 		TutorialBase Stage { get { return TutorialManager.Instance.CurrentStage; } }
-
-		void Run(double seconds)
-		{
-			Looper.MainLooper.RunFor(TimeSpan.FromSeconds(seconds));
-		}
-
-		List<object> ScreenRecords { get { return ((IList)Private<object>(App.GuiManager, "ActiveScreens")).Cast<object>().ToList(); } }
-		string TopScreen { get { return Private<string>(ScreenRecords.Last(), "Name"); } }
-
-		// Runs the frames until the screen shows (null: any) and no state is entering or leaving
-		// (touches wait for that).
-		void Settle(string screen)
-		{
-			var until = DateTime.UtcNow.AddSeconds(15);
-			while ((screen != null && !ScreenRecords.Any(s => Private<string>(s, "Name").StartsWith(screen)))
-				|| ScreenRecords.Any(s => Private<object>(Private<object>(s, "OwningState"), "CurrentTransition") != null))
-			{
-				Assert.True(DateTime.UtcNow < until, screen + " is not shown");
-				Run(0.1);
-			}
-		}
-
-		void TapScreen(Vector2 p)
-		{
-			long down = SystemClock.UptimeMillis();
-			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, p.X, p.Y, 0));
-			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
-			Run(0.3);
-		}
-
-		// Design size and screen size are both 480x800, so layout places are screen places.
-		void Tap(string screen, string name)
-		{
-			Settle(screen);
-			var root = Sim.Database.GuiSolution.Projects[0].Project.FindFile(screen).Root;
-			var r = GuiUtils.FindElement(root, name).LayoutRectangle;
-			TapScreen(new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2));
-		}
 
 		// Scrolls the view until a place of the world rectangle lies between the HUD's bars and beside
 		// the character (a tap on him goes to him), and taps it there.
@@ -133,6 +56,7 @@ namespace Syriren.Tests
 					if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
 					{
 						TapScreen(p);
+						Settle();
 						return;
 					}
 				}
