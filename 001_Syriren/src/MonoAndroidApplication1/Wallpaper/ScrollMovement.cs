@@ -129,6 +129,9 @@ namespace MonoAndroidApplication1.Wallpaper
 
                 if (ElapsedTime > EndTime)
                 {
+                    // the last step lands on the target
+                    Position = End;
+                    UpdateFunc(Position);
                     doscroll = false;
                 }
                 else
