@@ -1,6 +1,7 @@
 // Stand-in for Android.Preferences: a PreferenceActivity whose preference screen (an XML resource) gives
 // Preference objects by key; setting a ListPreference's Value or a CheckBoxPreference's Checked stores
-// it in the screen's SharedPreferences, as the settings screen does when the user picks a value.
+// it in the screen's SharedPreferences, as the settings screen does when the user picks a value; with no
+// stored value a preference reads the screen's android:defaultValue.
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Android.App;
@@ -13,13 +14,15 @@ namespace Android.Preferences
 		internal PreferenceManager Manager;
 
 		public string Key { get; internal set; }
+
+		internal string DefaultValue;
 	}
 
 	public class ListPreference : Preference
 	{
 		public string Value
 		{
-			get { return Manager.SharedPreferences.GetString(Key, null); }
+			get { return Manager.SharedPreferences.GetString(Key, DefaultValue); }
 			set { Manager.SharedPreferences.Edit().PutString(Key, value).Commit(); }
 		}
 	}
@@ -28,7 +31,7 @@ namespace Android.Preferences
 	{
 		public bool Checked
 		{
-			get { return Manager.SharedPreferences.GetBoolean(Key, false); }
+			get { return Manager.SharedPreferences.GetBoolean(Key, DefaultValue == "true"); }
 			set { Manager.SharedPreferences.Edit().PutBoolean(Key, value).Commit(); }
 		}
 	}
@@ -75,6 +78,7 @@ namespace Android.Preferences
 				Preference p = e.Name.LocalName == "ListPreference" ? new ListPreference()
 					: e.Name.LocalName == "CheckBoxPreference" ? (Preference)new CheckBoxPreference() : new Preference();
 				p.Key = key;
+				p.DefaultValue = (string)e.Attribute(AndroidNs + "defaultValue");
 				p.Manager = PreferenceManager;
 				PreferenceManager.Preferences[key] = p;
 			}

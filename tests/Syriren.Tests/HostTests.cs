@@ -322,15 +322,19 @@ namespace Syriren.Tests
 			var gender = (ListPreference)settings.PreferenceManager.FindPreference("gender");
 			var front = (CheckBoxPreference)settings.PreferenceManager.FindPreference("housefront");
 			Assert.IsType<CheckBoxPreference>(settings.PreferenceManager.FindPreference("trackcharacter"));
+			Assert.Equal("male", gender.Value);
 			StartWallpaper();
 			var character = App.Simulator.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			var houseFront = App.Simulator.Database.GetGraphicalEntityInstanceByName("FrontOfHouse");
 			Assert.Equal("char_male", character.GraphicalEntityName);
 			Assert.False(App.Simulator.HouseManager.DrawFrontOfHouse);
+			Assert.True(RunUntil(() => houseFront.Alpha < 0.01f));
 
 			gender.Value = "female";
 			front.Checked = true;
 			Assert.True(RunUntil(() => character.GraphicalEntityName == "char_female"));
 			Assert.True(App.Simulator.HouseManager.DrawFrontOfHouse);
+			Assert.True(RunUntil(() => houseFront.Alpha > 0.99f));
 			settings.PerformPause();
 			settings.PerformDestroy();
 
