@@ -139,7 +139,7 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void UserActivitySpendsEnergyEarnsAndWithoutEnergySchedulesNoEnergy()
+		public void UserActivitySpendsItsClassEnergyAndEarns_AStartTheCheckAcceptsRuns()
 		{
 			var personality = Sim.CurrentGameData.PersonalityData;
 			var finance = Sim.CurrentGameData.FinanceData;
@@ -147,7 +147,7 @@ namespace Syriren.Tests
 
 			Activity relax = StartRelax(Activity.ActivityClassType.Short);
 			Assert.True(RunUntil(() => relax.Complete));
-			Assert.Equal(100 - 25 - 10, personality.Energy, 0);
+			Assert.Equal(100 - 25, personality.Energy, 0);
 			Assert.Equal(coins + 1, finance.NumCoins);
 			Assert.True(finance.NumDollars > dollars);
 			Assert.True(personality.XP > 0);
@@ -155,10 +155,33 @@ namespace Syriren.Tests
 			Assert.True(personality.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Creativity] > 0);
 			Assert.Equal(0, personality.LifeStyleMeter[(int)CharacterPersonality.LifestyleMeter.Intellect]);
 
-			personality.Energy = 5;
-			StartRelax(Activity.ActivityClassType.NotApplicable);
-			Assert.True(RunUntil(() => mStarted.Contains("NoEnergy")));
-			Assert.Equal(5, personality.Energy, 0);
+			personality.Energy = 34;
+			Assert.True(Sim.HouseManager.HasEnoughEnergyFor(Activity.ActivityClassType.Medium));
+			relax = StartRelax(Activity.ActivityClassType.Medium);
+			Assert.True(RunUntil(() => relax.Complete || mStarted.Contains("NoEnergy")));
+			Assert.True(relax.Complete);
+			Assert.Equal(34 - 30, personality.Energy, 0);
+		}
+
+		[Fact]
+		public void ARestoredUserActivityIsNotChargedAgain()
+		{
+			// a saved activity keeps its description, and so an energy step it spent before the save
+			Sim.Database.GetActivityByName("Relax").ComponentDescriptions.Insert(1, new ActivityComponentDescription
+			{
+				UseEnergyDescription = new Syriren.Simulation.Activities.Components.UseEnergyComponentDescription { Amount = 10 }
+			});
+			StartRelax(Activity.ActivityClassType.Long);
+			Assert.True(RunUntil(() => mStarted.Contains("Relax") && CharacterState == "Use"));
+			Assert.Equal(100 - 45 - 10, Sim.CurrentGameData.PersonalityData.Energy, 0);
+			Sim.CurrentGameData.Save();
+
+			var again = new App(new HouseRendererImpl(true));
+			again.Initialise("", new Vector2(480, 800), true);
+			again.Simulator.Update(0.1);
+			again.Simulator.Update(0.1);
+			Assert.Equal("Relax", again.Simulator.GetCharacterScheduler().GetCurrentActivity().Name);
+			Assert.Equal(100 - 45 - 10, again.Simulator.CurrentGameData.PersonalityData.Energy, 0);
 		}
 
 		[Fact]

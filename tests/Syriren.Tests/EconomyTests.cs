@@ -201,7 +201,7 @@ namespace Syriren.Tests
 
 			Tap("StartActivity", "StartShortActivityButton");
 			Assert.Equal(new[] { "NewHUD" }, Screens);
-			Assert.True(Sim.CurrentGameData.PersonalityData.Energy <= 375 - Sim.Database.SimulatorTweaks.ShortActivityEnergy);
+			Assert.Equal(375 - Sim.Database.SimulatorTweaks.ShortActivityEnergy, Sim.CurrentGameData.PersonalityData.Energy, 0);
 			Assert.Equal(Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.User, Sim.GetCharacterScheduler().CurrentActivityTrigger);
 		}
 
