@@ -150,6 +150,21 @@ namespace Syriren.Tests
 
 			Assert.Equal(new[] { GuiState_DialogBox.Result.Yes, GuiState_DialogBox.Result.No, GuiState_DialogBox.Result.OK }, answers);
 			Assert.Equal(new[] { "NewHUD" }, Screens);
+
+			// a box over a box: when the upper one closes, the lower one shows and answers for itself
+			var lower = new List<GuiState_DialogBox.Result>();
+			GuiState_DialogBox.ShowDialogBox(Gui, "Lower", "Sure?", GuiState_DialogBox.Buttons.YesNo, lower.Add);
+			Settle();
+			GuiState_DialogBox.ShowDialogBox(Gui, "Upper", "OK", GuiState_DialogBox.Buttons.OK, answers.Add);
+			Settle();
+			Tap("DialogBox", "DialogButton");
+			Assert.Equal(new[] { "NewHUD", "DialogBox" }, Screens);
+			Assert.Equal("Lower", Context<GuiState_DialogBox.DataContext>("DialogBox").Title);
+			Assert.Same(Context<GuiState_DialogBox.DataContext>("DialogBox"), Root("DialogBox").DataContext);
+			Tap("DialogBox", "NoButton");
+			Assert.Equal(new[] { GuiState_DialogBox.Result.No }, lower);
+			Assert.Equal(4, answers.Count);
+			Assert.Equal(new[] { "NewHUD" }, Screens);
 		}
 
 		[Fact]

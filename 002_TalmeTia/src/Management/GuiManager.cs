@@ -234,13 +234,13 @@ namespace TalmeTia.Management
       GuiUtils.SetRenderTransformTreeDirty(orientationRecord.FileRoot);
     }
 
-    public void DeactivateScreen(String screenName)
+    public void DeactivateScreen(String screenName, GuiState ownerState = null)
     {
       ScreenRecord foundScreen = null;
 
       foreach (ScreenRecord screen in this.ActiveScreens)
       {
-        if (screenName == screen.Name)
+        if (screenName == screen.Name && (ownerState == null || ownerState == screen.OwningState))
         {
           foundScreen = screen;
           break;
@@ -264,6 +264,16 @@ namespace TalmeTia.Management
 
         foundScreen.Dispose();
         this.ActiveScreens.Remove(foundScreen);        
+
+        // Activations of one screen share its tree: one that stays is configured again with its own data context.
+        foreach (ScreenRecord screen in this.ActiveScreens)
+        {
+          if (screenName == screen.Name)
+          {
+            screen.GetOrientationRecord(Orientation.Portrait).Configured = false;
+            screen.GetOrientationRecord(Orientation.Landscape).Configured = false;
+          }
+        }
       }
     }
     #endregion

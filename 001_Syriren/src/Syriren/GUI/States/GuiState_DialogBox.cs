@@ -3,7 +3,7 @@
  * name, configures its buttons, registers it and pushes it. Entering activates the plain or image
  * screen with a data context of text and button commands. A button press pops the state and then
  * reports Yes, No or OK to the handler, while a blank box pops itself three seconds after its
- * enter transition ends. Leaving deactivates the screen and removes the state from the manager.
+ * enter transition ends. Leaving deactivates its own screen and removes the state from the manager.
  */
 using System;
 using System.Diagnostics;
@@ -116,7 +116,7 @@ namespace Syriren.GUI.States
 
 		public override void OnEndLeaveState()
 		{
-			GuiManager.DeactivateScreen(CurrentScreenName);
+			GuiManager.DeactivateScreen(CurrentScreenName, this);
 			// Since this state is created and removed at runtime, its remove after leaving
 			GuiManager.RemoveState(this);
 		}
