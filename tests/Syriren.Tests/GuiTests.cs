@@ -181,12 +181,15 @@ namespace Syriren.Tests
 			Tap("Options", "LiveWallpaperButton");
 			Tap("Options", "FacebookButton");
 			Tap("Options", "ThumbstarButton");
+			Tap("Options", "TwitterButton");
 			var intents = mActivity.StartedIntents;
-			Assert.Equal(3, intents.Count);
+			Assert.Equal(4, intents.Count);
 			Assert.Equal(Intent.ActionSetWallpaper, intents[0].Target.Action);
 			Assert.Equal(Intent.ActionView, intents[1].Action);
 			Assert.Equal("http://www.facebook.com/", intents[1].Data.ToString());
 			Assert.Equal(Intent.ActionView, intents[2].Action);
+			Assert.Equal(Intent.ActionView, intents[3].Action);
+			Assert.StartsWith("http://twitter.com/home?status=Hello%20From", intents[3].Data.ToString());
 
 			Tap("Options", "CreditsButton");
 			Assert.Equal(new[] { "Credits" }, Screens);

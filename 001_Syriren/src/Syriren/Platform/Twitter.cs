@@ -17,6 +17,7 @@ namespace Syriren.Platform
 
         public void PostMessage(string message)
         {
+            Activity1.GlobalActivity.OpenURL("http://twitter.com/home?status=" + System.Uri.EscapeDataString(message));
         }
     }
 }
