@@ -33,10 +33,8 @@ namespace Android.App
 	{
 		public IntentFilterAttribute(string[] actions)
 		{
-			Actions = actions;
 		}
 
-		public string[] Actions { get; private set; }
 		public string Icon { get; set; }
 	}
 

@@ -38,21 +38,19 @@ namespace Android.OS
 		class Message
 		{
 			public long When;
-			public long Seq;
 			public Java.Lang.IRunnable Callback;
 		}
 
 		public static readonly Looper MainLooper = new Looper();
 
 		readonly List<Message> mQueue = new List<Message>();
-		long mSeq;
 		bool mQuit;
 
 		internal void Enqueue(Java.Lang.IRunnable r, long delayMillis)
 		{
 			lock (mQueue)
 			{
-				var msg = new Message { When = SystemClock.UptimeMillis() + Math.Max(delayMillis, 0), Seq = mSeq++, Callback = r };
+				var msg = new Message { When = SystemClock.UptimeMillis() + Math.Max(delayMillis, 0), Callback = r };
 				int i = mQueue.FindIndex(m => m.When > msg.When);
 				mQueue.Insert(i < 0 ? mQueue.Count : i, msg);
 				Monitor.PulseAll(mQueue);

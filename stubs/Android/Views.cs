@@ -1,6 +1,6 @@
-// Stand-in for Android.Views: View and SurfaceView (no screen: a surface is only a holder), MotionEvent,
-// the gesture detectors (fling and pinch found from the events), and the window manager's display
-// with the size set in HostEnvironment.
+// Stand-in for Android.Views: View and SurfaceView (no screen: a surface is only a holder), MotionEvent (one
+// pointer), the gesture detectors (flings found from the events; never a pinch), and the window manager's
+// display with the size set in HostEnvironment.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -18,9 +18,9 @@ namespace Android.Views
 
 	public class MotionEvent : Java.Lang.Object
 	{
-		readonly float[] mX, mY;
+		readonly float mX, mY;
 
-		MotionEvent(long eventTime, MotionEventActions action, float[] x, float[] y)
+		MotionEvent(long eventTime, MotionEventActions action, float x, float y)
 		{
 			EventTime = eventTime;
 			Action = action;
@@ -30,16 +30,13 @@ namespace Android.Views
 
 		public long EventTime { get; private set; }
 		public MotionEventActions Action { get; private set; }
-		public int PointerCount { get { return mX.Length; } }
 
-		public float GetX() { return mX[0]; }
-		public float GetY() { return mY[0]; }
-		public float GetX(int pointerIndex) { return mX[pointerIndex]; }
-		public float GetY(int pointerIndex) { return mY[pointerIndex]; }
+		public float GetX() { return mX; }
+		public float GetY() { return mY; }
 
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
 		{
-			return new MotionEvent(eventTime, action, new[] { x }, new[] { y });
+			return new MotionEvent(eventTime, action, x, y);
 		}
 	}
 
@@ -241,16 +238,12 @@ namespace Android.Views
 		{
 		}
 
-		// A pinch is in progress while two or more pointers are down.
-		public bool IsInProgress { get; private set; }
-		// The distance between the first two pointers.
-		public float CurrentSpan { get; private set; }
+		// Events have one pointer here, so no pinch is ever in progress.
+		public bool IsInProgress { get { return false; } }
+		public float CurrentSpan { get { return 0; } }
 
 		public bool OnTouchEvent(MotionEvent e)
 		{
-			IsInProgress = e.PointerCount >= 2 && e.Action != MotionEventActions.Up && e.Action != MotionEventActions.Cancel;
-			if (IsInProgress)
-				CurrentSpan = (float)Math.Sqrt(Math.Pow(e.GetX(1) - e.GetX(0), 2) + Math.Pow(e.GetY(1) - e.GetY(0), 2));
 			return true;
 		}
 	}

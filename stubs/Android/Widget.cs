@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.ImageView: a view that shows a drawable resource (no screen: it keeps the id).
+// Stand-in for Android.Widget.ImageView: a view that shows a drawable resource (no screen: it shows nothing).
 using Android.Content;
 using Android.Views;
 
@@ -10,12 +10,8 @@ namespace Android.Widget
 		{
 		}
 
-		// Stand-in only: the drawable shown.
-		public int ImageResource { get; private set; }
-
 		public void SetImageResource(int resId)
 		{
-			ImageResource = resId;
 		}
 	}
 }

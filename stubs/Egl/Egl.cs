@@ -1,6 +1,6 @@
 // Stand-in for Javax.Microedition.Khronos.Egl (EGL 1.0 as Mono for Android binds it). There is no display
-// or GPU: EGL hands out display, config, context and surface objects and checks that they are alive;
-// EglSwapBuffers presents the frame the GL stand-in counted (one line on standard output).
+// or GPU: EGL hands out display, context and surface objects and its one config, and checks that they are
+// alive; EglSwapBuffers presents the frame the GL stand-in counted (one line on standard output).
 using System.Collections.Generic;
 using OpenTK.Graphics.ES11;
 
@@ -60,26 +60,16 @@ namespace Javax.Microedition.Khronos.Egl
 		internal EGLSurface() { }
 	}
 
+	// The one config there is, the one the code asks for: red 5, green 6, blue 5, no alpha, depth 16, no stencil.
 	public class EGLConfig : Java.Lang.Object
 	{
-		// Red, green, blue, alpha, depth and stencil sizes, as the EGL*Size attributes name them.
-		internal readonly Dictionary<int, int> mAttributes = new Dictionary<int, int>();
-
-		internal EGLConfig(int r, int g, int b, int a, int depth, int stencil)
+		internal static readonly Dictionary<int, int> sAttributes = new Dictionary<int, int>
 		{
-			mAttributes[EGL10.EglRedSize] = r;
-			mAttributes[EGL10.EglGreenSize] = g;
-			mAttributes[EGL10.EglBlueSize] = b;
-			mAttributes[EGL10.EglAlphaSize] = a;
-			mAttributes[EGL10.EglDepthSize] = depth;
-			mAttributes[EGL10.EglStencilSize] = stencil;
-		}
+			{ EGL10.EglRedSize, 5 }, { EGL10.EglGreenSize, 6 }, { EGL10.EglBlueSize, 5 },
+			{ EGL10.EglAlphaSize, 0 }, { EGL10.EglDepthSize, 16 }, { EGL10.EglStencilSize, 0 },
+		};
 
-		public override string ToString()
-		{
-			return "EGLConfig " + mAttributes[EGL10.EglRedSize] + mAttributes[EGL10.EglGreenSize] + mAttributes[EGL10.EglBlueSize]
-				+ mAttributes[EGL10.EglAlphaSize] + " depth " + mAttributes[EGL10.EglDepthSize] + " stencil " + mAttributes[EGL10.EglStencilSize];
-		}
+		internal EGLConfig() { }
 	}
 
 	public class EGLContext : Java.Lang.Object
@@ -99,11 +89,7 @@ namespace Javax.Microedition.Khronos.Egl
 	// The EGL implementation behind EGLContext.EGL.
 	internal class StandInEgl : Java.Lang.Object, IEGL10
 	{
-		static readonly EGLConfig[] sConfigs =
-		{
-			new EGLConfig(5, 6, 5, 0, 0, 0), new EGLConfig(5, 6, 5, 0, 16, 0), new EGLConfig(5, 6, 5, 0, 24, 8),
-			new EGLConfig(8, 8, 8, 8, 0, 0), new EGLConfig(8, 8, 8, 8, 16, 0), new EGLConfig(8, 8, 8, 8, 24, 8),
-		};
+		static readonly EGLConfig sConfig = new EGLConfig();
 		readonly EGLDisplay mDisplay = new EGLDisplay();
 		int mError = EGL10.EglSuccess;
 
@@ -138,29 +124,15 @@ namespace Javax.Microedition.Khronos.Egl
 			return display.mInitialized || Fail(EGL10.EglNotInitialized);
 		}
 
-		// Configs whose sizes are at least those asked for (attribute/value pairs ending with EglNone).
+		// The one config, whatever the attribute list asks for.
 		public bool EglChooseConfig(EGLDisplay display, int[] attribList, EGLConfig[] configs, int configSize, int[] numConfig)
 		{
 			if (!Check(display))
 				return false;
-			int found = 0;
-			foreach (EGLConfig config in sConfigs)
-			{
-				bool match = true;
-				for (int i = 0; attribList != null && i + 1 < attribList.Length && attribList[i] != EGL10.EglNone; i += 2)
-				{
-					int value;
-					if (config.mAttributes.TryGetValue(attribList[i], out value) && value < attribList[i + 1])
-						match = false;
-				}
-				if (!match)
-					continue;
-				if (configs != null && found < configSize)
-					configs[found] = config;
-				found++;
-			}
+			if (configs != null && configSize > 0)
+				configs[0] = sConfig;
 			if (numConfig != null)
-				numConfig[0] = configs != null ? System.Math.Min(found, configSize) : found;
+				numConfig[0] = 1;
 			return true;
 		}
 
@@ -168,7 +140,7 @@ namespace Javax.Microedition.Khronos.Egl
 		{
 			if (!Check(display))
 				return false;
-			if (config == null || !config.mAttributes.TryGetValue(attribute, out value[0]))
+			if (config == null || !EGLConfig.sAttributes.TryGetValue(attribute, out value[0]))
 				return Fail(EGL10.EglBadConfig);
 			return true;
 		}

@@ -21,10 +21,9 @@ namespace Javax.Microedition.Khronos.Opengles
 			GL.BindTexture((All)target, texture);
 		}
 
-		// The indices are read from the buffer's position (client memory).
 		public void GlDrawElements(int mode, int count, int type, Java.Nio.Buffer indices)
 		{
-			GL.DrawElements((All)mode, count, (All)type, indices.PositionAddress());
+			GL.DrawElements((All)mode, count, (All)type, System.IntPtr.Zero);
 		}
 	}
 }

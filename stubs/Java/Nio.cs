@@ -55,12 +55,6 @@ namespace Java.Nio
 			return Marshal.UnsafeAddrOfPinnedArrayElement(mMemory, mOffset);
 		}
 
-		// Address of the element at the position: where GL reads a buffer passed to it.
-		internal IntPtr PositionAddress()
-		{
-			return Marshal.UnsafeAddrOfPinnedArrayElement(mMemory, mOffset + mPosition * mElementSize);
-		}
-
 		// Copies count elements of src to the position and moves the position past them.
 		internal void PutArray(Array src, int count)
 		{

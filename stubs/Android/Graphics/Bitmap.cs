@@ -32,16 +32,9 @@ namespace Android.Graphics
 			return new Bitmap(width, height, new byte[width * height * 4], null);
 		}
 
-		// Fills the image with one ARGB colour.
+		// Only the debug-text path (which no caller runs) erases an image: nothing reads the pixels it would fill.
 		public void EraseColor(int color)
 		{
-			for (int i = 0; i < Pixels.Length; i += 4)
-			{
-				Pixels[i] = (byte)(color >> 16);
-				Pixels[i + 1] = (byte)(color >> 8);
-				Pixels[i + 2] = (byte)color;
-				Pixels[i + 3] = (byte)(color >> 24);
-			}
 		}
 
 		public void Recycle()

@@ -34,7 +34,7 @@ namespace Android.Graphics
 		public static readonly Typeface Monospace = new Typeface();
 	}
 
-	// Text metrics of a fixed-width font: each character 0.6 of the text size wide.
+	// Only the debug-text path uses it: its settings are kept but nothing measures text (every metric is 0).
 	public class Paint : Java.Lang.Object
 	{
 		public sealed class Style : Java.Lang.Object
@@ -50,14 +50,11 @@ namespace Android.Graphics
 		public void SetStyle(Style style) { }
 		public void SetTypeface(Typeface typeface) { }
 
-		public void SetARGB(int a, int r, int g, int b)
-		{
-			Color = new Color((a << 24) | (r << 16) | (g << 8) | b);
-		}
+		public void SetARGB(int a, int r, int g, int b) { }
 
-		public float MeasureText(string text) { return text.Length * TextSize * 0.6f; }
-		public float Ascent() { return -0.9f * TextSize; }
-		public float Descent() { return 0.25f * TextSize; }
+		public float MeasureText(string text) { return 0; }
+		public float Ascent() { return 0; }
+		public float Descent() { return 0; }
 	}
 
 	public class Canvas : Java.Lang.Object

@@ -1,5 +1,5 @@
 // Stand-in for Android.Opengl.GLSurfaceView (its renderer interface and debug flags; the code brings its
-// own view and GL thread), GLUtils (texture upload from a Bitmap) and GLDebugHelper (GL call logging).
+// own view and GL thread), GLUtils (texture upload from a Bitmap) and GLDebugHelper (which wraps nothing).
 // The GL behind them is the GL stand-in (OpenTK.Graphics.ES11.GLStandIn).
 using Javax.Microedition.Khronos.Egl;
 using Javax.Microedition.Khronos.Opengles;
@@ -21,12 +21,12 @@ namespace Android.Opengl
 
 	public static class GLUtils
 	{
-		// Gives the texture bound to target the bitmap's image (its size and SourceName; no pixels are kept).
+		// Gives the texture bound to target the bitmap's image (its SourceName; no pixels are kept).
 		public static void TexImage2D(int target, int level, Android.Graphics.Bitmap bitmap, int border)
 		{
 			if (bitmap.IsRecycled)
 				throw new Java.Lang.IllegalArgumentException("bitmap is recycled");
-			OpenTK.Graphics.ES11.GL.TexImage2D(level, bitmap.SourceName, bitmap.Width, bitmap.Height);
+			OpenTK.Graphics.ES11.GL.TexImage2D(level, bitmap.SourceName);
 		}
 	}
 
@@ -34,41 +34,10 @@ namespace Android.Opengl
 	{
 		public const int ConfigCheckGlError = 1;
 
-		// With a log, every call is written to it before it runs. The stand-in GL raises no errors, so
-		// ConfigCheckGlError finds none.
+		// Only debug flags call it, and the code sets none: the GL is handed back unwrapped.
 		public static IGL Wrap(IGL gl, int configFlags, Java.IO.Writer log)
 		{
-			return log == null ? gl : new LoggingGL10((IGL10)gl, log);
-		}
-
-		class LoggingGL10 : Java.Lang.Object, IGL10
-		{
-			readonly IGL10 mGL;
-			readonly Java.IO.Writer mLog;
-
-			public LoggingGL10(IGL10 gl, Java.IO.Writer log)
-			{
-				mGL = gl;
-				mLog = log;
-			}
-
-			void Log(string call)
-			{
-				char[] line = (call + "\n").ToCharArray();
-				mLog.Write(line, 0, line.Length);
-			}
-
-			public void GlBindTexture(int target, int texture)
-			{
-				Log("glBindTexture(" + target + ", " + texture + ");");
-				mGL.GlBindTexture(target, texture);
-			}
-
-			public void GlDrawElements(int mode, int count, int type, Java.Nio.Buffer indices)
-			{
-				Log("glDrawElements(" + mode + ", " + count + ", " + type + ", " + indices + ");");
-				mGL.GlDrawElements(mode, count, type, indices);
-			}
+			return gl;
 		}
 	}
 }
