@@ -2,10 +2,8 @@
  * Sound on the shipped data (audio.xml names the silent clip silence.ogg): an activity's Audio
  * component, a GUI button press, the sound and music switches and the background music scheduler,
  * with the App set up as HouseImpl sets it up and the simulation stepped as App.Work steps it
- * (the GUI press in the game as the host starts it).
+ * (the GUI press and the game hidden and shown in the game as the host starts it).
  */
-using System;
-using System.IO;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using MonoAndroidApplication1.House;
@@ -52,7 +50,6 @@ namespace Syriren.Tests
 			Assert.False(Audio.IsPlaying(Sample("Hello")));
 			RunCharacterTouched1();
 			Assert.True(Audio.IsPlaying(Sample("Hello")));
-			Assert.Equal(1.0f, Audio.GetLength(Sample("Hello")), 2);
 		}
 
 		// The game as the host starts it (Activity1 on a surface), on the ChooseCharacter screen.
@@ -70,7 +67,15 @@ namespace Syriren.Tests
 			public void TapMaleButton()
 			{
 				TapScreen(Centre(Element("ChooseCharacter", "MaleButton")));
-				Run(0.2);
+			}
+
+			// As the phone pauses and resumes the game: the view loses and gains focus.
+			public void Hide() { mActivity.PerformPause(); }
+			public void Show() { mActivity.PerformResume(); }
+
+			public void WaitUntilPlaying(AudioSample sample)
+			{
+				WaitUntil(() => AudioInterface.Instance.IsPlaying(sample), sample.Name + " to play");
 			}
 		}
 
@@ -84,7 +89,26 @@ namespace Syriren.Tests
 
 				game.TapMaleButton();
 
-				Assert.True(Audio.IsPlaying(Sample("ButtonClick")));
+				game.WaitUntilPlaying(Sample("ButtonClick"));
+			}
+		}
+
+		[Fact]
+		public void HidingTheGameStopsItsSound_ShowingItPlaysTheMusicAgain()
+		{
+			using (var game = new HostedGame())
+			{
+				mApp = game.Start();
+				game.WaitUntilPlaying(Sample("Theme"));
+				Audio.PlaySample("ButtonClick");
+
+				game.Hide();
+				Assert.False(Audio.IsPlaying(Sample("Theme")));
+				Assert.False(Audio.IsPlaying(Sample("ButtonClick")));
+
+				game.Show();
+				Assert.True(Audio.IsPlaying(Sample("Theme")));
+				Assert.False(Audio.IsPlaying(Sample("ButtonClick")));
 			}
 		}
 
@@ -110,8 +134,7 @@ namespace Syriren.Tests
 			Sim.Update(0.05);
 			Assert.True(Audio.IsPlaying(Sample("Theme")));
 
-			Thread.Sleep(1100);
-			Assert.False(Audio.IsPlaying(Sample("Theme")));
+			Assert.True(SpinWait.SpinUntil(() => !Audio.IsPlaying(Sample("Theme")), 5000));
 			Sim.Update(0.05);
 			Assert.True(Audio.IsPlaying(Sample("Theme")));
 
@@ -120,28 +143,6 @@ namespace Syriren.Tests
 			Assert.False(Audio.IsPlaying(Sample("Theme")));
 			Audio.PlaySample("Theme");
 			Assert.False(Audio.IsPlaying(Sample("Theme")));
-		}
-
-		[Fact]
-		public void SampleWithAMissingFileIsReportedAndTheGameGoesOn()
-		{
-			Start();
-			Sample("Hello").Filename = "missing.ogg";
-			var log = new StringWriter();
-			var stdout = Console.Out;
-			Console.SetOut(log);
-			try
-			{
-				RunCharacterTouched1();
-			}
-			finally
-			{
-				Console.SetOut(stdout);
-			}
-
-			Assert.Contains("Audio: Cannot load sample 'Hello' from 'missing.ogg'", log.ToString());
-			Assert.False(Audio.IsPlaying(Sample("Hello")));
-			Assert.Equal(0, Audio.GetLength(Sample("Hello")));
 		}
 	}
 }

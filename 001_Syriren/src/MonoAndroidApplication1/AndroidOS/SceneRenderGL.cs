@@ -142,9 +142,14 @@ namespace MonoAndroidApplication1.AndroidOS
             }
         }
 
+        /// <summary>
+        /// The view resumes: the sound stopped on Disable goes on before the simulation (and its music
+        /// scheduler) runs again.
+        /// </summary>
         public void Enable()
         {
             this.mVisible = true;
+            this.OnGainFocus();
             this.EnableSim();
         }
 
@@ -152,6 +157,7 @@ namespace MonoAndroidApplication1.AndroidOS
         {
             this.mVisible = false;
             this.DisableSim();
+            this.OnLostFocus();
         }
 
         private void EnableSim()

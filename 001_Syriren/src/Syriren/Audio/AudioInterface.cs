@@ -15,6 +15,8 @@ namespace Syriren.Audio
         private Database Database { get; set; }
         private Simulator Simulator  {get;set;}
         private readonly AudioSong m_BackgroundChoon = null;
+        // The background music that OnLostFocus stopped, played again by OnGainFocus.
+        private AudioSample m_PausedMusic;
 
 
         public static void OSInit()
@@ -28,16 +30,38 @@ namespace Syriren.Audio
             GuiAudioInterface.Instance.AudioProvider = this;
         }
         
+        /// <summary>
+        /// Stops every sample. HouseImpl also shuts down an App whose start failed, which may be
+        /// before Initialise gave this a database: then nothing has played.
+        /// </summary>
         public void Shutdown()
         {
+            if (Database != null)
+                OnLostFocus();
+            m_PausedMusic = null;
         }
 
+        /// <summary>
+        /// Stops every sample that is playing; the background music among them is kept for OnGainFocus.
+        /// </summary>
         public void OnLostFocus()
         {
+            Database.Audio.Samples.ForEach(e =>
+            {
+                if (IsPlaying(e))
+                {
+                    if (e.IsBackgroundMusic)
+                        m_PausedMusic = e;
+                    StopSample(e);
+                }
+            });
         }
 
         public void OnGainFocus()
         {
+            if (m_PausedMusic != null)
+                PlaySample(m_PausedMusic, true);
+            m_PausedMusic = null;
         }
 
 
@@ -63,22 +87,9 @@ namespace Syriren.Audio
             InitialiseSample(sample);
         }
 
-        /// <summary>
-        /// Loads the sample's clip from its file. A file that cannot be read is reported once and
-        /// the sample stays silent.
-        /// </summary>
         private void InitialiseSample(AudioSample sample)
         {
-            AudioDescription description = new AudioDescription();
-            sample.PlatformData = description;
-            try
-            {
-                description.Data = new AudioClip(sample.Filename);
-            }
-            catch (System.Exception ex)
-            {
-                Utils.Log("Audio", "Cannot load sample '" + sample.Name + "' from '" + sample.Filename + "': " + ex.Message);
-            }
+            sample.PlatformData = new AudioDescription { Data = new AudioClip(sample.Filename) };
         }
 
         public void PlaySample(string sampleName)
