@@ -201,30 +201,15 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void TappingTheCharacterSchedulesATouchActivityUnlessTheActivityCannotBeInterrupted()
+		public void TappingTheCharacterDuringAnActivityThatCannotBeInterruptedSchedulesNothing()
 		{
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			RunIdle();
-			Tap(character.RuntimeLocation + character.Size * 0.5f);
-			Assert.True(RunUntil(() => mStarted.Any(n => n.StartsWith("CharacterTouched")), 30));
-			Assert.Contains(mStarted.Last(), new[] { "CharacterTouched1", "CharacterTouched2" });
-
-			mStarted.Clear();
 			Scheduler.ScheduleActivity("LevelUp", Trigger.User, true, Activity.ActivityClassType.NotApplicable);
 			Assert.True(RunUntil(() => CharacterState == "Dance", 30));
 			Tap(character.RuntimeLocation + character.Size * 0.5f);
 			Assert.True(RunUntil(() => mFinished.Contains("LevelUp"), 30));
 			Sim.Update(1.0);
 			Assert.DoesNotContain(mStarted, n => n.StartsWith("CharacterTouched"));
-		}
-
-		[Fact]
-		public void TappingContentWithAChoiceStartsItsUserActivity()
-		{
-			TapSofa();
-			Assert.True(RunUntil(() => mStarted.Contains("Relax"), 30));
-			Sim.Update(1.0);
-			Assert.Equal(Trigger.User, Scheduler.CurrentActivityTrigger);
 		}
 
 		[Fact]

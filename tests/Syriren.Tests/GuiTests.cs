@@ -10,6 +10,7 @@ using System.Reflection;
 using Android.Views;
 using Android.Content;
 using Microsoft.Xna.Framework;
+using OpenTK.Graphics.ES11;
 using MonoAndroidApplication1.House;
 using Syriren.Audio;
 using Syriren.GUI.Renderer;
@@ -44,6 +45,32 @@ namespace Syriren.Tests
 			Run(5.8);
 			Settle("ChooseCharacter");
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
+		}
+
+		[Fact]
+		public void HidingTheGamePausesItsDrawingAndSimulation_ShowingResumesThem()
+		{
+			Settle();
+			mActivity.PerformPause();
+			Run(0.2);
+			int frames = GLStandIn.FramesPresented;
+			var time = Sim.SimulationTime.WorldTime;
+			Run(0.5);
+			Assert.Equal(frames, GLStandIn.FramesPresented);
+			Assert.Equal(time, Sim.SimulationTime.WorldTime);
+
+			mActivity.PerformResume();
+			WaitUntil(() => GLStandIn.FramesPresented > frames && Sim.SimulationTime.WorldTime != time, "drawing and simulation");
+		}
+
+		[Fact]
+		public void ASurfaceOfAnotherSizeReachesTheCameraAndTheGui()
+		{
+			Settle();
+			((SurfaceHolder)mView.Holder).ChangeSurface(800, 480);
+			WaitUntil(() => mHouse.Camera.GetViewportBox().vSize.X == 800, "the camera's new viewport");
+			Assert.Equal(480, mHouse.Camera.GetViewportBox().vSize.Y);
+			Assert.Equal(new TalmeTia.Common.Vector(800, 480), Private<TalmeTia.Common.Vector?>(Gui, "CurrentScreenDimensions"));
 		}
 
 		[Fact]

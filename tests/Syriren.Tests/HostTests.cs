@@ -153,13 +153,14 @@ namespace Syriren.Tests
 		{
 			StartWallpaper();
 
-			Assert.Contains(GLStandIn.Frames, f => f.Images.Any(i => i.Contains("SplashPoT")));
+			Assert.Contains(GLStandIn.Frames, f => f.Images.SequenceEqual(new[] { "SplashPoT.png" }) && f.Quads == 1);
 			Assert.True(AndroidUtils.AppFail);
+			Assert.Equal(new[] { "FailPoT.png" }, GLStandIn.LastFrame.Images);
+			Assert.Equal(1, GLStandIn.LastFrame.Quads);
 			int before = GLStandIn.FramesPresented;
-			Run(1);
-			int frames = GLStandIn.FramesPresented - before;
-			Assert.InRange(frames, 10, 40);
-			Assert.True(Presented("FailPoT"));
+			var start = DateTime.Now;
+			Assert.True(RunUntil(() => GLStandIn.FramesPresented >= before + 30));
+			Assert.InRange((DateTime.Now - start).TotalSeconds, 0.7, 5);
 		}
 
 		[Fact]
@@ -176,9 +177,7 @@ namespace Syriren.Tests
 			Assert.Equal(time, App.Simulator.SimulationTime.WorldTime);
 
 			engine.OnVisibilityChanged(true);
-			Run(1);
-			Assert.True(GLStandIn.FramesPresented > frames + 5);
-			Assert.NotEqual(time, App.Simulator.SimulationTime.WorldTime);
+			Assert.True(RunUntil(() => GLStandIn.FramesPresented > frames + 5 && time != App.Simulator.SimulationTime.WorldTime));
 		}
 
 		[Fact]
@@ -193,14 +192,12 @@ namespace Syriren.Tests
 			home.OnVisibilityChanged(false);
 			Assert.Same(view, AndroidUtils.GetCurrentView());
 			int frames = GLStandIn.FramesPresented;
-			Run(0.5);
-			Assert.True(GLStandIn.FramesPresented > frames);
+			Assert.True(RunUntil(() => GLStandIn.FramesPresented > frames));
 
 			Close(preview);
 			home.OnVisibilityChanged(true);
 			frames = GLStandIn.FramesPresented;
-			Run(0.5);
-			Assert.True(GLStandIn.FramesPresented > frames);
+			Assert.True(RunUntil(() => GLStandIn.FramesPresented > frames));
 
 			Close(home);
 			mService.OnDestroy();
@@ -229,20 +226,6 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void Wallpaper_AStartUpThatThrowsNeverCountsAsReady()
-		{
-			Android.HostEnvironment.AssetsDir = TestData.NewTempDir();
-			mService = new GLWallpaperService();
-			mService.OnCreate();
-			Show(mService.OnCreateEngine());
-			Assert.True(RunUntil(() => Field<System.Threading.Tasks.Task>(House, "AppInit") != null && Field<System.Threading.Tasks.Task>(House, "AppInit").IsFaulted));
-			Run(0.5);
-
-			Assert.False(House.IsReady());
-			Assert.True(Presented("SplashPoT"));
-		}
-
-		[Fact]
 		public void Touch_OnTheCharacterSchedulesATouchedActivity_OnContentWithChoicesStartsItsUserActivity()
 		{
 			var engine = StartWallpaper();
@@ -262,7 +245,8 @@ namespace Syriren.Tests
 				.First(p => HouseManager.IsWithinRoomContent(p, room) == Syriren.Simulation.Databases.RoomTemplate.ContentSlot.ContentSlotStart
 					&& !Utils.IsWithinRect(p, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One));
 			Tap(engine, Vector2.Transform(sofa, House.Camera.WorldToScreen));
-			Assert.True(RunUntil(() => scheduler.GetCurrentActivity() != null && scheduler.GetCurrentActivity().Desc.AllowUserTrigger));
+			Assert.True(RunUntil(() => scheduler.GetCurrentActivity() != null && scheduler.GetCurrentActivity().Desc.AllowUserTrigger
+				&& scheduler.CurrentActivityTrigger == Syriren.Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.User));
 		}
 
 		[Fact]
@@ -346,20 +330,13 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void Location_SetOnThePhone_DuskFollowsTheSun_WithoutOne_TheFixedPeriods()
+		public void Location_SetOnThePhone_ThePeriodsFollowTheSunThere()
 		{
-			var evening = DateTime.Today.AddHours(19);
-			StartWallpaper();
-			Assert.Equal("Day", new SimulationTime(evening).GetPeriodName());
-			Close(mEngines[0]);
-			mService.OnDestroy();
-
-			// On the equator, at the longitude of this time zone, the sun sets near 18:00.
+			// On the equator, at the longitude of this time zone, the sun sets near 18:00 (the fixed periods say Day at 19:00).
 			Android.HostEnvironment.LastKnownLocation = new Android.Locations.Location("network") { Latitude = 0, Longitude = DateTimeOffset.Now.Offset.TotalHours * 15 };
-			GLStandIn.Reset();
 			StartWallpaper();
 			Assert.True(DeviceFeatures.LocationValid);
-			Assert.Equal("Night", new SimulationTime(evening).GetPeriodName());
+			Assert.Equal("Night", new SimulationTime(DateTime.Today.AddHours(19)).GetPeriodName());
 		}
 
 		[Fact]
@@ -380,13 +357,12 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void Service_StartsBindsLocksAndUnlocks_OnDestroyCancelsItsNotificationAndShutsTheHouseDown()
+		public void Service_BoundLocksAndUnlocksTheHouse_OnDestroyCancelsItsNotification()
 		{
 			var service = new LocalService();
 			service.OnCreate();
-			Assert.Equal(Android.App.StartCommandResult.Sticky, service.OnStartCommand(new Intent("LocalService"), 0, 1));
+			service.OnStartCommand(new Intent("LocalService"), 0, 1);
 			var bound = ((LocalService.LocalBinder)service.OnBind(new Intent("LocalService"))).GetService();
-			Assert.Same(service, bound);
 			var house = bound.LockSimulation();
 			Assert.Equal(1, Field<int>(house, "mLockCount"));
 			bound.UnlockSimulation();

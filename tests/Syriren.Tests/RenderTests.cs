@@ -194,21 +194,6 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void SplashUntilTheFirstSpriteListsThenTheFailImageWhileAppFailIsSet()
-		{
-			var splash = DrawFrame();
-			Assert.Equal(new[] { "SplashPoT.png" }, splash.Images);
-			Assert.Equal(1, splash.Quads);
-
-			StartHouse();
-			Assert.True(DrawFrame().Quads > 1);
-			AndroidUtils.AppFail = true;
-			var fail = DrawFrame();
-			Assert.Equal(new[] { "FailPoT.png" }, fail.Images);
-			Assert.Equal(1, fail.Quads);
-		}
-
-		[Fact]
 		public void MissingTextureFileIsReportedAndDrawingGoesOn()
 		{
 			StartHouse();

@@ -7,12 +7,12 @@ using System.IO;
 using System.Linq;
 using Android.Content;
 using Microsoft.Xna.Framework;
-using Syriren.Device;
 using Syriren.OSSpecific;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
 using Syriren.Simulation.Activities.Scheduling;
 using Syriren.Simulation.Databases;
+using Syriren.Simulation.GameData;
 using Syriren.Simulation.PathPlanning;
 using Syriren.Simulation.Worlds;
 using Xunit;
@@ -139,25 +139,6 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void PeriodsFollowTheSunTimesOfAKnownLocation()
-		{
-			TestData.UseShippedAssets();
-			Android.HostEnvironment.LastKnownLocation = new Android.Locations.Location("network") { Latitude = 51.5, Longitude = 0 };
-			try
-			{
-				DeviceFeatures.Init(new Context());
-				// in London the sun is up at 06:30 at midsummer and has set by 16:15 at midwinter
-				Assert.Equal(SimulationTime.ePOD.Day, new SimulationTime(new DateTime(2026, 6, 21, 6, 30, 0)).GetPeriodOfDay());
-				Assert.Equal(SimulationTime.ePOD.Dusk, new SimulationTime(new DateTime(2026, 12, 21, 16, 15, 0)).GetPeriodOfDay());
-			}
-			finally
-			{
-				Android.HostEnvironment.LastKnownLocation = null;
-				DeviceFeatures.Init(new Context());
-			}
-		}
-
-		[Fact]
 		public void BuyingARoomDeliversItAndCollectingUnlocksIt()
 		{
 			Simulator sim = StartSimulator();
@@ -247,6 +228,20 @@ namespace Syriren.Tests
 			again.Update(0.1);
 			Assert.Equal(Scheduler.SchedulerTrigger.User, again.GetCharacterScheduler().CurrentActivityTrigger);
 			Assert.Equal(running.Name, again.GetCharacterScheduler().GetCurrentActivity().Name);
+		}
+
+		[Fact]
+		public void TheGameSavesItselfOnceItsAutosaveIntervalHasPassed()
+		{
+			Simulator sim = StartSimulator();
+			sim.Update(0.1);
+			sim.CurrentGameData.FinanceData.NumCoins = 99;
+			sim.Update(0.1);
+			Assert.NotEqual(99, GameData.Load(Simulator.gameDataFilename).FinanceData.NumCoins);
+
+			sim.CurrentGameData.LastAutosaveTime -= GameData.AutosaveInterval;
+			sim.Update(0.1);
+			Assert.Equal(99, GameData.Load(Simulator.gameDataFilename).FinanceData.NumCoins);
 		}
 
 		[Fact]

@@ -1,3 +1,7 @@
+/*
+ * The GUI library's jobs on a small test solution in Data: loading a solution through FileSystem,
+ * parsing and laying out pages, touches, bindings, text, lists, and states with their transitions.
+ */
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

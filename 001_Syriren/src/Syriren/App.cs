@@ -247,8 +247,8 @@ namespace Syriren
             gm.AddState(new GuiState_StartActivity(gm, hm));
             gm.AddState(new GuiState_Profiler(gm, hm));
 
-            gm.PushState(RunningAsWallpaper ? "Screensaver" : "Splash");
-            EnableGui(!RunningAsWallpaper);
+            gm.PushState("Splash");
+            EnableGui(true);
         }
 
         public void EnableGui(bool enabled)

@@ -1,11 +1,11 @@
+/*
+ * Root of a project's application definition (App.xaml); the loader makes it the parent of
+ * every page, so its resources and styles are found from them.
+ */
 using System;
 
 namespace TalmeTia.Elements
 {
-	/// <summary>
-	/// Root of a project's application definition (App.xaml); the loader makes it the parent of
-	/// every page, so its resources and styles are found from them.
-	/// </summary>
 	[Serializable]
 	public class Application : UIElement
 	{

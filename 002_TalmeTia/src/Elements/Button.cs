@@ -1,3 +1,7 @@
+/*
+ * An element that runs its Command when a touch is released over it. It takes a touch that starts
+ * on it, and also fires on a release alone, as in a scrolling list whose controller takes the start.
+ */
 using System;
 using TalmeTia.Common;
 using TalmeTia.Loaders;
@@ -5,10 +9,6 @@ using TalmeTia.Management;
 
 namespace TalmeTia.Elements
 {
-	/// <summary>
-	/// An element that runs its Command when a touch is released over it. It takes a touch that starts
-	/// on it, and also fires on a release alone, as in a scrolling list whose controller takes the start.
-	/// </summary>
 	[Serializable]
 	public class Button : UIElement
 	{

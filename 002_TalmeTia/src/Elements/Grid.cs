@@ -1,13 +1,13 @@
+/*
+ * A panel that lays out its children in rows and columns. Fixed rows and columns take their
+ * size first; balanced ones share what is left by their '*' proportion.
+ */
 using System;
 using System.Collections.Generic;
 using TalmeTia.Common;
 
 namespace TalmeTia.Elements
 {
-	/// <summary>
-	/// A panel that lays out its children in rows and columns. Fixed rows and columns take their
-	/// size first; balanced ones share what is left by their '*' proportion.
-	/// </summary>
 	[Serializable]
 	public class Grid : Panel
 	{

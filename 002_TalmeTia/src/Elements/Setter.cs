@@ -1,11 +1,11 @@
+/*
+ * One property assignment of a Style: the loader applies Value to the property named Property
+ * of every element the style targets.
+ */
 using System;
 
 namespace TalmeTia.Elements
 {
-	/// <summary>
-	/// One property assignment of a Style: the loader applies Value to the property named Property
-	/// of every element the style targets.
-	/// </summary>
 	[Serializable]
 	public class Setter : Node
 	{

@@ -1,3 +1,6 @@
+/*
+ * Draws its Text with a bitmap font, wrapped and aligned inside its layout rectangle.
+ */
 using System;
 using TalmeTia.Common;
 using TalmeTia.Fonts;
@@ -6,9 +9,6 @@ using TalmeTia.Rendering;
 
 namespace TalmeTia.Elements
 {
-	/// <summary>
-	/// Draws its Text with a bitmap font, wrapped and aligned inside its layout rectangle.
-	/// </summary>
 	[Serializable]
 	public class TextBlock : UIElement, IDrawCacher
 	{

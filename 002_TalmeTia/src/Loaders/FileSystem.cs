@@ -1,12 +1,12 @@
+/*
+ * The file access every loader reads through. The host installs its own Interface (e.g. the app's assets);
+ * until then files are read from disk.
+ */
 using System;
 using System.IO;
 
 namespace TalmeTia.Loaders
 {
-    /// <summary>
-    /// The file access every loader reads through. The host installs its own Interface (e.g. the app's assets);
-    /// until then files are read from disk.
-    /// </summary>
     public static class FileSystem
     {
         public interface IInterface

@@ -309,7 +309,6 @@ namespace MonoAndroidApplication1.House
                 if (AppInit == null)
                 {
                     AppInit = new Task(() => InitApp(mAndroidRendererImpl, mAndroidRendererImpl.RunningAsWallpaper));
-                    AppInit.ContinueWith(t => Utils.Log("HouseImpl InitApp failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
                     AppInit.Start();
                 }
             }

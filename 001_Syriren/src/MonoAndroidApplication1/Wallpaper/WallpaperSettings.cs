@@ -8,7 +8,7 @@ using Android.Preferences;
 
 namespace MonoAndroidApplication1.Wallpaper
 {
-    [Activity(Label = "Tiny Phone People", Icon = "@drawable/Icon", ConfigurationChanges = ConfigChanges.Orientation)]
+    [Activity(Label = "Tiny Phone People", Icon = "@drawable/icon", ConfigurationChanges = ConfigChanges.Orientation)]
     [IntentFilter(new string[] { "android.intent.action.MAIN" })]
     public class WallpaperSettings : PreferenceActivity, ISharedPreferencesOnSharedPreferenceChangeListener
     {

@@ -483,7 +483,7 @@ namespace Syriren.GUI.States
 
 			if(TutorialManager.Instance.CurrentStage != null)
 			{
-				achievementsShown &= ((TutorialManager.Instance.CurrentStage.SpecialFunctions & SpecialFunction.EnablePiggy) != 0);
+				achievementsShown &= ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.EnablePiggy) != 0);
 			}
 
             CurrentDataContext.Rent = Simulator.CurrentGameData.FinanceData.Rent;

@@ -843,7 +843,7 @@ namespace Syriren.GUI.States
         /// </summary>
         private void TriggerContentDelivery()
         {
-            bool doSquishAnim = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & SpecialFunction.InfiniteDeliveryTime) != 0) );
+            bool doSquishAnim = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.InfiniteDeliveryTime) != 0) );
             String contentTypeToStore = null;
 
             // If we're going to place a new item, and an existing item already exists in that slot,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TalmeTia.Common;
 using TalmeTia.Elements;
 using TalmeTia.Management;
+using OpenTK;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;

@@ -8,6 +8,7 @@ using Syriren.Simulation.Databases;
 using Syriren.Simulation.Worlds.WorldContentCategories;
 using Syriren.Analytics;
 using Syriren.Renderer;
+using OpenTK.Graphics;
 
 namespace Syriren.GUI.States
 {

@@ -2,6 +2,8 @@ namespace Syriren.GUI.Tutorials
 {
     using Syriren.GUI;
     using Syriren.GUI.Tutorials;
+    using Android.Content;
+    using Android.Graphics;
     using Syriren.Simulation.Tasks;
     using Syriren.Renderer;
     using Syriren.Simulation.Worlds.WorldContentCategories;

@@ -19,7 +19,7 @@ namespace Syriren.GUI.Tutorials
         public Type NextStage { get; protected set; }
         public ControllableButton ControllableButton { get; protected set; }
         public TimeSpan TimeDelay { get; protected set; }
-        public SpecialFunction SpecialFunctions { get; protected set; }
+        public int SpecialFunctions { get; protected set; }
         public ContentCategory TargetCategory { get; protected set; }
         public ContentSubCategory TargetSubCategory { get; protected set; }
         public string TargetItemName { get; protected set; }

@@ -546,7 +546,7 @@ namespace Syriren.GUI.Tutorials
             NextStage = typeof(Tutorial_Congratulations);
 
             this.ControllableButton = ControllableButton.CollectRentButton;
-            SpecialFunctions = SpecialFunction.EnablePiggy;
+            SpecialFunctions = 2;
             TimeDelay = TimeSpan.FromSeconds(2.0);
         }
     }

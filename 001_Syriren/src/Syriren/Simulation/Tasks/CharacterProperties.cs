@@ -1,3 +1,6 @@
+/*
+ * Part of the task context saved with the game: the character's side.
+ */
 using System;
 
 namespace Syriren.Simulation.Tasks

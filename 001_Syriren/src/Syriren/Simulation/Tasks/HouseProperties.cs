@@ -1,3 +1,6 @@
+/*
+ * Part of the task context saved with the game: the house's side.
+ */
 using System;
 using System.Collections.Generic;
 

@@ -1,3 +1,6 @@
+/*
+ * The saved progress of the tasks, one context per task.
+ */
 using System;
 using System.Collections.Generic;
 using System.Linq;
