@@ -31,13 +31,11 @@ namespace Syriren.Audio
         }
         
         /// <summary>
-        /// Stops every sample. HouseImpl also shuts down an App whose start failed, which may be
-        /// before Initialise gave this a database: then nothing has played.
+        /// Stops every sample.
         /// </summary>
         public void Shutdown()
         {
-            if (Database != null)
-                OnLostFocus();
+            OnLostFocus();
             m_PausedMusic = null;
         }
 
