@@ -264,20 +264,6 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void TaskSystemAnswersForTheDefinedTasks()
-		{
-			var tasks = new TaskSystem(Sim);
-			tasks.SetContextData(new TaskSystemContext());
-			tasks.Init();
-
-			Assert.False(tasks.IsTaskComplete("Reach level 2 experience"));
-			Assert.True(tasks.IsVisible("Reach level 2 experience"));
-			Assert.False(tasks.IsVisible("Reach level 4 experience"));
-			tasks._systemContext.TaskContexts.GetTaskContext("Reach level 2 experience").Complete = true;
-			Assert.True(tasks.IsVisible("Reach level 4 experience"));
-		}
-
-		[Fact]
 		public void LevelThreeIntelligenceTaskNeedsLevelThree()
 		{
 			var tasks = new TaskSystem(Sim);

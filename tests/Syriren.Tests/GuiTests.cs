@@ -95,7 +95,7 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void HudTogglesTheHouseFrontCollectsDueRentAndExplainsAMeter()
+		public void HudTogglesTheHouseFrontAndExplainsAMeter()
 		{
 			StartInGame();
 			bool front = Sim.HouseManager.DrawFrontOfHouse;
@@ -103,17 +103,65 @@ namespace Syriren.Tests
 			Assert.Equal(!front, Sim.HouseManager.DrawFrontOfHouse);
 			Assert.Equal(!front, Sim.CurrentGameData.HouseData.DisplayHouseFront);
 
-			var finance = Sim.CurrentGameData.FinanceData;
-			finance.LastBanked = Sim.SimulationTime.WorldTime - Sim.Database.SimulatorTweaks.RentCollectionTime - TimeSpan.FromMinutes(1);
-			Run(0.3);
-			int dollars = finance.NumDollars, rent = finance.Rent;
-			Tap("NewHUD", "CollectRentButton");
-			Assert.Equal(dollars + rent, finance.NumDollars);
-			Assert.True(Sim.HouseManager.RentalSystem.NextRentalTime() > 0);
-
 			Tap("NewHUD", "XPMeterButton");
 			Assert.Equal("DialogBoxWithLeftImage", Screens.Last());
 			Assert.Equal("XP Meter", Context<GuiState_DialogBox.DataContext>("DialogBoxWithLeftImage").Title);
+		}
+
+		void MakeRentDue()
+		{
+			Sim.CurrentGameData.FinanceData.LastBanked = Sim.SimulationTime.WorldTime - Sim.Database.SimulatorTweaks.RentCollectionTime - TimeSpan.FromMinutes(1);
+			Run(0.3);
+		}
+
+		[Fact]
+		public void CollectingDueRentCompletesTheRentTasksWhichPayOnceShowAndAreSaved()
+		{
+			StartInGame();
+			var finance = Sim.CurrentGameData.FinanceData;
+			MakeRentDue();
+			int dollars = finance.NumDollars, rent = finance.Rent;
+			Assert.InRange(rent, 100, 499);
+			Tap("NewHUD", "CollectRentButton");
+			// the rent and $50 for "Rent collector #1"; "#2" asks for $500
+			Assert.Equal(dollars + rent + 50, finance.NumDollars);
+			Assert.True(Sim.HouseManager.RentalSystem.NextRentalTime() > 0);
+			var shown = ScreenRecords.Where(r => Private<string>(r, "Name") == "DialogBox").Select(r => Private<GuiState_DialogBox.DataContext>(r, "DataContext"));
+			Assert.Equal(new[] { "Rent collector #1" }, shown.Where(dc => dc.Title == "Task complete!").Select(dc => dc.Body));
+
+			MakeRentDue();
+			dollars = finance.NumDollars;
+			Sim.HouseManager.RentalSystem.CollectRent();
+			Assert.Equal(dollars + rent, finance.NumDollars);
+
+			Sim.CurrentGameData.Save();
+			Assert.True(GameData.Load(Simulator.gameDataFilename).TaskData.TaskContexts.GetTaskContext("Rent collector #1").Complete);
+		}
+
+		[Fact]
+		public void TasksScreenListsTheVisibleTasksAndADependentOneOnceItsParentIsDone()
+		{
+			StartInGame();
+			Tap("NewHUD", "TasksButton");
+			var listed = ((System.Collections.IList)Private<object>(Context<object>("Tasks"), "Tasks")).Cast<object>();
+			Assert.Equal("Red room", Private<string>(listed.First(), "Name"));
+			Assert.DoesNotContain(listed, t => Private<string>(t, "Name") == "Rent collector #2");
+			var rent = listed.Single(t => Private<string>(t, "Name") == "Rent collector #1");
+			Assert.Equal("Collect $100 or more in a single rent.", Private<string>(rent, "Description"));
+			Assert.Equal("50 DOLLARS", Private<string>(rent, "RewardDescription"));
+			Assert.False(Private<bool>(rent, "Completed"));
+			var texts = GuiUtils.FindAllElementsOfType<TextBlock>(Root("Tasks")).Select(t => t.Text).ToList();
+			Assert.Contains("Put 3 red things in a single room", texts);
+			Assert.Contains("1000 DOLLARS", texts);
+			Tap("Tasks", "BackButton");
+
+			MakeRentDue();
+			Sim.HouseManager.RentalSystem.CollectRent();
+			WaitUntil(() => !Screens.Contains("DialogBox"), "the task dialog to close");
+			Tap("NewHUD", "TasksButton");
+			listed = ((System.Collections.IList)Private<object>(Context<object>("Tasks"), "Tasks")).Cast<object>();
+			Assert.True(Private<bool>(listed.Single(t => Private<string>(t, "Name") == "Rent collector #1"), "Completed"));
+			Assert.Contains(listed, t => Private<string>(t, "Name") == "Rent collector #2");
 		}
 
 		[Fact]

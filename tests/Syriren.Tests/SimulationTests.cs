@@ -208,7 +208,7 @@ namespace Syriren.Tests
 
 			int dollars = finance.NumDollars;
 			Assert.Equal(400, sim.HouseManager.RentalSystem.CollectRent());
-			Assert.Equal(dollars + 400, finance.NumDollars);
+			Assert.Equal(dollars + 400 + 50, finance.NumDollars);   // and the "Rent collector #1" task's reward
 			Assert.Equal(0, sim.HouseManager.RentalSystem.CollectRent());
 			Assert.True(sim.HouseManager.RentalSystem.NextRentalTime() > 11 * 3600);
 

@@ -276,6 +276,8 @@ namespace Syriren.Tests
 			Ok();
 			Expect(null);
 			Assert.Null(GameData.Load(Simulator.gameDataFilename).TutorialData.CurrentTutorialStage);
+			// the rent also completed a task, whose box closes itself
+			WaitUntil(() => !Screens.Contains("DialogBox"), "the task dialog to close");
 			Tap("NewHUD", "SettingsButton");
 			Settle("Options");
 		}

@@ -116,6 +116,7 @@ namespace Syriren
             Syriren.GUI.Tutorials.TutorialManager.Instance.Initialise(Simulator, GuiManager);
             
             Simulator.Character.Personality.OnLevelUp += this.OnCharacterLevelledUp;
+            Simulator.TaskSystem.TaskCompleted += this.OnCompletedTask;
 
             // With the game's GUI the Game state handles these taps itself.
             if (!GuiEnabled)

@@ -414,6 +414,7 @@ namespace Syriren.Simulation
 			Simulator.Character.Personality.SpendEnergy(energy, true);
 
 			ScheduleActivity(activity, nrg, true);
+			Simulator.TaskSystem.OnAcceptActivity(activity, Simulator.SimulationTime.WorldTime);
 			return activity;
 		}
 
@@ -454,6 +455,7 @@ namespace Syriren.Simulation
 				Simulator.GetCharacterScheduler().ActivityFinished -= CleanupAttachedActivity;
 				activity.ExperienceEarned -= _userActivityUI.OnEarnings;
 				CurrentUserDrivenActivity = null;
+				Simulator.TaskSystem.OnUseItem(activity, Simulator.SimulationTime.WorldTime);
 			}
 		}
 
@@ -546,6 +548,7 @@ namespace Syriren.Simulation
 			{
 				OnRoomUnlocked(this, new RoomArgs { SimulationRoom = simroomfound });
 			}
+			Simulator.TaskSystem.OnRoomUnlocked(simroomfound);
 			ResetRTUI();
 		}
 		void OnContentCollect(HouseQueries.SelectedContent cntnt)
@@ -561,6 +564,7 @@ namespace Syriren.Simulation
 			{
 				OnContentDelivered(this, new RoomContentArgs{SimulationRoom = cntnt.ParentRoom, ContentSlot = cntnt.Slot});
 			}
+			Simulator.TaskSystem.OnItemDelivered(cntnt.ParentRoom, cntnt.Slot);
 		}
 
 		public void AddTravelMarker(Vector2 pos, Vector2 size)

@@ -57,6 +57,7 @@ namespace Syriren.Simulation
             {
                 m_Simulator.CurrentGameData.FinanceData.NumDollars += m_Simulator.CurrentGameData.FinanceData.Rent;
                 m_Simulator.CurrentGameData.FinanceData.LastBanked = m_Simulator.SimulationTime.WorldTime; // Update
+                m_Simulator.TaskSystem.OnCollectRent(m_Simulator.CurrentGameData.FinanceData.Rent, m_Simulator.SimulationTime.WorldTime);
                 return m_Simulator.CurrentGameData.FinanceData.Rent;
             }
             else

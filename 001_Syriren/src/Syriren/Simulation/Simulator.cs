@@ -54,6 +54,7 @@ namespace Syriren.Simulation
 
         private Dictionary<string,IScheduler> Schedulers { get; set; }
         public HouseManager HouseManager { get; set; }
+        public Tasks.TaskSystem TaskSystem { get; private set; }
 
         public bool IsWallpaper { get; private set; }
         private const float SceneApplyTime = 60.0f;
@@ -95,6 +96,9 @@ namespace Syriren.Simulation
         {
             HouseManager.Initialise(this);
             Character.Personality.Initialise(this);
+            TaskSystem = new Tasks.TaskSystem(this);
+            TaskSystem.SetContextData(CurrentGameData.TaskData);
+            TaskSystem.Init();
         }
 
         public const string gameDataFilename = "gamedata.bin";

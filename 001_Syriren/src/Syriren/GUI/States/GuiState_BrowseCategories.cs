@@ -902,6 +902,7 @@ namespace Syriren.GUI.States
                     }
                     break;
             }
+            HouseManager.Simulator.TaskSystem.OnItemPurchased(SelectedRoom, SelectedSlot, SelectedContent.CurrencyType, SelectedContent.Cost);
 
             // We're going to replace a content item, so store the existing one away.
             if (contentTypeToStore != null)

@@ -36,6 +36,7 @@ namespace Syriren.GUI.States
                         houseManager.Simulator.CurrentGameData.FinanceData.NumDollars -= CurrentDataContext.Dollars;
                         houseManager.Simulator.CurrentGameData.Save();
                         houseManager.DeliverUnlocked(CurrentDataContext.Room, CurrentDataContext.TimeToBuild, CanBuildRoom);
+                        houseManager.Simulator.TaskSystem.OnRoomPurchase(CurrentDataContext.Room, CurrentDataContext.Dollars);
                         GuiManager.PopState(this);
                         TutorialManager.Instance.SendEvent(TutorialEvent.RoomPurchased);
 

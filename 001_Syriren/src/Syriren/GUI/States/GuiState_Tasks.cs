@@ -54,6 +54,22 @@ namespace Syriren.GUI.States
         public override void OnBeginEnterState()
         {
             DC.Tasks.Clear();
+            var tasks = App.Simulator.TaskSystem;
+            foreach (var td in tasks.TaskDefinitions.Tasks)
+            {
+                if (!tasks.IsVisible(td.Title))
+                    continue;
+                bool coins = td.RewardCurrency == WorldContentDescription.TypeOfCurrency.Tokens;
+                DC.Tasks.Add(new TaskDataContext()
+                {
+                    Name = td.Title,
+                    Description = td.Description,
+                    Completed = tasks.IsTaskComplete(td.Title),
+                    RewardDescription = td.RewardQuantity + (coins ? " COINS" : " DOLLARS"),
+                    RewardIsCoins = coins,
+                    RewardIsDollars = !coins
+                });
+            }
 
             GuiManager.ActivateScreen("Tasks", DC, this);
         }

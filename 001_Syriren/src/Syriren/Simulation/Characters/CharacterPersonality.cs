@@ -249,6 +249,13 @@ namespace Syriren.Simulation.Characters
         /// reset at each start, and this same instance is what OnLevelUp handlers receive.
         /// </summary>
         private LevelUpArgs _leveledStatus = new LevelUpArgs();
+        /// <summary>
+        /// The task system's name for each LifestyleMeter, in LifestyleMeter order.
+        /// </summary>
+        private static readonly Tasks.CharacterProperties.LevelType[] TaskLevelTypes =
+        {
+            Tasks.CharacterProperties.LevelType.Creativity, Tasks.CharacterProperties.LevelType.Intelligence, Tasks.CharacterProperties.LevelType.Fitness
+        };
 
         /// <summary>
         /// Reports the levels flagged in _leveledStatus. It raises OnLevelUp, stamps the world time
@@ -273,6 +280,7 @@ namespace Syriren.Simulation.Characters
                 TimeSpan LevelTime = Simulator.SimulationTime.WorldTime - Lastleveled;
                 Data.CharacterLevelDate = Simulator.SimulationTime.WorldTime;
                 Syriren.Analytics.Analytics.SendMetric("AchievedXPLevel" + Data.CharacterLevel, "CharacterLevels");
+                Simulator.TaskSystem.OnLevelUp(Tasks.CharacterProperties.LevelType.eXperience, Data.CharacterLevel, Simulator.SimulationTime.WorldTime);
             }
             
             for (int i = 0; i < (int)LifestyleMeter.NumberOf; ++i)
@@ -283,6 +291,7 @@ namespace Syriren.Simulation.Characters
                     TimeSpan LevelTime = Simulator.SimulationTime.WorldTime - Lastleveled;
                     Data.LifeStyleLeveledDate[i] = Simulator.SimulationTime.WorldTime;
                     Syriren.Analytics.Analytics.SendMetric("Achieved" + ((LifestyleMeter)i).ToString() + "Level" + Data.LifeStyleLevel[i], "CharacterLevels");
+                    Simulator.TaskSystem.OnLevelUp(TaskLevelTypes[i], Data.LifeStyleLevel[i], Simulator.SimulationTime.WorldTime);
                 }
             }
             //for simplicity's sake, this should be directly observed by a UIstate

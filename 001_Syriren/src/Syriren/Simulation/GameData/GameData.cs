@@ -34,6 +34,7 @@ namespace Syriren.Simulation.GameData
         public StoreData StoreData;
         public HouseData HouseData;
         public TutorialData TutorialData;
+        public Tasks.TaskSystemContext TaskData;
         
         public SettingsData SettingsData;
         public ServiceData ServiceData;
@@ -84,6 +85,7 @@ namespace Syriren.Simulation.GameData
             this.StoreData = new StoreData();
             this.HouseData = new HouseData();
             this.TutorialData = new TutorialData();
+            this.TaskData = new Tasks.TaskSystemContext();
             this.SettingsData = new SettingsData();
             this.ServiceData = new ServiceData();
         }
@@ -97,6 +99,7 @@ namespace Syriren.Simulation.GameData
             this.StoreData.Reset();
             this.HouseData.Reset();
             this.TutorialData.Reset();
+            this.TaskData.Reset();
             this.SettingsData.Reset();
             this.ServiceData.Reset();
             this.CharActivity = null;

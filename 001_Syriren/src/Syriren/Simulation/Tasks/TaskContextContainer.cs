@@ -48,7 +48,7 @@ namespace Syriren.Simulation.Tasks
     /// Records kept in the order they were added, each with its date.
     /// </summary>
     [Serializable]
-    public class DateList<T>
+    public class DateList<T> where T : new()
     {
         public List<DateRecord<T>> Records { get; set; }
 
@@ -63,11 +63,11 @@ namespace Syriren.Simulation.Tasks
         }
 
         /// <summary>
-        /// The default of T when nothing was added.
+        /// A new, empty T when nothing was added, so a condition can read it on a new game.
         /// </summary>
         public T GetLastRecord()
         {
-            return Records.Count > 0 ? Records[Records.Count - 1].Record : default(T);
+            return Records.Count > 0 ? Records[Records.Count - 1].Record : new T();
         }
 
         public IEnumerable<T> GetRecords()

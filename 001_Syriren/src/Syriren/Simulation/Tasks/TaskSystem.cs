@@ -68,14 +68,22 @@ namespace Syriren.Simulation.Tasks
 
         public void OnUseItem(Activities.Activity activity, DateTime time)
         {
+            _systemContext.OnActivityEnd(activity, time);
+            DoTasks(TaskTrigger.ActivityEnded);
         }
 
         public void OnCollectRent(int amount, DateTime time)
         {
+            _systemContext.OnCollectRent(amount, time);
+            DoTasks(TaskTrigger.RentCollected);
         }
 
         public void OnItemDelivered(Worlds.Room room, Databases.RoomTemplate.ContentSlot slot)
         {
+            _systemContext.UpdateSlot(room, slot);
+            _systemContext.SetTargetRoom(room);
+            _systemContext.SetTargetItem(room, slot);
+            DoTasks(TaskTrigger.ItemInstalled);
         }
         private void DoTasks(TaskTrigger itemInstalled)
         {
@@ -97,23 +105,39 @@ namespace Syriren.Simulation.Tasks
 
         private void OnTaskCompleted(TaskDefinition taskDefinition, TaskContext taskctx)
         {
+            taskctx.Complete = true;
+            var finance = mSim.CurrentGameData.FinanceData;
+            if (taskDefinition.RewardCurrency == Worlds.WorldContentDescription.TypeOfCurrency.Tokens)
+                finance.NumCoins += taskDefinition.RewardQuantity;
+            else
+                finance.NumDollars += taskDefinition.RewardQuantity;
+            if (TaskCompleted != null)
+                TaskCompleted(this, new TaskCompleteArgs() { CompletedTaskDefinition = taskDefinition });
         }
 
         public void OnLevelUp(CharacterProperties.LevelType levelType, int newvalue, DateTime time)
         {
-            
+            _systemContext.OnLevelUp(levelType, newvalue, time);
+            DoTasks(TaskTrigger.LevelUp);
         }
 
         public void OnRoomPurchase(Worlds.Room room, int amount)
         {
+            _systemContext.SetTargetRoom(room);
+            _systemContext.OnPurchase(amount, Worlds.WorldContentDescription.TypeOfCurrency.Cash, mSim.SimulationTime.WorldTime);
+            DoTasks(TaskTrigger.RoomPurchased);
         }
 
         public void OnItemPurchased(Worlds.Room room, Databases.RoomTemplate.ContentSlot slot, Worlds.WorldContentDescription.TypeOfCurrency currency, int amount)
         {
+            _systemContext.OnPurchase(amount, currency, mSim.SimulationTime.WorldTime);
+            DoTasks(TaskTrigger.ItemPurchased);
         }
 
         public void OnRoomUnlocked(Worlds.Room room)
         {
+            _systemContext.OnRoomUnlocked(room, mSim.SimulationTime.WorldTime);
+            DoTasks(TaskTrigger.RoomUnlocked);
         }
 
         public void Init()
@@ -127,6 +151,8 @@ namespace Syriren.Simulation.Tasks
 
         public void OnAcceptActivity(Activities.Activity activity, DateTime time)
         {
+            _systemContext.OnActivityStart(activity, time);
+            DoTasks(TaskTrigger.ActivityStarted);
         }
 
 
