@@ -2,7 +2,7 @@
  * Sound on the shipped data (audio.xml names the silent clip silence.ogg): an activity's Audio
  * component, a GUI button press, the sound and music switches and the background music scheduler,
  * with the App set up as HouseImpl sets it up and the simulation stepped as App.Work steps it
- * (the GUI press and the game hidden and shown in the game as the host starts it).
+ * (the GUI press in the game as the host starts it).
  */
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -69,10 +69,6 @@ namespace Syriren.Tests
 				TapScreen(Centre(Element("ChooseCharacter", "MaleButton")));
 			}
 
-			// As the phone pauses and resumes the game: the view loses and gains focus.
-			public void Hide() { mActivity.PerformPause(); }
-			public void Show() { mActivity.PerformResume(); }
-
 			public void WaitUntilPlaying(AudioSample sample)
 			{
 				WaitUntil(() => AudioInterface.Instance.IsPlaying(sample), sample.Name + " to play");
@@ -90,25 +86,6 @@ namespace Syriren.Tests
 				game.TapMaleButton();
 
 				game.WaitUntilPlaying(Sample("ButtonClick"));
-			}
-		}
-
-		[Fact]
-		public void HidingTheGameStopsItsSound_ShowingItPlaysTheMusicAgain()
-		{
-			using (var game = new HostedGame())
-			{
-				mApp = game.Start();
-				game.WaitUntilPlaying(Sample("Theme"));
-				Audio.PlaySample("ButtonClick");
-
-				game.Hide();
-				Assert.False(Audio.IsPlaying(Sample("Theme")));
-				Assert.False(Audio.IsPlaying(Sample("ButtonClick")));
-
-				game.Show();
-				Assert.True(Audio.IsPlaying(Sample("Theme")));
-				Assert.False(Audio.IsPlaying(Sample("ButtonClick")));
 			}
 		}
 

@@ -48,10 +48,18 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void HidingTheGamePausesItsDrawingAndSimulation_ShowingResumesThem()
+		public void HidingTheGamePausesItsDrawingSimulationAndSound_ShowingResumesThemAndTheMusic()
 		{
 			Settle();
+			var audio = AudioInterface.Instance;
+			var theme = Sim.Database.GetAudioSampleByName("Theme");
+			var click = Sim.Database.GetAudioSampleByName("ButtonClick");
+			WaitUntil(() => audio.IsPlaying(theme), "the music to play");
+			audio.PlaySample("ButtonClick");
+
 			mActivity.PerformPause();
+			Assert.False(audio.IsPlaying(theme));
+			Assert.False(audio.IsPlaying(click));
 			Run(0.2);
 			int frames = GLStandIn.FramesPresented;
 			var time = Sim.SimulationTime.WorldTime;
@@ -60,6 +68,8 @@ namespace Syriren.Tests
 			Assert.Equal(time, Sim.SimulationTime.WorldTime);
 
 			mActivity.PerformResume();
+			Assert.True(audio.IsPlaying(theme));
+			Assert.False(audio.IsPlaying(click));
 			WaitUntil(() => GLStandIn.FramesPresented > frames && Sim.SimulationTime.WorldTime != time, "drawing and simulation");
 		}
 
@@ -169,11 +179,12 @@ namespace Syriren.Tests
 		public void TasksScreenListsTheVisibleTasksAndADependentOneOnceItsParentIsDone()
 		{
 			StartInGame();
+			Func<List<object>> listed = () => ((System.Collections.IList)Private<object>(Context<object>("Tasks"), "Tasks")).Cast<object>().ToList();
+			Func<string, object> task = name => listed().SingleOrDefault(t => Private<string>(t, "Name") == name);
 			Tap("NewHUD", "TasksButton");
-			var listed = ((System.Collections.IList)Private<object>(Context<object>("Tasks"), "Tasks")).Cast<object>();
-			Assert.Equal("Red room", Private<string>(listed.First(), "Name"));
-			Assert.DoesNotContain(listed, t => Private<string>(t, "Name") == "Rent collector #2");
-			var rent = listed.Single(t => Private<string>(t, "Name") == "Rent collector #1");
+			Assert.Equal("Red room", Private<string>(listed().First(), "Name"));
+			Assert.Null(task("Rent collector #2"));
+			var rent = task("Rent collector #1");
 			Assert.Equal("Collect $100 or more in a single rent.", Private<string>(rent, "Description"));
 			Assert.Equal("50 DOLLARS", Private<string>(rent, "RewardDescription"));
 			Assert.False(Private<bool>(rent, "Completed"));
@@ -186,9 +197,8 @@ namespace Syriren.Tests
 			Sim.HouseManager.RentalSystem.CollectRent();
 			WaitUntil(() => !Screens.Contains("DialogBox"), "the task dialog to close");
 			Tap("NewHUD", "TasksButton");
-			listed = ((System.Collections.IList)Private<object>(Context<object>("Tasks"), "Tasks")).Cast<object>();
-			Assert.True(Private<bool>(listed.Single(t => Private<string>(t, "Name") == "Rent collector #1"), "Completed"));
-			Assert.Contains(listed, t => Private<string>(t, "Name") == "Rent collector #2");
+			Assert.True(Private<bool>(task("Rent collector #1"), "Completed"));
+			Assert.NotNull(task("Rent collector #2"));
 		}
 
 		[Fact]
