@@ -70,14 +70,14 @@ namespace Syriren.Tests
 			Assert.True(RunUntil(() => Scheduler.GetCurrentActivity() != null && Scheduler.GetCurrentActivity().Name == "Idle"));
 		}
 
-		// Taps the living room's sofa while the character idles at the room's far end, clear of the sofa.
+		// Taps the living room's sofa while the character idles at the room's other end, clear of the sofa.
 		void TapSofa()
 		{
 			RunIdle();
-			Sim.Character.CurrentLocation = LivingRoom.GetCell(7, 0);
-			Sim.Character.Location = new Vector2(LivingRoom.LocationX + 7 - 3, LivingRoom.Floor.WorldHeight - 1);
+			Sim.Character.CurrentLocation = LivingRoom.GetCell(1, 0);
+			Sim.Character.Location = new Vector2(LivingRoom.LocationX + 1 - 3, LivingRoom.Floor.WorldHeight - 1);
 			Sim.Update(0.1);
-			Tap(new Vector2(LivingRoom.LocationX + 2.6f, LivingRoom.Floor.WorldHeight + 1.1f));
+			Tap(new Vector2(LivingRoom.LocationX + 4.1f, LivingRoom.Floor.WorldHeight + 1.1f));
 		}
 
 		Activity StartRelax(Activity.ActivityClassType nrg)
@@ -193,7 +193,7 @@ namespace Syriren.Tests
 			Assert.True(relax.IsInterruptable());
 
 			relax.Interrupt();
-			Sim.Character.CurrentLocation = LivingRoom.GetCell(7, 3);
+			Sim.Character.CurrentLocation = LivingRoom.GetCell(0, 3);
 			relax.Resume();
 
 			Assert.True(RunUntil(() => Sim.Character.CurrentLocation == atSofa && CharacterState == "Use", 30));
@@ -219,7 +219,7 @@ namespace Syriren.Tests
 			Sim.CurrentGameData.Save();
 			Assert.Equal("Relax", Sim.CurrentGameData.CharActivity.Desc.Name);
 			Assert.Equal(LivingRoom.Name, Sim.CurrentGameData.CharActivity.CharacterStartCell.Room);
-			Assert.Equal(7, Sim.CurrentGameData.CharActivity.CharacterStartCell.X);
+			Assert.Equal(1, Sim.CurrentGameData.CharActivity.CharacterStartCell.X);
 		}
 
 		[Fact]

@@ -298,23 +298,15 @@ namespace Syriren.Tests
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
-		// Scrolls the view until part of the world rectangle lies below the HUD, and taps there.
+		// Taps the part of the world rectangle that the game's view (never scrolled) shows below the HUD.
 		void TapWorld(Vector2 min, Vector2 max)
 		{
-			foreach (float offset in new[] { 0.5f, 0f, 1f })
-			{
-				App.SetWallPaperOffset(offset);
-				var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
-				var margin = Vector2.Min(new Vector2(0.1f), (max - min) / 2);
-				var p = Vector2.Transform(Vector2.Clamp(aim, min + margin, max - margin), App.Camera.WorldToScreen);
-				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800)
-				{
-					TapScreen(p);
-					Settle();
-					return;
-				}
-			}
-			Assert.Fail("no view shows " + min + " - " + max);
+			var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
+			var margin = Vector2.Min(new Vector2(0.1f), (max - min) / 2);
+			var p = Vector2.Transform(Vector2.Clamp(aim, min + margin, max - margin), App.Camera.WorldToScreen);
+			Assert.True(p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800, "the view does not show " + min + " - " + max);
+			TapScreen(p);
+			Settle();
 		}
 
 		[Fact]
@@ -326,11 +318,11 @@ namespace Syriren.Tests
 			var open = rooms.First(r => !r.CurrentState.Locked);
 			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
 			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { open, RoomTemplate.ContentSlot.Furniture1 });
-			// The character, in front of content, takes the tap: it idles at the open room's first cell, clear of the sofa.
+			// The character, in front of content, takes the tap: it idles at the cell left of the sofa.
 			Sim.GetCharacterScheduler().ScheduleActivity("Idle", Syriren.Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.Automatic, true, Syriren.Simulation.Activities.Activity.ActivityClassType.NotApplicable);
 			Run(0.5);
-			Sim.Character.CurrentLocation = open.GetCell(0, 0);
-			Sim.Character.Location = new Vector2(open.LocationX - 3, open.Floor.WorldHeight - 1);
+			Sim.Character.CurrentLocation = open.GetCell(2, 0);
+			Sim.Character.Location = new Vector2(open.LocationX + 2 - 3, open.Floor.WorldHeight - 1);
 			Run(0.2);
 			TapWorld(sofa[0], sofa[1]);
 			Assert.Equal("StartActivity", Screens.Last());

@@ -61,7 +61,7 @@ namespace Syriren.Tests
 			Database db = StartSimulator().Database;
 
 			Assert.Equal(10f, db.SimulatorTweaks.EnergyChangePerHour);
-			Assert.Equal(new Vector2(16, 12), db.WorldProperties.WorldDimensions);
+			Assert.Equal(new Vector2(10, 12), db.WorldProperties.WorldDimensions);
 			Assert.NotNull(db.GetContentByName("Character"));
 			Assert.NotNull(db.GetContentByName("FemaleCharacter").GetState("Idle"));
 			Assert.Equal(new[] { "Floor1Room1", "Floor1Room2" }, db.GetRoomNameList(false).Cast<string>());
@@ -83,7 +83,7 @@ namespace Syriren.Tests
 
 			Assert.False(living.CurrentState.Locked);
 			Assert.True(bedroom.CurrentState.Locked);
-			Assert.Equal(8, bedroom.LocationX);
+			Assert.Equal(5, bedroom.LocationX);
 			Assert.Equal("wallpaper_plain", Slot(living, ContentSlot.Wallpaper).SlotInstance.ContentType);
 			Assert.Equal("sofa_basic", living.GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
 			int occupied = new[] { living, bedroom }.Sum(r => r.CurrentState.SlotStates.Count(ss => ss.SlotOccupancy.type == OccupancyType.Occupied));
@@ -92,7 +92,7 @@ namespace Syriren.Tests
 			Assert.Same(living, sim.Character.CurrentLocation.ParentRoom);
 
 			// the character can walk from one room into the other through the door
-			Path path = new PathPlanner().GeneratePath(sim.World, living.GetCell(0, 3), bedroom.GetCell(7, 3));
+			Path path = new PathPlanner().GeneratePath(sim.World, living.GetCell(0, 3), bedroom.GetCell(4, 3));
 			Assert.Equal(Path.State.GenerationSucceeded, path.CurrentState);
 		}
 
@@ -104,13 +104,13 @@ namespace Syriren.Tests
 			layout = layout.Replace("</Floors>", "<Floor><Name>Upper</Name><WorldHeight>6</WorldHeight><Rooms><RoomDesc><Name>Floor2Room1</Name>"
 				+ "<RoomTemplate>Basic</RoomTemplate><Width>8</Width></RoomDesc></Rooms></Floor></Floors>")
 				.Replace("<Staircases />", "<Staircases><Staircase><LowerFloorName>Floor1Room1</LowerFloorName><UpperFloorName>Floor2Room1</UpperFloorName>"
-				+ "<LowerCellX>7</LowerCellX><UpperCellX>0</UpperCellX></Staircase></Staircases>");
+				+ "<LowerCellX>4</LowerCellX><UpperCellX>0</UpperCellX></Staircase></Staircases>");
 			File.WriteAllText(System.IO.Path.Combine(assets, "layout.xml"), layout);
 
 			Simulator sim = StartSimulator(null, assets);
 			Room upper = sim.World.FindRoom("Floor2Room1");
 			Assert.Equal(6, upper.LocationY);
-			Path path = new PathPlanner().GeneratePath(sim.World, sim.World.FindRoom("Floor1Room2").GetCell(7, 3), upper.GetCell(7, 3));
+			Path path = new PathPlanner().GeneratePath(sim.World, sim.World.FindRoom("Floor1Room2").GetCell(4, 3), upper.GetCell(7, 3));
 			Assert.Equal(Path.State.GenerationSucceeded, path.CurrentState);
 			Assert.Contains(path.Cells, c => c.Neighbours.Any(n => n.Connection != null && n.Connection.ConnectionType == RoomConnection.Type.Staircase));
 		}

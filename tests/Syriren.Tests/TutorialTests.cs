@@ -38,30 +38,26 @@ namespace Syriren.Tests
 
 		TutorialBase Stage { get { return TutorialManager.Instance.CurrentStage; } }
 
-		// Scrolls the view until a place of the world rectangle lies between the HUD's bars and beside
-		// the character (a tap on him goes to him), and taps it there.
+		// Taps, in the view as the game shows it (never scrolled), a place of the world rectangle that
+		// lies well below the HUD's bar and beside the character (a tap on him goes to him).
 		void TapWorld(Vector2 from, Vector2 to)
 		{
 			Settle(null);
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			foreach (float offset in new[] { 0.5f, 0f, 1f })
+			for (int i = 0; i < 25; i++)
 			{
-				App.SetWallPaperOffset(offset);
-				for (int i = 0; i < 25; i++)
+				var world = from + (to - from) * new Vector2(0.1f + (i % 5) * 0.2f, 0.1f + (i / 5) * 0.2f);
+				if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
+					continue;
+				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
+				if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
 				{
-					var world = from + (to - from) * new Vector2(0.1f + (i % 5) * 0.2f, 0.1f + (i / 5) * 0.2f);
-					if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
-						continue;
-					var p = Vector2.Transform(world, App.Camera.WorldToScreen);
-					if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
-					{
-						TapScreen(p);
-						Settle();
-						return;
-					}
+					TapScreen(p);
+					Settle();
+					return;
 				}
 			}
-			Assert.Fail("no view shows " + from + " to " + to);
+			Assert.Fail("the view does not show " + from + " to " + to);
 		}
 
 		Room Room(bool locked)
