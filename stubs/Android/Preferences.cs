@@ -1,7 +1,6 @@
 // Stand-in for Android.Preferences: a PreferenceActivity whose preference screen (an XML resource) gives
 // Preference objects by key; setting a ListPreference's Value or a CheckBoxPreference's Checked stores
-// it in the screen's SharedPreferences, as the settings screen does when the user picks a value; with no
-// stored value a preference reads the screen's android:defaultValue.
+// it in the screen's SharedPreferences, as the settings screen does when the user picks a value.
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Android.App;
@@ -14,15 +13,13 @@ namespace Android.Preferences
 		internal PreferenceManager Manager;
 
 		public string Key { get; internal set; }
-
-		internal string DefaultValue;
 	}
 
 	public class ListPreference : Preference
 	{
 		public string Value
 		{
-			get { return Manager.SharedPreferences.GetString(Key, DefaultValue); }
+			get { return Manager.SharedPreferences.GetString(Key, null); }
 			set { Manager.SharedPreferences.Edit().PutString(Key, value).Commit(); }
 		}
 	}
@@ -31,7 +28,7 @@ namespace Android.Preferences
 	{
 		public bool Checked
 		{
-			get { return Manager.SharedPreferences.GetBoolean(Key, DefaultValue == "true"); }
+			get { return Manager.SharedPreferences.GetBoolean(Key, false); }
 			set { Manager.SharedPreferences.Edit().PutBoolean(Key, value).Commit(); }
 		}
 	}
@@ -78,7 +75,6 @@ namespace Android.Preferences
 				Preference p = e.Name.LocalName == "ListPreference" ? new ListPreference()
 					: e.Name.LocalName == "CheckBoxPreference" ? (Preference)new CheckBoxPreference() : new Preference();
 				p.Key = key;
-				p.DefaultValue = (string)e.Attribute(AndroidNs + "defaultValue");
 				p.Manager = PreferenceManager;
 				PreferenceManager.Preferences[key] = p;
 			}

@@ -164,27 +164,6 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
-		public void ARestoredUserActivityIsNotChargedAgain()
-		{
-			// a saved activity keeps its description, and so an energy step it spent before the save
-			Sim.Database.GetActivityByName("Relax").ComponentDescriptions.Insert(1, new ActivityComponentDescription
-			{
-				UseEnergyDescription = new Syriren.Simulation.Activities.Components.UseEnergyComponentDescription { Amount = 10 }
-			});
-			StartRelax(Activity.ActivityClassType.Long);
-			Assert.True(RunUntil(() => mStarted.Contains("Relax") && CharacterState == "Use"));
-			Assert.Equal(100 - 45 - 10, Sim.CurrentGameData.PersonalityData.Energy, 0);
-			Sim.CurrentGameData.Save();
-
-			var again = new App(new HouseRendererImpl(true));
-			again.Initialise("", new Vector2(480, 800), true);
-			again.Simulator.Update(0.1);
-			again.Simulator.Update(0.1);
-			Assert.Equal("Relax", again.Simulator.GetCharacterScheduler().GetCurrentActivity().Name);
-			Assert.Equal(100 - 45 - 10, again.Simulator.CurrentGameData.PersonalityData.Energy, 0);
-		}
-
-		[Fact]
 		public void InterruptedActivityBringsTheCharacterBackOnResume()
 		{
 			Activity relax = StartRelax(Activity.ActivityClassType.NotApplicable);

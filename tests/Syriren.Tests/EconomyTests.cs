@@ -7,6 +7,8 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
+using Android.OS;
+using Android.Views;
 using Microsoft.Xna.Framework;
 using MonoAndroidApplication1.House;
 using Syriren.GUI.States;
@@ -106,18 +108,29 @@ namespace Syriren.Tests
 			TapItem("BrowseCategories", "Category", ContentCategory.Items_LivingRoom);
 			Assert.Equal(new[] { "BrowseContent" }, Screens);
 			Assert.True(Private<bool>(Item("BrowseContent", "Content", Sim.Database.GetContentByName("table_fancy")), "Locked"));
+			// its row, the fifth, lies below the list: the list is dragged up to show it
+			long down = SystemClock.UptimeMillis();
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, 240, 700, 0));
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Move, 240, 600, 0));
+			Run(0.3);
+			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 400, MotionEventActions.Up, 240, 600, 0));
 			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("table_fancy"));
 			Assert.Equal(new[] { "BrowseContent" }, Screens);
 
-			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("table_basic"));
+			// at level 2 it is bought with coins, which completes "Insert coin": its box shows over the game
+			Sim.CurrentGameData.PersonalityData.CharacterLevel = 2;
+			Finance.NumCoins = 5;
+			TapItem("BrowseContent", "Content", Sim.Database.GetContentByName("table_fancy"));
 			Assert.Equal(new[] { "GenericBack" }, Screens);
 			TapSlot(UnlockedRoom, RoomTemplate.ContentSlot.ContentSlot1);
 
-			Assert.Equal(new[] { "NewHUD" }, Screens);
-			Assert.Equal(900, Finance.NumDollars);
+			Assert.Equal(new[] { "NewHUD", "DialogBox" }, Screens);
+			Assert.Equal("Insert coin", Shown<string>("DialogBox", "Body"));
+			Assert.Equal(0, Finance.NumCoins);
+			Assert.Equal(1000, Finance.NumDollars);
 			var slot = UnlockedRoom.CurrentState.SlotStates[(int)RoomTemplate.ContentSlot.ContentSlot1].SlotOccupancy;
 			Assert.Equal(OccupancyType.AwaitingDelivery, slot.type);
-			Assert.Equal("table_basic", slot.PendingContent);
+			Assert.Equal("table_fancy", slot.PendingContent);
 		}
 
 		[Fact]

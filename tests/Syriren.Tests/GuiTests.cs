@@ -199,6 +199,9 @@ namespace Syriren.Tests
 			Tap("NewHUD", "TasksButton");
 			Assert.True(Private<bool>(task("Rent collector #1"), "Completed"));
 			Assert.NotNull(task("Rent collector #2"));
+			// reopened, a task without a description shows none, not the text its row showed before
+			texts = GuiUtils.FindAllElementsOfType<TextBlock>(Root("Tasks")).Select(t => t.Text).ToList();
+			Assert.Equal("", texts[texts.IndexOf("Reach level 2 experience") + 1]);
 		}
 
 		[Fact]

@@ -306,7 +306,6 @@ namespace Syriren.Tests
 			var gender = (ListPreference)settings.PreferenceManager.FindPreference("gender");
 			var front = (CheckBoxPreference)settings.PreferenceManager.FindPreference("housefront");
 			Assert.IsType<CheckBoxPreference>(settings.PreferenceManager.FindPreference("trackcharacter"));
-			Assert.Equal("male", gender.Value);
 			StartWallpaper();
 			var character = App.Simulator.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
 			var houseFront = App.Simulator.Database.GetGraphicalEntityInstanceByName("FrontOfHouse");

@@ -902,7 +902,6 @@ namespace Syriren.GUI.States
                     }
                     break;
             }
-            HouseManager.Simulator.TaskSystem.OnItemPurchased(SelectedRoom, SelectedSlot, SelectedContent.CurrencyType, SelectedContent.Cost);
 
             // We're going to replace a content item, so store the existing one away.
             if (contentTypeToStore != null)
@@ -915,6 +914,7 @@ namespace Syriren.GUI.States
                                    * 60, doSquishAnim);
 
             base.GuiManager.MoveToState(this, "Game");
+            HouseManager.Simulator.TaskSystem.OnItemPurchased(SelectedRoom, SelectedSlot, SelectedContent.CurrencyType, SelectedContent.Cost);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Syriren.GUI.States
                 DC.Tasks.Add(new TaskDataContext()
                 {
                     Name = td.Title,
-                    Description = td.Description,
+                    Description = td.Description ?? "",
                     Completed = tasks.IsTaskComplete(td.Title),
                     RewardDescription = td.RewardQuantity + (coins ? " COINS" : " DOLLARS"),
                     RewardIsCoins = coins,

@@ -717,11 +717,6 @@ namespace Syriren.Simulation.Activities
         protected bool EarnDuringCatchup { get; set; }
 
         protected bool CatchingUp { get; set; }
-
-        /// <summary>
-        /// True while a restored activity replays the time it had already run before it was saved.
-        /// </summary>
-        internal bool ReplayingSavedTime { get { return CatchingUp && !EarnDuringCatchup; } }
         public bool HasBeenSkipped { get; set; }
     }
 }

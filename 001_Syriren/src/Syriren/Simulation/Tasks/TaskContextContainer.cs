@@ -51,7 +51,7 @@ namespace Syriren.Simulation.Tasks
     /// Records kept in the order they were added, each with its date.
     /// </summary>
     [Serializable]
-    public class DateList<T> where T : new()
+    public class DateList<T>
     {
         public List<DateRecord<T>> Records { get; set; }
 
@@ -65,12 +65,9 @@ namespace Syriren.Simulation.Tasks
             Records.Add(new DateRecord<T>() { Date = date, Record = record });
         }
 
-        /// <summary>
-        /// A new, empty T when nothing was added, so a condition can read it on a new game.
-        /// </summary>
         public T GetLastRecord()
         {
-            return Records.Count > 0 ? Records[Records.Count - 1].Record : new T();
+            return Records[Records.Count - 1].Record;
         }
 
         public IEnumerable<T> GetRecords()

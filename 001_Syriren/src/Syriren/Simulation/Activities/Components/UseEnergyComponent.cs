@@ -112,13 +112,9 @@ namespace Syriren.Simulation.Activities.Components
         /// Use energy and then return.
         /// </summary>
         /// <param name="context">Context.</param>
-        /// <returns>Finished if have sufficient energy or it was spent before the save, Abort if not.</returns>
+        /// <returns>Finished if have sufficient energy, Abort if not.</returns>
         public ActivityResult Update(ComponentContext context)
         {
-            if (context.CurrentActivity.ReplayingSavedTime)
-            {
-                return ActivityResult.Finished;
-            }
             if (context.Simulator.Character.Personality.SpendEnergy(Description.UseEnergyDescription.Amount, true))
             {
                 return ActivityResult.Finished;
