@@ -74,10 +74,10 @@ namespace Syriren.Tests
 		void TapSofa()
 		{
 			RunIdle();
-			Sim.Character.CurrentLocation = LivingRoom.GetCell(1, 0);
-			Sim.Character.Location = new Vector2(LivingRoom.LocationX + 1 - 3, LivingRoom.Floor.WorldHeight - 1);
+			Sim.Character.CurrentLocation = LivingRoom.GetCell(4, 0);
+			Sim.Character.Location = new Vector2(LivingRoom.LocationX + 4 - 3, LivingRoom.Floor.WorldHeight - 1);
 			Sim.Update(0.1);
-			Tap(new Vector2(LivingRoom.LocationX + 4.1f, LivingRoom.Floor.WorldHeight + 1.1f));
+			Tap(new Vector2(LivingRoom.LocationX + 1.6f, LivingRoom.Floor.WorldHeight + 1.1f));
 		}
 
 		Activity StartRelax(Activity.ActivityClassType nrg)
@@ -172,7 +172,7 @@ namespace Syriren.Tests
 			Assert.True(relax.IsInterruptable());
 
 			relax.Interrupt();
-			Sim.Character.CurrentLocation = LivingRoom.GetCell(0, 3);
+			Sim.Character.CurrentLocation = LivingRoom.GetCell(4, 3);
 			relax.Resume();
 
 			Assert.True(RunUntil(() => Sim.Character.CurrentLocation == atSofa && CharacterState == "Use", 30));
@@ -198,7 +198,7 @@ namespace Syriren.Tests
 			Sim.CurrentGameData.Save();
 			Assert.Equal("Relax", Sim.CurrentGameData.CharActivity.Desc.Name);
 			Assert.Equal(LivingRoom.Name, Sim.CurrentGameData.CharActivity.CharacterStartCell.Room);
-			Assert.Equal(1, Sim.CurrentGameData.CharActivity.CharacterStartCell.X);
+			Assert.Equal(4, Sim.CurrentGameData.CharActivity.CharacterStartCell.X);
 		}
 
 		[Fact]

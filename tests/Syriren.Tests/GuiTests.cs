@@ -321,11 +321,11 @@ namespace Syriren.Tests
 			var open = rooms.First(r => !r.CurrentState.Locked);
 			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
 			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { open, RoomTemplate.ContentSlot.Furniture1 });
-			// The character, in front of content, takes the tap: it idles at the cell left of the sofa.
+			// The character, in front of content, takes the tap: it idles at the open room's far end, clear of the sofa.
 			Sim.GetCharacterScheduler().ScheduleActivity("Idle", Syriren.Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.Automatic, true, Syriren.Simulation.Activities.Activity.ActivityClassType.NotApplicable);
 			Run(0.5);
-			Sim.Character.CurrentLocation = open.GetCell(2, 0);
-			Sim.Character.Location = new Vector2(open.LocationX + 2 - 3, open.Floor.WorldHeight - 1);
+			Sim.Character.CurrentLocation = open.GetCell(4, 0);
+			Sim.Character.Location = new Vector2(open.LocationX + 4 - 3, open.Floor.WorldHeight - 1);
 			Run(0.2);
 			TapWorld(sofa[0], sofa[1]);
 			Assert.Equal("StartActivity", Screens.Last());

@@ -151,9 +151,6 @@ namespace Syriren.Tests
 		public void FrameDrawsOneQuadPerSpriteInViewAndBindsEachTextureOncePerBatch()
 		{
 			StartHouse();
-			// At the left end the view leaves out the far end of the house.
-			mHouse.SetWallpaperOffset(0f);
-			RunSim();
 			var frame = DrawFrame();
 
 			// Only the world camera culls; each list starts its own batches.

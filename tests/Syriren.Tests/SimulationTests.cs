@@ -61,7 +61,7 @@ namespace Syriren.Tests
 			Database db = StartSimulator().Database;
 
 			Assert.Equal(10f, db.SimulatorTweaks.EnergyChangePerHour);
-			Assert.Equal(new Vector2(10, 12), db.WorldProperties.WorldDimensions);
+			Assert.Equal(new Vector2(14, 12), db.WorldProperties.WorldDimensions);
 			Assert.NotNull(db.GetContentByName("Character"));
 			Assert.NotNull(db.GetContentByName("FemaleCharacter").GetState("Idle"));
 			Assert.Equal(new[] { "Floor1Room1", "Floor1Room2" }, db.GetRoomNameList(false).Cast<string>());
@@ -83,7 +83,7 @@ namespace Syriren.Tests
 
 			Assert.False(living.CurrentState.Locked);
 			Assert.True(bedroom.CurrentState.Locked);
-			Assert.Equal(5, bedroom.LocationX);
+			Assert.Equal(9, bedroom.LocationX);
 			Assert.Equal("wallpaper_plain", Slot(living, ContentSlot.Wallpaper).SlotInstance.ContentType);
 			Assert.Equal("sofa_basic", living.GetContent(ContentSlot.ContentSlot0).InstanceDesc.ContentType);
 			int occupied = new[] { living, bedroom }.Sum(r => r.CurrentState.SlotStates.Count(ss => ss.SlotOccupancy.type == OccupancyType.Occupied));

@@ -50,7 +50,7 @@ namespace Syriren.Tests
 				if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
 					continue;
 				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
-				if (p.X > 0 && p.X < 380 && p.Y > 200 && p.Y < 700)
+				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 700)
 				{
 					TapScreen(p);
 					Settle();
