@@ -167,17 +167,25 @@ namespace Syriren.Tests
 		public void Wallpaper_HiddenPausesSimulationAndDrawing_ShownResumesThem()
 		{
 			var engine = StartWallpaper();
+			var glThread = Field<GLThread>(AndroidUtils.GetCurrentView(), "mGLThread");
 
 			engine.OnVisibilityChanged(false);
 			Run(0.2);
+			Assert.True(RunUntil(() => !Field<bool>(glThread, "mHaveEgl")));
 			int frames = GLStandIn.FramesPresented;
 			var time = App.Simulator.SimulationTime.WorldTime;
 			Run(1);
 			Assert.Equal(frames, GLStandIn.FramesPresented);
 			Assert.Equal(time, App.Simulator.SimulationTime.WorldTime);
 
-			engine.OnVisibilityChanged(true);
-			Assert.True(RunUntil(() => GLStandIn.FramesPresented > frames + 5 && time != App.Simulator.SimulationTime.WorldTime));
+			// Shown with an event queued before the GL thread wakes: the event runs and the surface is still made again.
+			bool ran = false;
+			lock (Field<object>(glThread, "sGLThreadManager"))
+			{
+				engine.OnVisibilityChanged(true);
+				engine.queueEvent(new Java.Lang.Runnable(() => ran = true));
+			}
+			Assert.True(RunUntil(() => ran && GLStandIn.FramesPresented > frames + 5 && time != App.Simulator.SimulationTime.WorldTime));
 		}
 
 		[Fact]
@@ -203,6 +211,7 @@ namespace Syriren.Tests
 			mService.OnDestroy();
 			mService = null;
 			Assert.False(glThread.IsAlive);
+			Assert.Null(typeof(EglHelper).GetField("mEglContext", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 			Assert.Null(AndroidUtils.GetCurrentView());
 		}
 

@@ -86,6 +86,7 @@ namespace MonoAndroidApplication1
 			Utils.Log("Cleanup\n");
 			((IDisposable)this.mRenderer).Dispose();
 			stopEglLocked();
+			mEglHelper.finish();
 		}
 
 		public override void Run()
@@ -134,14 +135,15 @@ namespace MonoAndroidApplication1
 			IGL10 gl = null;
 			bool tellRendererSurfaceCreated = true;
 			bool tellRendererSurfaceChanged = true;
+			// Declared outside both loops so it survives Wait calls inside the inner loop and a pass
+			// that only runs queued events; it is cleared once the new surface is made.
+			bool needStart = false;
 			while (!isDone())
 			{
-				// Per-pass results copied out of the lock; needStart is declared out here so it
-				// survives Wait calls inside the inner loop.
+				// Per-pass results copied out of the lock.
 				int w = 0;
 				int h = 0;
 				bool changed = false;
-				bool needStart = false;
 				bool eventsWaiting = false;
 
 				lock (sGLThreadManager)
@@ -152,7 +154,7 @@ namespace MonoAndroidApplication1
 						// Pause/unpause the eglContext as necessary
 						if (mPaused)
 						{
-							// While paused the surface is destroyed on every pass, and nothing can
+							// While paused EGL is stopped and not started again, and nothing can
 							// render because the render branch requires !mPaused.
 							stopEglLocked();
 						}
@@ -170,7 +172,7 @@ namespace MonoAndroidApplication1
 							}
 						}
 						// We have no egl so wait for the next doTurn
-						else if (!mHaveEgl)
+						else if (!mHaveEgl && !mPaused)
 						{
 							Utils.Log ("GLThread - !mHaveEgl");
 							// Succeeds when no thread owns EGL or this thread already does; on
@@ -254,6 +256,7 @@ namespace MonoAndroidApplication1
 					Utils.Log("GLThread - needstart");
 					tellRendererSurfaceCreated = true;
 					changed = true;
+					needStart = false;
 				}
 				if (changed)
 				{

@@ -58,9 +58,15 @@ namespace MonoAndroidApplication1
         {
             var marketIntent = new Intent(Intent.ActionView);
             // A market URI needs an installed app that handles it; if there is none, StartActivity
-            // throws ActivityNotFoundException.
+            // throws ActivityNotFoundException and the button does nothing.
             marketIntent.SetData(Android.Net.Uri.Parse("market://search?q=pub:Solronia+Games+Ltd"));
-            this.StartActivity(marketIntent);
+            try
+            {
+                this.StartActivity(marketIntent);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
     }
 }

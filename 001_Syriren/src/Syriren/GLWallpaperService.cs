@@ -699,7 +699,8 @@ namespace Syriren
 
 		/// <summary>
 		/// Destroys the static context, which every helper shares, and terminates this helper's
-		/// display; both fields are nulled so a later start creates them again.
+		/// display; both fields and the display's config are nulled so a later start creates and
+		/// initialises them again.
 		/// </summary>
 		public void finish() {
 			Utils.Log("EglHelper - finish.\n");
@@ -710,6 +711,7 @@ namespace Syriren
 		    if (mEglDisplay != null) {
 		        mEgl.EglTerminate(mEglDisplay);
 		        mEglDisplay = null;
+		        mEglConfig = null;
 		    }
 		}
 		

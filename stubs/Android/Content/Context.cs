@@ -77,6 +77,10 @@ namespace Android.Content
 		}
 	}
 
+	public class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+	}
+
 	public class Intent : Java.Lang.Object
 	{
 		public const string ActionSetWallpaper = "android.intent.action.SET_WALLPAPER";

@@ -52,6 +52,7 @@ namespace MonoAndroidApplication1.Wallpaper
 
         internal void Init(float start, float end, float starttime, float endtime, Action<float> OnUpdateFunc)
         {
+            KillOldScroller();
             Position = start;
             Start = start;
             End = end;
@@ -61,7 +62,6 @@ namespace MonoAndroidApplication1.Wallpaper
 
             UpdateFunc = OnUpdateFunc;
             
-            KillOldScroller();
             InitScroller();
         }
 

@@ -246,6 +246,7 @@ namespace MonoAndroidApplication1.Renderer.Android
             
             GL.DisableClientState((All)EnableCap.TextureCoordArray);
             GL.DisableClientState((All)EnableCap.VertexArray);
+            GL.DisableClientState((All)EnableCap.ColorArray);
             
 			GL.Disable((All)EnableCap.ColorMaterial);
             GL.Disable((All)EnableCap.Texture2D);
