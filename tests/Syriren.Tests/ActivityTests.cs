@@ -11,6 +11,7 @@ using MonoAndroidApplication1.Renderer.Android;
 using Syriren.OSSpecific;
 using Syriren.Simulation;
 using Syriren.Simulation.Activities;
+using Syriren.Simulation.Activities.Components;
 using Syriren.Simulation.Activities.Scheduling;
 using Syriren.Simulation.Characters;
 using Syriren.Simulation.Databases;
@@ -117,7 +118,7 @@ namespace Syriren.Tests
 			}, 3000));
 			Assert.Equal(Trigger.Automatic, Scheduler.CurrentActivityTrigger);
 			Assert.Equal("Idle", CharacterState);
-			Assert.NotEqual("InUse", used.InstanceDesc.ContentState);
+			Assert.Equal("Idle", used.InstanceDesc.ContentState);
 		}
 
 		[Fact]
@@ -136,6 +137,38 @@ namespace Syriren.Tests
 			Assert.True(RunUntil(() => idle.Complete, 2));
 			Assert.Equal("Idle", CharacterState);
 			Assert.True(RunUntil(() => CharacterState == "Wave", 3));
+		}
+
+		static ActivityDescription Describe(params ActivityComponentDescription[] components)
+		{
+			return new ActivityDescription { Name = "Described", ComponentDescriptions = components.ToList() };
+		}
+
+		[Fact]
+		public void AbortIfAndJumpIfCompareAVariableOfAnyTypeByItsValue()
+		{
+			Sim.GlobalVariables["TravelDir"] = TravelDirection.None;
+			Activity walk = Scheduler.CreateActivity(Describe(
+				new ActivityComponentDescription { AbortIfDescription = new AbortIfComponentDescription { ComparisonType = AbortIfComponentDescription.Comparison.EqualTo, VariableName = "TravelDir", ComparisonValue = "Left" } },
+				new ActivityComponentDescription { JumpIfDescription = new JumpIfComponentDescription { ComparisonType = JumpIfComponentDescription.JumpIfComparison.EqualTo, VariableName = "TravelDir", ComparisonValue = "None", DestinationLabel = "Walk" } },
+				new ActivityComponentDescription { SetStateDescription = new SetStateComponentDescription { Target = "Character", State = "Wave" } },
+				new ActivityComponentDescription { LabelDescription = new LabelComponentDescription { Name = "Walk" } },
+				// no direction to turn to: the state keeps its name
+				new ActivityComponentDescription { SetStateDescription = new SetStateComponentDescription { Target = "Character", State = "WalkRight" } },
+				new ActivityComponentDescription { WaitDescription = new WaitComponentDescription { MinimumSeconds = 5, MaximumSeconds = 5 } }));
+			Scheduler.ScheduleActivity(walk, Trigger.Automatic, true);
+			Assert.True(RunUntil(() => CharacterState == "WalkRight"));
+		}
+
+		[Fact]
+		public void InteractAndTravelWithoutTheirItemEndTheActivity()
+		{
+			// no select-item sets "sofa": the interaction is skipped and the travel aborts
+			Activity loose = Scheduler.CreateActivity(Describe(
+				new ActivityComponentDescription { InteractDescription = new InteractComponentDescription { With = "sofa", UsingCharacter = "Use" } },
+				new ActivityComponentDescription { TravelDescription = new TravelComponentDescription { Destination = "sofa" } }));
+			Scheduler.ScheduleActivity(loose, Trigger.Automatic, true);
+			Assert.True(RunUntil(() => loose.Complete));
 		}
 
 		[Fact]
@@ -183,6 +216,7 @@ namespace Syriren.Tests
 		public void TappingTheCharacterDuringAnActivityThatCannotBeInterruptedSchedulesNothing()
 		{
 			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			RunIdle(); // nothing left queued ahead of LevelUp
 			Scheduler.ScheduleActivity("LevelUp", Trigger.User, true, Activity.ActivityClassType.NotApplicable);
 			Assert.True(RunUntil(() => CharacterState == "Dance", 30));
 			Tap(character.RuntimeLocation + character.Size * 0.5f);
@@ -246,6 +280,10 @@ namespace Syriren.Tests
 		{
 			Assert.NotNull(Create("Relax"));
 			Assert.Null(Create("Study"));
+
+			// the tapped content may be the target of an activity's later select-item
+			Sim.Database.GetActivityByName("Relax").ComponentDescriptions.Insert(0, new ActivityComponentDescription { SelectItemDescription = new SelectItemComponentDescription { Name = "wall", Target = "wallpaper" } });
+			Assert.Equal(HouseManager.UserActionResult.Success, Sim.HouseManager.TestForUserActivity(LivingRoom, RoomTemplate.ContentSlot.Furniture1).Result);
 		}
 
 		[Fact]

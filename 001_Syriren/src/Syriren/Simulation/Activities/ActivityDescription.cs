@@ -97,8 +97,7 @@ namespace Syriren.Simulation.Activities
         {
             foreach (ActivityComponentDescription component in this.ComponentDescriptions)
             {
-                // Only the first component that has a select-item description is compared. If its
-                // Target differs, null is returned without checking later components.
+                // Each select-item description is compared in turn; null when none matches.
                 if (component.SelectItemDescription != null)
                 {
                     if (component.SelectItemDescription.Target == target)
@@ -107,7 +106,7 @@ namespace Syriren.Simulation.Activities
                     }
                     else
                     {
-                        return null;
+                        continue;
                     }
                 }
             }

@@ -91,7 +91,7 @@ namespace Syriren.Simulation.Activities.Components
                 case AbortIfComponentDescription.Comparison.EqualTo:
                     {                        
                         if (context.Variables.ContainsKey(variableName) &&
-                            (string)context.Variables[variableName] == compval)
+                            Convert.ToString(context.Variables[variableName]) == compval)
                         {
                             return ActivityResult.Abort;
                         }
@@ -101,7 +101,7 @@ namespace Syriren.Simulation.Activities.Components
                 case AbortIfComponentDescription.Comparison.NotEqualTo:
                     {                        
                         if (context.Variables.ContainsKey(variableName) &&
-                            (string)context.Variables[variableName] != compval)
+                            Convert.ToString(context.Variables[variableName]) != compval)
                         {
                             return ActivityResult.Abort;
                         }

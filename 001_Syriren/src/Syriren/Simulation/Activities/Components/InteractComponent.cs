@@ -134,7 +134,10 @@ namespace Syriren.Simulation.Activities.Components
 
         public void Begin(ComponentContext context)
         {
-            this.SetTargetContentState(UsingContent, context);
+            if (With != null)
+            {
+                this.SetTargetContentState(UsingContent, context);
+            }
 
             context.Simulator.Character.CharacterInstance.ContentState = UsingCharacter;
 
@@ -239,14 +242,14 @@ namespace Syriren.Simulation.Activities.Components
         /// <param name="context"></param>
         private void RestorePreviousContentState(ComponentContext context)
         {
-            // The character's state is cleared first. The item's instance state must be cleared
+            // The character's state is cleared first. The item's instance state must be set back
             // after the scene restore, because SetTargetContentState always writes UsingContent
             // into it.
             context.Simulator.Character.CharacterInstance.ContentState = null;
             if (With != null)
             {
                 this.SetTargetContentState(ContentOriginalState, context);
-                With.InstanceDesc.ContentState = null;
+                With.InstanceDesc.ContentState = ContentOriginalState;
             }
         }
 
@@ -276,6 +279,10 @@ namespace Syriren.Simulation.Activities.Components
         {
             // Returns true for anything sharing the item's first container cell, not only the item
             // itself; ctx is not consulted.
+            if (With == null)
+            {
+                return false;
+            }
             Cell cell = With.ContainerCells[0];
             return cell.Content.Contains(instance);
         }

@@ -101,13 +101,13 @@ namespace Syriren.Simulation.Activities.Components
 			switch (this.Description.JumpIfDescription.ComparisonType)
 			{
 				case JumpIfComponentDescription.JumpIfComparison.EqualTo:
-					if (context.Variables.ContainsKey(varname) && (string)context.Variables[varname] == cmpval)
+					if (context.Variables.ContainsKey(varname) && Convert.ToString(context.Variables[varname]) == cmpval)
 					{
 						match = true;
 					}
 					break;
 				case JumpIfComponentDescription.JumpIfComparison.NotEqualTo:
-					if (context.Variables.ContainsKey(varname) && (string)context.Variables[varname] != cmpval)
+					if (context.Variables.ContainsKey(varname) && Convert.ToString(context.Variables[varname]) != cmpval)
 					{
 						match = true;
 					}

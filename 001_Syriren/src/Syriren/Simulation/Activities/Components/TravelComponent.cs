@@ -188,6 +188,10 @@ namespace Syriren.Simulation.Activities.Components
 
 		public void Resume(ComponentContext context)
 		{
+			// the new path is split afresh and travelled from its start
+			PathSegments.Clear();
+			CurrentPathSegment = 0;
+			state = TravelState.initialising;
 			Begin(context);
 		}
 
@@ -221,7 +225,7 @@ namespace Syriren.Simulation.Activities.Components
 					case TravelState.failed:
 						// set me straight away:
 						if (DestinationCell == null)
-							throw new Exception("Path planner was passed NULL start/cells");
+							Utils.Log("Path planner was passed NULL start/cells");
 						else 
 							context.Simulator.Character.CurrentLocation = DestinationCell;
 						result = ActivityResult.Abort;						
