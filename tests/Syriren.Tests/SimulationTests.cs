@@ -309,5 +309,69 @@ namespace Syriren.Tests
 				HouseQueries.RoomSelectFilter.Unlocked, HouseQueries.ContentSelectFilter.Occupied);
 			Assert.Equal(occupied.Count, selected.Count);
 		}
+
+		[Fact]
+		public void DatabaseWatchesTheFilesItReadsAndBuildsNestedSubScenes()
+		{
+			Database db = StartSimulator().Database;
+			var records = RunningGame.Private<System.Collections.IEnumerable>(db, "DataFileRecords").Cast<object>();
+			var files = records.SelectMany(r => RunningGame.Private<System.Collections.IEnumerable>(r, "FileRecords").Cast<object>());
+			Assert.Equal(11, files.Count(f => RunningGame.Private<bool>(RunningGame.Private<object>(f, "Watcher"), "EnableRaisingEvents")));
+
+			// children are built last first, so the nested sub-scene comes after the entity beside it
+			var nested = new SubSceneNode();
+			nested.ChildNodes.Add(new EntityNode { EntityInstance = db.GetGraphicalEntityInstanceByName("Cloud") });
+			var scene = new SubSceneNode();
+			scene.ChildNodes.Add(nested);
+			scene.ChildNodes.Add(new EntityNode { EntityInstance = db.GetGraphicalEntityInstanceByName("FrontOfHouse") });
+			var layer = new Syriren.Renderer.GraphicalEntities.GraphicalEntityInstance();
+			db.BuildContentToInstanceList(layer, scene);
+			Assert.Equal(new[] { "FrontOfHouse", "Cloud" }, layer.ChildInstances.Select(i => i.Name));
+		}
+
+		[Fact]
+		public void ContentStatesChangeBackAndForthAndTheSceneBuildsAgain()
+		{
+			Simulator sim = StartSimulator();
+			Room living = sim.World.FindRoom("Floor1Room1");
+			float[] rates = sim.CurrentGameData.PersonalityData.LifeStyleMeterRates;
+			float creativity = rates[0];
+			sim.SceneBuilder.ChangeContentState(sim, living, ContentSlot.ContentSlot0, "InUse");
+			sim.SceneBuilder.ChangeContentState(sim, living, ContentSlot.ContentSlot0, "Idle");
+			Assert.Equal(creativity, rates[0], 3);
+			// a state the sofa lacks leaves its graphics as they are
+			sim.SceneBuilder.ChangeContentState(sim, living, ContentSlot.ContentSlot0, "NoSuchState");
+
+			var house = sim.Database.GetGraphicalEntityInstanceByName("housecontents");
+			int shown = house.ChildInstances.Count;
+			sim.SceneBuilder.BuildSceneInstances(house);
+			Assert.Equal(shown, house.ChildInstances.Count);
+		}
+
+		[Fact]
+		public void NoRandomCellIsFoundWhereNoneIsFree()
+		{
+			Simulator sim = StartSimulator();
+			Room living = sim.World.FindRoom("Floor1Room1");
+			living.CurrentState.Locked = true;   // as the bedroom is
+			foreach (Cell cell in living.Cells)
+				cell.Content.Add(new CellContent(null, new WorldLayoutDescription.ContentInstance()));
+			var search = System.Threading.Tasks.Task.Run(() => new[] { sim.World.GetRandomRoomCell(new Random(1)), sim.World.GetRandomRoomCell(living, new Random(1)) });
+			Assert.True(search.Wait(TimeSpan.FromSeconds(10)), "the search never ended");
+			Assert.Equal(new Cell[2], search.Result);
+		}
+
+		[Fact]
+		public void ASpriteAddedUnderAKeyInUseReplacesTheOldOne()
+		{
+			var sprites = new RuntimeInstanceManager();
+			sprites.Initialise(StartSimulator().Database);
+			var first = sprites.AddInstance("ui_padlock", Vector2.Zero, Vector2.One, "padlock");
+			var second = sprites.AddInstance("ui_padlock", Vector2.Zero, Vector2.One, "padlock");
+			Assert.Equal(new[] { second }, sprites.InstanceList);
+			sprites.RemoveInstance(first);   // no longer tracked
+			sprites.RemoveInstance(second);
+			Assert.Empty(sprites.InstanceList);
+		}
 	}
 }

@@ -72,6 +72,10 @@ namespace Syriren.Simulation
 
         internal GraphicalEntityInstance AddInstance(string entityname, Vector2 pos, Vector2 size, object spritekey)
         {
+            if (temporaryinstances.ContainsKey(spritekey))
+            {
+                RemoveInstance(spritekey);
+            }
             var gei = CreateDynamicInstance(m_db, entityname, pos, size);
             if (gei == null)
             {
@@ -122,7 +126,10 @@ namespace Syriren.Simulation
                     break;
                 }
             }
-            RemoveInstance(key);
+            if (key != null)
+            {
+                RemoveInstance(key);
+            }
         }
 
         public void RemoveInstance(object tempkey)

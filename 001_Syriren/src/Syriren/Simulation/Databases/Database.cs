@@ -133,6 +133,7 @@ namespace Syriren.Simulation.Databases
                         DataLoadAction(this);
                 };
                 filerecord.Watcher.EnableRaisingEvents = false;
+                FileRecords.Add(filerecord);
             }
 
             public void RemoveFile(string filename)
@@ -738,7 +739,7 @@ namespace Syriren.Simulation.Databases
 
         public void BuildContentToInstanceList(GraphicalEntityInstance addtome, Syriren.NodeGraph.BaseNode node)
 		{
-            addtome.ChildInstances = new GraphicalEntityInstanceContainer();
+            addtome.ChildInstances = addtome.ChildInstances ?? new GraphicalEntityInstanceContainer();
 
             for (int i = node.ChildNodes.Count-1; i >= 0; i--)
 			{

@@ -184,7 +184,11 @@ namespace Syriren.Simulation.Worlds
                     return;
                 }
                 this.SetContentSlot(room, contentSlot, contentname);
-       
+                // a slot built before keeps its instance, which the fresh container lacks
+                if (!sceneparent.ChildInstances.Contains(slotstate.SlotInstance.GraphicalEntityInstance))
+                {
+                    sceneparent.ChildInstances.Add(slotstate.SlotInstance.GraphicalEntityInstance);
+                }
             }
         }
 
@@ -234,7 +238,12 @@ namespace Syriren.Simulation.Worlds
                     simulator.CurrentGameData.PersonalityData.LifeStyleMeterRates[0] += newcsd.CreativityLevel;
                 }
             }
+            current.ContentState = newcontentstate;
             GraphicalEntityInstance referenceinstance = CreateDynamicContentInstance(current.ContentType, newcontentstate, spotres + roompos, Vector2.One);
+            if (referenceinstance == null)
+            {
+                return;
+            }
 
             CopyInstance(current, referenceinstance);
             // init graphics etc

@@ -230,7 +230,7 @@ namespace Syriren.Simulation.Worlds
         public Cell GetRandomRoomCell(System.Random rnd)
         {
             Cell ret = null;
-            while (ret == null && Floors.Any())
+            while (ret == null && Floors.Any(f => f.Rooms.Any(r => !r.Isolated && !r.CurrentState.Locked)))
             {
                 Floor floor = Floors[rnd.Next() % Floors.Count];
                 if (floor.Rooms.Any())
@@ -249,7 +249,7 @@ namespace Syriren.Simulation.Worlds
         public Cell GetRandomRoomCell(Room room, System.Random rnd)
         {
             Cell ret = null;
-            while (ret == null)
+            while (ret == null && room.Cells.Cast<Cell>().Any(c => c.Content.Count == 0))
             {
                 ret = room.GetCell(rnd.Next() % room.Width, rnd.Next() % room.Depth);
                 if (ret.Content.Count != 0)
