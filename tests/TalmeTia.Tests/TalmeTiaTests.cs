@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using TalmeTia.Common;
 using TalmeTia.Elements;
@@ -244,6 +245,40 @@ namespace TalmeTia.Tests
 			List<Button> buttons = GuiUtils.FindAllElementsOfType<Button>(GuiUtils.FindElement(list, "ItemContainer"));
 			buttons[2].OnTouchUp(new Touch(), true);
 			Assert.Equal(new[] { "changed" }, selected);
+
+			items[1] = new ItemContext { Name = "e" };                      // replaced, moved and inserted items keep the collection's order
+			items.Move(3, 0);
+			items.Insert(1, new ItemContext { Name = "f" });
+			foreach (string name in new[] { "List", "Tiles" })
+			{
+				texts = GuiUtils.FindAllElementsOfType<TextBlock>(GuiUtils.FindElement(GuiUtils.FindElement(root, name), "ItemContainer"));
+				Assert.Equal(new[] { "d", "f", "a", "e", "changed" }, texts.ConvertAll(t => t.Text));
+			}
+		}
+
+		[Fact]
+		public void PageUsesControlOfProjectInNestedFoldersWithAutoRowAndKeyedBindings()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");          // comma decimals: markup numbers keep their point
+			try
+			{
+				Solution solution = SolutionLoader.Load(Path.Combine(DataDir, "Shared.sln"));
+				solution.LoadAllProjects();
+				Assert.Equal(new[] { "Controls", "Pages" }, solution.Projects.ConvertAll(p => p.Name));
+
+				UIElement root = solution.GetProject("Pages").FindFile("Home").Root;   // its binding to the Badge's Width, no dependency property, stays unbound
+				Assert.Equal(new Vector(0, 0.5f), GuiUtils.FindElement(root, "GameRoot").RenderTransformOrigin);
+				root.DataContext = new MenuContext { Title = "Hi" };
+				Assert.Equal("Hi", ((TextBlock)GuiUtils.FindElement(root, "BadgeText")).Text);   // {Binding Path=Title}
+				Assert.Equal("Hi", ((TextBlock)GuiUtils.FindElement(root, "Copy")).Text);        // {Binding ElementName=BadgeText, Path=Text}
+				Layout(root);
+				Assert.Equal(new Rectangle(0, 700, 480, 100), GuiUtils.FindElement(root, "Badge").LayoutRectangle);   // the auto row shares what the fixed one leaves
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

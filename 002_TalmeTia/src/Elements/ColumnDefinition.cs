@@ -42,7 +42,6 @@ namespace TalmeTia.Elements
 			else {
 				if (String.Compare(str, "auto", true) == 0) {
 					SizeMode = SizeModeType.Auto;
-					throw new Exception("auto width size");
 				}
 				else {
 					SizeMode = SizeModeType.Fixed;

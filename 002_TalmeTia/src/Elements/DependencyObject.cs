@@ -215,7 +215,7 @@ namespace TalmeTia.Elements
                     UIElement target = GuiUtils.FindElement(root, pair.Value.SourceElementName);
                     if (target != null)
                     {
-                        DependencyProperty prop = target.GetType().GetField(pair.Value.BindingName + "Property").GetValue(null) as DependencyProperty;
+                        DependencyProperty prop = target.GetType().GetField(pair.Value.BindingName + "Property")?.GetValue(null) as DependencyProperty;
                         if (prop != null)
                         {
                             target.BindElementProperty(pair.Value.BindingName, this, pair.Value.Property);

@@ -160,6 +160,8 @@ namespace TalmeTia.Elements
 
 			switch (e.Action)
 			{
+				case NotifyCollectionChangedAction.Replace://items replaced or moved: the list is built again in its new order.
+				case NotifyCollectionChangedAction.Move:
 				case NotifyCollectionChangedAction.Reset://list cleared.
 					{
 						Items.Clear();
@@ -186,13 +188,14 @@ namespace TalmeTia.Elements
 					}
 				case NotifyCollectionChangedAction.Add://items added to list
 					{
+						int index = (e.NewStartingIndex < 0) ? Items.Count : e.NewStartingIndex;
 						foreach (object item in e.NewItems)
 						{
 							var t = TemplateObjectCache.Allocate() as UIElement;
 							if (t != null)
 							{
 								t.DataContext = item;
-								Items.Add(t);
+								Items.Insert(index++, t);
 							}
 						}
 						break;

@@ -44,7 +44,6 @@ namespace TalmeTia.Elements
 			else {
 				if (String.Compare(str, "auto", true) == 0) {
 					SizeMode = SizeModeType.Auto;
-					throw new Exception("auto height size");
 				}
 				else {
 					SizeMode = SizeModeType.Fixed;

@@ -139,7 +139,9 @@ namespace TalmeTia.Elements
 
             switch (e.Action)
             {
-                // the list has been reset
+                // the list has been reset, or items replaced or moved: it is built again in its new order
+                case (NotifyCollectionChangedAction.Replace):
+                case (NotifyCollectionChangedAction.Move):
                 case (NotifyCollectionChangedAction.Reset):
                     Items.Clear();
                     if (TemplateObjectCache != null)
@@ -163,6 +165,7 @@ namespace TalmeTia.Elements
 
                 // objects have been added to the list
                 case (NotifyCollectionChangedAction.Add):
+                    int index = (e.NewStartingIndex < 0) ? Items.Count : e.NewStartingIndex;
                     foreach (object i in e.NewItems)
                     {
                         var elem = TemplateObjectCache.Allocate() as UIElement;
@@ -170,7 +173,7 @@ namespace TalmeTia.Elements
                         {
 							elem.RenderTransform = ScrollTransform;
 							elem.DataContext = i;
-                            Items.Add(elem);
+                            Items.Insert(index++, elem);
                         }
                     }
                     break;

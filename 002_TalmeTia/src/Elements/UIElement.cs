@@ -420,7 +420,7 @@ namespace TalmeTia.Elements
             String[] vals = str.Split(',');
             if (vals.Length > 0)
             {
-                v.X = float.Parse(vals[0].Trim());
+                v.X = XamlStringParseHelpers.ParseFloat(vals[0].Trim(), 0.0f);
             }
             else
             {
@@ -428,7 +428,7 @@ namespace TalmeTia.Elements
             }
             if (vals.Length > 1)
             {
-                v.Y = float.Parse(vals[1].Trim());
+                v.Y = XamlStringParseHelpers.ParseFloat(vals[1].Trim(), 0.0f);
             }
             else
             {

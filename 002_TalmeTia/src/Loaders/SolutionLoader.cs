@@ -31,11 +31,11 @@ namespace TalmeTia.Loaders
                 string projectName = Path.GetFileNameWithoutExtension(relativeProjPath);
                 // Remove folder names
                 if (projectName.Contains('\\')) {
-                    projectName = projectName.Substring(projectName.IndexOf('\\') + 1);
+                    projectName = projectName.Substring(projectName.LastIndexOf('\\') + 1);
                 }
                 // Remove folder names
                 if (projectName.Contains('/')) {
-                    projectName = projectName.Substring(projectName.IndexOf('/') + 1);
+                    projectName = projectName.Substring(projectName.LastIndexOf('/') + 1);
                 }
 
                 solution.AddProject(projectName, relativeProjPath);

@@ -100,11 +100,11 @@ namespace TalmeTia.Loaders
             {
                 string strAfterBinding = val.Substring(8).Trim();
                 string[] split = strAfterBinding.Trim(new char[] { '}' }).Split(new char[] { ',' });
-                string bindingPath = split[0].Trim();
+                string bindingPath = split[0].Contains('=') ? null : split[0].Trim();
                 string bindingElementName = null;
                 IValueConverter converter = null;
 
-                for (int a = 1; a < split.Length; a++)
+                for (int a = (bindingPath == null) ? 0 : 1; a < split.Length; a++)
                 {
                     string block = split[a].Trim();
                     string[] sb = block.Split(new char[] { '=' });
@@ -120,6 +120,7 @@ namespace TalmeTia.Loaders
                         case "path":
                             {
                                 if (value.Contains('.')) { throw new Exception("TODO: Implement complex path data bindings"); }
+                                bindingPath = value;
                             } break;
                         case "converter":
                             {

@@ -218,7 +218,7 @@ namespace TalmeTia.Loaders
 					if (!string.IsNullOrEmpty(filename))
 					{
 						// Found a custom GUI file.
-						Project.FileRecord file = context.Project.FindFile(Path.GetFileNameWithoutExtension(filename));
+						Project.FileRecord file = FindCustomControlFile(context);
 
 						result = Load(context.Solution, context.Project, XmlReader.Create(new StringReader(file.Data)), parent);
 						result.Parent = parent;

@@ -12,7 +12,7 @@ namespace TalmeTia.Loaders
         public static float ParseFloat(string str, float def)
         {
             float ret = def;
-            if (!float.TryParse(str, out ret)) { ret = def; }
+            if (!float.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ret)) { ret = def; }
             return ret;
         }
         public static int ParseInt(string str, int def)
@@ -35,12 +35,12 @@ namespace TalmeTia.Loaders
             {
                 case 1:
                     {
-                        ret[0] = ret[1] = ret[2] = ret[3] = float.Parse(split[0].Trim());
+                        ret[0] = ret[1] = ret[2] = ret[3] = ParseFloat(split[0].Trim(), def[0]);
                     } break;
                 case 2:
                     {
-                        ret[0] = ret[2] = float.Parse(split[0].Trim());
-                        ret[1] = ret[3] = float.Parse(split[1].Trim());
+                        ret[0] = ret[2] = ParseFloat(split[0].Trim(), def[0]);
+                        ret[1] = ret[3] = ParseFloat(split[1].Trim(), def[1]);
                     } break;
                 case 3:
                     {
@@ -48,10 +48,10 @@ namespace TalmeTia.Loaders
                     } break;
                 case 4:
                     {
-                        ret[0] = float.Parse(split[0]);
-                        ret[1] = float.Parse(split[1]);
-                        ret[2] = float.Parse(split[2]);
-                        ret[3] = float.Parse(split[3]);
+                        ret[0] = ParseFloat(split[0], def[0]);
+                        ret[1] = ParseFloat(split[1], def[1]);
+                        ret[2] = ParseFloat(split[2], def[2]);
+                        ret[3] = ParseFloat(split[3], def[3]);
                     } break;
             }
             return ret;
@@ -106,13 +106,13 @@ namespace TalmeTia.Loaders
             {
                 string strAfterBinding = str.Substring(8).Trim();
                 string[] split = strAfterBinding.Trim(new char[] { '}' }).Split(new char[] { ',' });
-                string bindingPath = split[0].Trim();
+                string bindingPath = split[0].Contains('=') ? null : split[0].Trim();
                 dependencyObject.CreateDependencyInfo(dependencyProperty);
 
                 string bindingElementName = null;
                 IValueConverter converter = null;
 
-                for(int a = 1; a < split.Length; a++)
+                for(int a = (bindingPath == null) ? 0 : 1; a < split.Length; a++)
                 {
                     string block = split[a].Trim();
                     string[] sb = block.Split( new char[] {'='});
@@ -128,6 +128,7 @@ namespace TalmeTia.Loaders
                         case "path":
                         {
                             if(value.Contains('.')) { throw new Exception("TODO: Implement complex path data bindings"); }
+                            bindingPath = value;
                         } break;
                         case "converter":
                         {

@@ -264,6 +264,10 @@ namespace TalmeTia.Management
 
         foundScreen.Dispose();
         this.ActiveScreens.Remove(foundScreen);        
+        if (foundScreen == ProfilerScreen)
+        {
+          ProfilerScreen = null;
+        }
 
         // Activations of one screen share its tree: one that stays is configured again with its own data context.
         foreach (ScreenRecord screen in this.ActiveScreens)

@@ -15,7 +15,7 @@ namespace TalmeTia.TypeConverters
 		public object ConvertBack(object value, Type targetType)
 		{	
 			string str = (string)value;
-			return TimeSpan.Parse(str).TotalSeconds;
+			return (int)TimeSpan.Parse(str).TotalSeconds;
 		}
 	}
 }

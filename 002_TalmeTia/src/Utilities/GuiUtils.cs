@@ -540,7 +540,7 @@ namespace TalmeTia.Utilities
 
 
                     //renderTransform
-                    if (element.RenderTransform != null)
+                    if (element.RenderTransform is CompositeTransform)
                     {
                         // Pops run in reverse order of the pushes, restoring transform, then
                         // scissor, then opacity for the next sibling.
@@ -843,7 +843,8 @@ namespace TalmeTia.Utilities
             {
                 UIElement parentUI = element.Parent as UIElement;
 
-                SetChildLayoutDirty(parentUI);
+                if (parentUI != null)
+                    SetChildLayoutDirty(parentUI);
             }
         }
 
