@@ -227,6 +227,41 @@ namespace Syriren.Tests
 			Assert.All(heights, y => Assert.InRange(y, cloud.Location.Y - 0.5f, cloud.Location.Y + 0.5f));
 		}
 
+		// The cloud's behaviour replaced by a graph saved and loaded again: its X is another
+		// instance's position, its Y an accumulator that runs down to 0, where it is reset.
+		[Fact]
+		public async System.Threading.Tasks.Task BehaviourGraphKeepsItsSettingsWhenSavedAndItsAccumulatorWraps()
+		{
+			const string graph = @"<NodeGraphContainer><NodeGraphNodeCollection>
+				<Syriren.NodeGraph.CustomNodes.InstancePosNode Name='Front' Instance='FrontOfHouse' />
+				<Syriren.NodeGraph.CustomNodes.FixedValueNode Name='Speed' Value='-0.3' />
+				<Syriren.NodeGraph.CustomNodes.FixedValueNode Name='Top' Value='1' />
+				<Syriren.NodeGraph.CustomNodes.FixedValueNode Name='Bottom' Value='0' />
+				<Syriren.NodeGraph.CustomNodes.AccumulatorNode Name='Fall' />
+				<Syriren.NodeGraph.CustomNodes.SimulationGraphNode Name='Output value' />
+				</NodeGraphNodeCollection><NodeGraphLinkCollection>
+				<Link InputNodeId='5' InputNodeConnectorIdx='0' OutputNodeId='0' OutputNodeConnectorIdx='0' />
+				<Link InputNodeId='4' InputNodeConnectorIdx='0' OutputNodeId='1' OutputNodeConnectorIdx='0' />
+				<Link InputNodeId='4' InputNodeConnectorIdx='1' OutputNodeId='2' OutputNodeConnectorIdx='0' />
+				<Link InputNodeId='4' InputNodeConnectorIdx='2' OutputNodeId='3' OutputNodeConnectorIdx='0' />
+				<Link InputNodeId='4' InputNodeConnectorIdx='3' OutputNodeId='3' OutputNodeConnectorIdx='0' />
+				<Link InputNodeId='5' InputNodeConnectorIdx='1' OutputNodeId='4' OutputNodeConnectorIdx='4' />
+				</NodeGraphLinkCollection></NodeGraphContainer>";
+			var tree = new NodeGraphControl.Xml.XmlTree("Behaviours");
+			tree.LoadXML(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(graph)));
+			var bob = Sim.Database.Behaviours.GetBehaviour("Bob");
+			bob.graphview = new NodeGraphControl.NodeGraphContainer(new NodeGraphControl.NodeGraphContainer(tree.m_rootNode).SerializeToXML(null));
+			bob.RootNode = (Syriren.NodeGraph.CustomNodes.SimulationGraphNode)bob.graphview.GetNamedNode("Output value");
+
+			var cloud = Sim.Database.GetGraphicalEntityInstanceByName("Cloud");
+			for (int i = 0; i < 4; i++)
+			{
+				await System.Threading.Tasks.Task.Run(() => Sim.Update(1.0)).WaitAsync(TimeSpan.FromSeconds(20));
+				Assert.Equal(Sim.Database.GetGraphicalEntityInstanceByName("FrontOfHouse").Location.X, cloud.RuntimeLocation.X);
+				Assert.InRange(cloud.RuntimeLocation.Y, 0, 1);
+			}
+		}
+
 		[Fact]
 		public void LevelThreeIntelligenceTaskNeedsLevelThree()
 		{

@@ -84,6 +84,21 @@ namespace Syriren.Tests
 		}
 
 		[Fact]
+		public void AnElementTransformScalesAboutItsOriginThenMovesAsDrawnAndAsCulled()
+		{
+			var renderer = new SyrirenGuiRenderer(Sim.Database);
+			renderer.PushRenderTransform(new CompositeTransform { TranslateX = 10, TranslateY = 0, ScaleX = 2, ScaleY = 2 }, 50, 50);
+			var drawn = renderer.ApplyRenderTransform(new TalmeTia.Common.Rectangle(60, 60, 10, 10));
+			Assert.Equal(new TalmeTia.Common.Rectangle(80, 70, 20, 20), drawn);
+
+			var element = new Image { LayoutRectangle = new TalmeTia.Common.Rectangle(60, 60, 10, 10) };
+			var records = new Stack<TalmeTia.Rendering.GuiRendererContext.RenderTransformRecord>();
+			records.Push(new TalmeTia.Rendering.GuiRendererContext.RenderTransformRecord(50, 50, 10, 0, 2, 2, 0));
+			GuiUtils.ApplyRenderTransform(element, records);
+			Assert.Equal(drawn, element.RenderRectangle);
+		}
+
+		[Fact]
 		public void ChoosingFemaleSavesTheChoiceGivesHerLookAndShowsTheHud()
 		{
 			Gui.MoveToState("Splash", "FadeInGame");

@@ -269,7 +269,10 @@ namespace Syriren.Tests
 
 			Tap("NewHUD", "CollectRentButton");
 			Expect<Tutorial_Congratulations>();
-			Ok();
+			// The last dialog closes while another event waits for the same frame.
+			Settle("DialogBox");
+			TapScreen(Centre(Element(TopScreen, "DialogButton")));
+			TutorialManager.Instance.SendEvent(TutorialEvent.EnteringDecorateMenu);
 			Expect(null);
 			Assert.Null(GameData.Load(Simulator.gameDataFilename).TutorialData.CurrentTutorialStage);
 			// the rent also completed a task, whose box closes itself

@@ -939,14 +939,11 @@ namespace TalmeTia.Utilities
 
                 foreach (var transform in transformStack)
                 {
-                    // Per record: move into origin-relative coordinates, translate, scale each
-                    // edge, then move back. With X 100, width 50, origin 100, no translation and
-                    // scale 2, the span 0..50 becomes 0..100 and then 100..200.
+                    // Per record: move into origin-relative coordinates, scale each edge,
+                    // translate, then move back. With X 100, width 50, origin 100, no translation
+                    // and scale 2, the span 0..50 becomes 0..100 and then 100..200.
                     uiNode.RenderRectangle.X -= transform.OriginX;
                     uiNode.RenderRectangle.Y -= transform.OriginY;
-
-                    uiNode.RenderRectangle.X += transform.TranslateX;
-                    uiNode.RenderRectangle.Y += transform.TranslateY;
 
                     float newLeft = uiNode.RenderRectangle.Left * transform.ScaleX;
                     float newRight = uiNode.RenderRectangle.Right * transform.ScaleX;
@@ -958,6 +955,9 @@ namespace TalmeTia.Utilities
                     uiNode.RenderRectangle.Y = newTop;
                     uiNode.RenderRectangle.Width = newRight - newLeft;
                     uiNode.RenderRectangle.Height = newBottom - newTop;
+
+                    uiNode.RenderRectangle.X += transform.TranslateX;
+                    uiNode.RenderRectangle.Y += transform.TranslateY;
 
                     uiNode.RenderRectangle.X += transform.OriginX;
                     uiNode.RenderRectangle.Y += transform.OriginY;

@@ -459,9 +459,6 @@ namespace Syriren.GUI.Renderer
                 rect.X -= record.OriginX;
                 rect.Y -= record.OriginY;
 
-                rect.X += record.Transform.TranslateX;
-                rect.Y += record.Transform.TranslateY;
-
                 var scaledLeft = rect.Left * record.Transform.ScaleX;
                 var scaledRight = rect.Right * record.Transform.ScaleX;
                 var scaledTop = rect.Top * record.Transform.ScaleY;
@@ -471,6 +468,9 @@ namespace Syriren.GUI.Renderer
                 rect.Y = scaledTop;
                 rect.Width = scaledRight - scaledLeft;
                 rect.Height = scaledBottom - scaledTop;
+
+                rect.X += record.Transform.TranslateX;
+                rect.Y += record.Transform.TranslateY;
 
                 rect.X += record.OriginX;
                 rect.Y += record.OriginY;

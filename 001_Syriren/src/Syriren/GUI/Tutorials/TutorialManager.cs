@@ -64,7 +64,7 @@ namespace Syriren.GUI.Tutorials
         {
             if (CurrentStage != null)
             {
-                while (Events.Count > 0)
+                while (CurrentStage != null && Events.Count > 0)
                 {
                     TimeSpan frameTime = Simulator.SimulationTime.WorldTime - StageTimerStart;
                     if (StageTimerActive && frameTime < CurrentStage.TimeDelay)

@@ -15,15 +15,17 @@ namespace Syriren.NodeGraph.CustomNodes
             GraphicalEntityInstance ent = NodeFuncs.Contexts["this"];
             float cur = ent.nodecontext.GetVar(_myvar);
             cur += speed * NodeFuncs.FrameTime();
+            // A reset position on the bound just crossed would never bring the value back, so the
+            // value wraps to the other bound instead.
             while (cur > upperbound ||cur < lowerbound)
             {
                if (cur > upperbound)
                {
-                   cur = resetpos + (cur - upperbound);
+                   cur = (resetpos < upperbound ? resetpos : lowerbound) + (cur - upperbound);
                }
                else if (cur < lowerbound)
                {
-                  cur = resetpos + (cur - lowerbound);
+                  cur = (resetpos > lowerbound ? resetpos : upperbound) + (cur - lowerbound);
                }
             }
             ent.nodecontext.SetVar(_myvar, cur);

@@ -88,10 +88,10 @@ namespace Syriren.NodeGraph.CustomNodes
                     // These cases write nothing; the returned value is replaced with one read from
                     // the instance, so the input is dropped.
                     case InstanceVariables.EditorPosX:
-                        value = instance.RuntimeLocation.X;
+                        value = instance.Location.X;
                         break;   
                     case InstanceVariables.EditorPosY:
-                        value = instance.RuntimeLocation.Y;
+                        value = instance.Location.Y;
                         break;
                     case InstanceVariables.Rotation:
                         instance.RuntimeRotation = value;
@@ -197,6 +197,16 @@ namespace Syriren.NodeGraph.CustomNodes
             : base(p_TreeNode, pContainer)
         {
             SetMyFunc();
+            Instance = ParseXMLString(p_TreeNode, "Instance");
+        }
+
+        public override XmlTreeNode SerializeToXML(XmlTreeNode p_Parent)
+        {
+            var xmlNode = base.SerializeToXML(p_Parent);
+            // A node whose instance is not chosen yet saves none and reloads with none.
+            if (Instance != null)
+                xmlNode.AddParameter("Instance", Instance);
+            return xmlNode;
         }
     }
     #endregion

@@ -299,6 +299,7 @@ namespace Syriren.Renderer.GraphicalEntities
             dst.nodecontext = new NodeGraph.NodeGraphContext(src.nodecontext);
 			dst.ChildInstances = null;
 			dst.Visibility = src.Visibility;
+			dst.GraphicsProperties = src.GraphicsProperties;
 		}
 
 		/// <summary>

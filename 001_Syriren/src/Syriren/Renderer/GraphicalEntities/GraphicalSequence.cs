@@ -98,9 +98,8 @@ namespace Syriren.Renderer.GraphicalEntities
 			OffsetY = sequence.OffsetY;
 			FrameWidth = sequence.FrameWidth;
 			FrameHeight = sequence.FrameHeight;
-			// Goes through the getter, so in atlas mode the source's sprite count becomes the
-			// stored frame count: 4 sprites store 4 even if the source had stored 1.
-			NumFrames = sequence.NumFrames;
+			// Reads the field, not NumFrames, so the stored frame count survives copying in atlas mode.
+			_numFrames = sequence._numFrames;
 			FPS = sequence.FPS;
 			TextureWidth = sequence.TextureWidth;
 			TextureHeight = sequence.TextureHeight;

@@ -139,7 +139,7 @@ namespace Syriren.Renderer.GraphicalEntities
         private bool IncrementFrameTime(float delta)
         {
             this.CurrentFrame += Sequence.FPS * delta;
-            this.CurrentFrame %= Sequence.NumFrames;
+            this.CurrentFrame %= Math.Max(Sequence.NumFrames, 1);
             
             if (LastFrame != (int)CurrentFrame)
             {
@@ -207,7 +207,7 @@ namespace Syriren.Renderer.GraphicalEntities
             if (atlas == null)
                 return Vector2.One;
 
-            AtlasSprite currentframe = Sequence.Sprites[LastFrame];
+            AtlasSprite currentframe = Sequence.Sprites[(int)CurrentFrame];
             Sprite s = atlas.GetSprite(currentframe.sprite);
             if (s == null)
                 return Vector2.One;
@@ -227,6 +227,7 @@ namespace Syriren.Renderer.GraphicalEntities
             mDB = src.mDB;
 
             RotateCW = src.RotateCW;
+            _aspect = src._aspect;
             Entity = src.Entity;
             mDB = src.mDB;
         }

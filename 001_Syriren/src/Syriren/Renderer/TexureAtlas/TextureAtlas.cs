@@ -107,7 +107,7 @@ namespace Syriren.Renderer.TexureAtlas
 						// The swap lines w and h up with the untrimmed tw and th for a rotated
 						// sprite before the ratios are taken.
 						Utils.Swap(ref w, ref h);
-						sprite.Aspect = tw / th;
+						sprite.Aspect = th / tw;
 					}
 
 					//
