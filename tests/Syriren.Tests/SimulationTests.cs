@@ -136,6 +136,32 @@ namespace Syriren.Tests
 			Assert.Equal(SimulationTime.ePOD.Day, new SimulationTime(day.AddHours(12)).GetPeriodOfDay());
 			Assert.Equal(SimulationTime.ePOD.Dusk, new SimulationTime(day.AddHours(20.5)).GetPeriodOfDay());
 			Assert.Equal(SimulationTime.ePOD.Night, new SimulationTime(day.AddHours(2)).GetPeriodOfDay());
+			Assert.Equal(5 / 9.0, new SimulationTime(day.AddHours(2)).GetNormalisedPeriod(), 3);   // five of night's nine hours
+		}
+
+		[Fact]
+		public void FarNorthInWinterTheSunNeverRises()
+		{
+			// At 70°N civil twilight still comes around noon, at 78°N not even that.
+			Assert.Equal(SimulationTime.ePOD.Dusk, PeriodAt(70, new DateTime(2026, 12, 21, 13, 0, 0)));
+			Assert.Equal(SimulationTime.ePOD.Night, PeriodAt(78, new DateTime(2026, 12, 21, 10, 0, 0)));
+		}
+
+		// the period at a phone location on the longitude of this time zone, so that noon falls near 12:00
+		static SimulationTime.ePOD PeriodAt(double latitude, DateTime time)
+		{
+			TestData.UseShippedAssets();
+			Android.HostEnvironment.LastKnownLocation = new Android.Locations.Location("network") { Latitude = latitude, Longitude = DateTimeOffset.Now.Offset.TotalHours * 15 };
+			Syriren.Device.DeviceFeatures.Init(new Context());
+			try
+			{
+				return new SimulationTime(time).GetPeriodOfDay();
+			}
+			finally
+			{
+				Android.HostEnvironment.LastKnownLocation = null;
+				Syriren.Device.DeviceFeatures.Init(new Context());
+			}
 		}
 
 		[Fact]

@@ -44,7 +44,8 @@ namespace Syriren
 
 		public int GetHashCode(T obj)
 		{
-			return obj.GetHashCode();
+			// The predicate gives no hash, so every item shares one and Equals decides.
+			return 0;
 		}
 	}
 }

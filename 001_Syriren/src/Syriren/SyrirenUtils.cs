@@ -67,7 +67,7 @@ namespace Syriren
                 //set more accurate size
                 GraphicalEntity ge = mDB.GetGraphicalEntityByName(entityname);
                 InitEntityInstance(mDB, newInstance, ge);
-                newInstance.Size = GetTexelSize(mDB, ge.Sequence);
+                newInstance.Size = (ge != null) ? GetTexelSize(mDB, ge.Sequence) : size;
             }
             mDB.GraphicsDatabase.Instances.Add(newInstance);
             return newInstance;

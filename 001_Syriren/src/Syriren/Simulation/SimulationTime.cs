@@ -76,7 +76,7 @@ namespace Syriren.Simulation
 				return;
 			}
 
-			double utc_offset = DateTimeOffset.Now.Offset.Hours;
+			double utc_offset = DateTimeOffset.Now.Offset.TotalHours;
 
 			this.sunlight.Update(WorldTime.Day, WorldTime.Month, WorldTime.Year, latitude, longitude, utc_offset);
 
@@ -128,6 +128,8 @@ namespace Syriren.Simulation
 			
 			// Num seconds from start of period until now (in total time system)
 			TimeSpan now = WorldTime.TimeOfDay;
+			if (now < pair.StartTime)
+				now += TimeSpan.FromDays(1);	// Night after midnight began the evening before
 
 			now -= pair.StartTime;
 			// Fraction of the current period already passed: Day starting 07:00 for 13 h, at

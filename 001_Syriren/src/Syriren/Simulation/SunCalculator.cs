@@ -71,6 +71,7 @@ namespace Syriren.Simulation
 		    fo = Math.Tan(declin + dfo) * Math.Tan(lat * m_rads);
 
 		    if (fo > 0.99999) fo = 1.0; // to avoid overflow //
+		    if (fo < -0.99999) fo = -1.0; // likewise when the sun stays below this altitude all day //
 
 		    fo = Math.Asin(fo) + pi / 2.0;
 
@@ -94,6 +95,7 @@ namespace Syriren.Simulation
 		    fo = Math.Tan(declin + dfo) * Math.Tan(lat * m_rads);
 
 		    if (fo > 0.99999) fo = 1.0; // to avoid overflow //
+		    if (fo < -0.99999) fo = -1.0; // likewise when the sun stays below this altitude all day //
 
 		    fo = Math.Asin(fo) + pi / 2.0;
 

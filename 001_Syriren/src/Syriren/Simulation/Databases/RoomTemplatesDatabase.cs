@@ -34,7 +34,7 @@ namespace Syriren.Simulation.Databases
             if (value is string )
             {
                 string[] strings = (value as string).Split(new char[] { ',' });
-                return new Point(Int32.Parse(strings[0]), Int32.Parse(strings[1]));
+                return new TemplateContentList(strings);
             }
             else if (value is IEnumerable<string>)
                 return new TemplateContentList(value as IEnumerable<string>);

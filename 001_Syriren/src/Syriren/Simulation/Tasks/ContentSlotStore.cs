@@ -104,7 +104,7 @@ namespace Syriren.Simulation.Tasks
             if (room == null)
                 return null;
             var content = room.GetContent(Slot);
-            return (content != null) ? sim.Database.GetContentByName(SlotContent.ContentType) : new WorldContentDescription();
+            return (content != null) ? sim.Database.GetContentByName(content.InstanceDesc.ContentType) : new WorldContentDescription();
         }
 
         /// <summary>
