@@ -6,7 +6,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Android.OS;
 using Android.Views;
 using Microsoft.Xna.Framework;
@@ -53,33 +52,6 @@ namespace Syriren.Tests
 		void TapItem(string screen, string property, object value)
 		{
 			TapElement(screen, ItemButton(screen, property, value));
-		}
-
-		// Taps the part of the world rectangle that the game's view (never scrolled) shows below the HUD's top.
-		void TapWorld(string rectOf, params object[] args)
-		{
-			var rect = (Vector2[])typeof(HouseManager).GetMethod(rectOf, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-			Settle(); // a screen in transition takes the touch
-			var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
-			var world = Vector2.Clamp(aim, rect[0] + new Vector2(0.1f), rect[1] - new Vector2(0.1f));
-			// a tap on the character goes to him: the other end of the rectangle then
-			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
-				world.X = world.X - rect[0].X > rect[1].X - world.X ? rect[0].X + 0.1f : rect[1].X - 0.1f;
-			var p = Vector2.Transform(world, App.Camera.WorldToScreen);
-			Assert.True(p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800, "the view does not show " + rect[0] + " - " + rect[1]);
-			TapScreen(p);
-			Settle();
-		}
-
-		void TapSlot(Room room, RoomTemplate.ContentSlot slot)
-		{
-			TapWorld("GetContentRect", room, slot);
-		}
-
-		void TapRoom(Room room)
-		{
-			TapWorld("FillRoomRect", room, new Vector2[2]);
 		}
 
 		// A property of the data context the screen shows.

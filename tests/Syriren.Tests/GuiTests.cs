@@ -316,17 +316,6 @@ namespace Syriren.Tests
 			Assert.Equal(new[] { "ChooseCharacter" }, Screens);
 		}
 
-		// Taps the part of the world rectangle that the game's view (never scrolled) shows below the HUD.
-		void TapWorld(Vector2 min, Vector2 max)
-		{
-			var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
-			var margin = Vector2.Min(new Vector2(0.1f), (max - min) / 2);
-			var p = Vector2.Transform(Vector2.Clamp(aim, min + margin, max - margin), App.Camera.WorldToScreen);
-			Assert.True(p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800, "the view does not show " + min + " - " + max);
-			TapScreen(p);
-			Settle();
-		}
-
 		[Fact]
 		public void WorldTapsBesideTheHudReachTheCharacterContentAndRooms()
 		{
@@ -334,20 +323,18 @@ namespace Syriren.Tests
 			Sim.HouseManager.DrawFrontOfHouse = false;
 			var rooms = Sim.World.Floors.SelectMany(f => f.Rooms).ToList();
 			var open = rooms.First(r => !r.CurrentState.Locked);
-			var contentRect = typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static);
-			var sofa = (Vector2[])contentRect.Invoke(null, new object[] { open, RoomTemplate.ContentSlot.Furniture1 });
 			// The character, in front of content, takes the tap: it idles at the open room's far end, clear of the sofa.
 			Sim.GetCharacterScheduler().ScheduleActivity("Idle", Syriren.Simulation.Activities.Scheduling.Scheduler.SchedulerTrigger.Automatic, true, Syriren.Simulation.Activities.Activity.ActivityClassType.NotApplicable);
 			Run(0.5);
 			Sim.Character.CurrentLocation = open.GetCell(4, 0);
 			Sim.Character.Location = new Vector2(open.LocationX + 4 - 3, open.Floor.WorldHeight - 1);
 			Run(0.2);
-			TapWorld(sofa[0], sofa[1]);
+			TapSlot(open, RoomTemplate.ContentSlot.Furniture1);
 			Assert.Equal("StartActivity", Screens.Last());
 			Tap("StartActivity", "BackButton");
 
 			var locked = rooms.First(r => r.CurrentState.Locked);
-			TapWorld(new Vector2(locked.LocationX, locked.Floor.WorldHeight), new Vector2(locked.LocationX + locked.Width, locked.Floor.WorldHeight + locked.Floor.FloorHeight));
+			TapRoom(locked);
 			Assert.Equal("PurchaseRoom", Screens.Last());
 			Tap("PurchaseRoom", "PurchaseRoomNoButton");
 

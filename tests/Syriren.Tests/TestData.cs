@@ -170,6 +170,40 @@ namespace Syriren.Tests
 			mView.OnTouchEvent(MotionEvent.Obtain(down, down + 50, MotionEventActions.Up, p.X, p.Y, 0));
 		}
 
+		// Taps, in the game's view (never scrolled), the place of the world rectangle nearest the view's
+		// middle below the HUD; a tap on the character goes to him, so the rectangle's other end then.
+		private protected void TapWorld(Vector2 min, Vector2 max)
+		{
+			Settle(); // a screen in transition takes the touch
+			var aim = Vector2.Transform(new Vector2(240, 540), App.Camera.ScreenToWorld);
+			var margin = Vector2.Min(new Vector2(0.1f), (max - min) / 2);
+			var world = Vector2.Clamp(aim, min + margin, max - margin);
+			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
+			if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
+				world.X = world.X - min.X > max.X - world.X ? min.X + margin.X : max.X - margin.X;
+			var p = Vector2.Transform(world, App.Camera.WorldToScreen);
+			Assert.True(p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 800, "the view does not show " + min + " - " + max);
+			TapScreen(p);
+			Settle();
+		}
+
+		// Taps the world rectangle that the house manager's method gives for a touch.
+		void TapHouseRect(string method, params object[] args)
+		{
+			var rect = (Vector2[])typeof(Simulation.HouseManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+			TapWorld(rect[0], rect[1]);
+		}
+
+		private protected void TapRoom(Simulation.Worlds.Room room)
+		{
+			TapHouseRect("GetRoomRect", room);
+		}
+
+		private protected void TapSlot(Simulation.Worlds.Room room, Simulation.Databases.RoomTemplate.ContentSlot slot)
+		{
+			TapHouseRect("GetContentRect", room, slot);
+		}
+
 		// Design size and screen size are both 480x800, so layout places are screen places.
 		private protected static Vector2 Centre(UIElement e)
 		{

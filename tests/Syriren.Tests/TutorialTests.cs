@@ -38,44 +38,9 @@ namespace Syriren.Tests
 
 		TutorialBase Stage { get { return TutorialManager.Instance.CurrentStage; } }
 
-		// Taps, in the view as the game shows it (never scrolled), a place of the world rectangle that
-		// lies well below the HUD's bar and beside the character (a tap on him goes to him).
-		void TapWorld(Vector2 from, Vector2 to)
-		{
-			Settle(null);
-			var character = Sim.Database.GetGraphicalEntityInstanceByName("CharacterInstance");
-			for (int i = 0; i < 25; i++)
-			{
-				var world = from + (to - from) * new Vector2(0.1f + (i % 5) * 0.2f, 0.1f + (i / 5) * 0.2f);
-				if (Utils.IsWithinRect(world, character.RuntimeLocation + Vector2.One, character.RuntimeLocation + character.Size - Vector2.One))
-					continue;
-				var p = Vector2.Transform(world, App.Camera.WorldToScreen);
-				if (p.X > 0 && p.X < 480 && p.Y > 280 && p.Y < 700)
-				{
-					TapScreen(p);
-					Settle();
-					return;
-				}
-			}
-			Assert.Fail("the view does not show " + from + " to " + to);
-		}
-
 		Room Room(bool locked)
 		{
 			return Sim.World.Floors.SelectMany(f => f.Rooms).First(r => r.CurrentState.Locked == locked);
-		}
-
-		void TapRoom(Room room)
-		{
-			var rect = (Vector2[])typeof(HouseManager).GetMethod("GetRoomRect", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { room });
-			TapWorld(rect[0], rect[1]);
-		}
-
-		void TapSlot(Room room, RoomTemplate.ContentSlot slot)
-		{
-			var rect = (Vector2[])typeof(HouseManager).GetMethod("GetContentRect", BindingFlags.NonPublic | BindingFlags.Static)
-				.Invoke(null, new object[] { room, slot });
-			TapWorld(rect[0], rect[1]);
 		}
 
 		// Closes the stage's dialog with its OK button.
