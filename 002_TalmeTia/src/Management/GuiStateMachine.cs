@@ -47,7 +47,7 @@ namespace TalmeTia.Management
 		{
 			PendingActions.Enqueue(new InternalAction() { Type = InternalAction.ActionType.BeginEnterState, State = guiState, Transition = null });
 
-			var transition = guiState.Transitions[1];
+			var transition = guiState.Transitions[(int)GuiState.TransitionState.Entering];
 			if (transition != null)
 			{
 				PendingActions.Enqueue(new InternalAction()
@@ -73,7 +73,7 @@ namespace TalmeTia.Management
 
 		public void PopState(GuiState guiState)
 		{
-			var transition = guiState.Transitions[3];
+			var transition = guiState.Transitions[(int)GuiState.TransitionState.Leaving];
 			PendingActions.Enqueue(new InternalAction() { Type = InternalAction.ActionType.EndUpdating, State = guiState, Transition = null });
 			PendingActions.Enqueue(new InternalAction() { Type = InternalAction.ActionType.BeginLeaveState, State = guiState, Transition = null });
 
