@@ -109,7 +109,7 @@ namespace TalmeTia.Management
     private DateTime LastDrawTime { get; set; }
     private String[] ButtonOverrideNames { get; set; }
     private GuiState TransitioningState { get; set; }
-    private float ButtonHightlightIntensity { get; set; }
+    private float ButtonHighlightPhase { get; set; }
     private CompositeTransform AnimatedHighlightTransform { get; set; }
     private float AnimatedHighlightT { get; set; }
     #endregion
@@ -124,7 +124,7 @@ namespace TalmeTia.Management
       this.RequestQueue = new Queue<OperationRequest>();
       this.StateMachine = new GuiStateMachine();
       this.ProfilerState = null;
-      this.ButtonHightlightIntensity = 0;
+      this.ButtonHighlightPhase = 0;
       this.AnimatedHighlightTransform = new CompositeTransform();
       AnimatedHighlightTransform.SetDefaults();
     }
@@ -468,7 +468,7 @@ namespace TalmeTia.Management
       TimeSpan delta = now - this.LastDrawTime;
       LastDrawTime = now;
 
-      this.ButtonHightlightIntensity = (this.ButtonHightlightIntensity + 15.0f * (float)delta.TotalSeconds) % 6.2831855f;
+      this.ButtonHighlightPhase = (this.ButtonHighlightPhase + 15.0f * (float)delta.TotalSeconds) % (float)(Math.PI * 2.0);
 
       GuiRendererContext rendererContext = new GuiRendererContext();
       rendererContext.PlatformRenderer = PlatformRenderer;
@@ -479,7 +479,7 @@ namespace TalmeTia.Management
       rendererContext.OpacityStack.Push(1);
       rendererContext.ScreenDimensions = this.CurrentScreenDimensions.Value;
       rendererContext.TimeDelta = (float)delta.TotalSeconds;
-      rendererContext.ButtonHighlightIntensity = (float)Math.Sin(this.ButtonHightlightIntensity) * 0.5f + 0.5f;
+      rendererContext.ButtonHighlightIntensity = (float)Math.Sin(this.ButtonHighlightPhase) * 0.5f + 0.5f;
       rendererContext.ButtonOverrideAnimatedTransform = this.AnimatedHighlightTransform;
 
       PlatformRenderer.BeginFrame(rendererContext);
