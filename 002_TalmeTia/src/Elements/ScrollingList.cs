@@ -261,16 +261,16 @@ namespace TalmeTia.Elements
 			CurrentVelocity = velocity;
 			ForceReleaseMotionReset = false;
 			
-			RegisterUpdater((float rendererContext, object context) => {
+			RegisterUpdater((float timeDelta, object context) => {
 				
 				var scrollingOffset = ScrollOffset;
 				var targetOffset = scrollingOffset;
-				var isVelocityZero = System.Math.Abs(CurrentVelocity) > 0.1f;
+				var isMoving = System.Math.Abs(CurrentVelocity) > 0.1f;
 				var isPastTopEdge = targetOffset > (ItemMargin + 0.1f);
 				var isPastBottomEdge = targetOffset < (maxOffset - 0.1f);
-				bool shouldMove = isVelocityZero || isPastTopEdge || isPastBottomEdge;
+				bool shouldMove = isMoving || isPastTopEdge || isPastBottomEdge;
 				
-				if (isVelocityZero)
+				if (isMoving)
 				{
 					CurrentVelocity *= 0.9f;
 					targetOffset += CurrentVelocity;
