@@ -159,7 +159,7 @@ namespace TalmeTia.Fonts
 		{
 			Rectangle src = new Rectangle();
 			Rectangle dst = new Rectangle();
-			float outline = FontData.info.Outline;
+			float currentX = FontData.info.Outline;
 			float currentY = 0;
 
 			for (int i = 0; i < message.Length; i++)
@@ -186,7 +186,7 @@ namespace TalmeTia.Fonts
 					kerning = FontData.GetKerning(current, next);
 				}
 
-				dst.X = outline + fontChar.XOffset;
+				dst.X = currentX + fontChar.XOffset;
 				dst.Y = currentY + fontChar.YOffset;
 				dst.Width = fontChar.Width;
 				dst.Height = fontChar.Height;
@@ -198,7 +198,7 @@ namespace TalmeTia.Fonts
 
 				action(fontChar, dst, src);
 
-				outline += (kerning + fontChar.XAdvance) + (FontData.info.Outline);
+				currentX += (kerning + fontChar.XAdvance) + (FontData.info.Outline);
 			}
 		}
 
