@@ -47,8 +47,7 @@ namespace TalmeTia.Loaders
                         string includeFilename = reader.GetAttribute("Include");
                         if (includeFilename != null)
                         {
-                            string fileName = includeFilename;
-                            project.AddFile(fileName, null, reader.Name);
+                            project.AddFile(includeFilename, null, reader.Name);
                         }
                     }
                 }
