@@ -93,9 +93,8 @@ namespace TalmeTia.Loaders
 
 		static void ConfigureElementAttributes(XamlParseContext context, Node node)
 		{
-			foreach (Style style in context.Styles)
+			foreach (Style matchedStyle in context.Styles)
 			{
-				Style matchedStyle = (Style)style;
 				if (string.Compare(matchedStyle.TargetType, context.CurrentElementName, ignoreCase: true) == 0)
 				{
 					foreach (Node styleChild in matchedStyle.Children)
@@ -261,7 +260,7 @@ namespace TalmeTia.Loaders
 						}
 					}
 					
-					for (int switchCounter = 0; switchCounter < numBranchesToParse; ++switchCounter)
+					for (int branchIndex = 0; branchIndex < numBranchesToParse; ++branchIndex)
 					{
 						if (templateCache != null)
 						{
@@ -304,7 +303,7 @@ namespace TalmeTia.Loaders
 									{
 										context.TemplatePool.Add(child);
 										
-										if (switchCounter == 0)
+										if (branchIndex == 0)
 										{
 											context.TemplatePool.NodeFactory = new Cloner(child);
 										}
