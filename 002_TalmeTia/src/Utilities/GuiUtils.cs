@@ -204,7 +204,7 @@ namespace TalmeTia.Utilities
                         if (element.Width < 0)
                             layoutRect.X += (parentRect.X + element.Margin[0]);
                         else
-                            layoutRect.X = parentRect.X + (element.Margin[0] - element.Margin[2]) / 2.0f + (float)(parentRect.Width - layoutRect.Width) / 2;
+                            layoutRect.X = parentRect.X + (element.Margin[0] - element.Margin[2]) / 2.0f + (parentRect.Width - layoutRect.Width) / 2;
                         break;
                     case UIElement.HorizontalAlignmentType.Left:
                         layoutRect.X = parentRect.X + element.Margin[0];
@@ -230,7 +230,7 @@ namespace TalmeTia.Utilities
                         if (element.Height < 0)
                             layoutRect.Y += (parentRect.Y + element.Margin[1]);
                         else
-                            layoutRect.Y = parentRect.Y + (element.Margin[1] - element.Margin[3]) / 2.0f + (float)(parentRect.Height - layoutRect.Height) / 2;
+                            layoutRect.Y = parentRect.Y + (element.Margin[1] - element.Margin[3]) / 2.0f + (parentRect.Height - layoutRect.Height) / 2;
                         break;
                     case UIElement.VerticalAlignmentType.Top:
                         layoutRect.Y = parentRect.Y + element.Margin[1];
@@ -593,7 +593,6 @@ namespace TalmeTia.Utilities
                     NumElementsVisible++;
                     RenderTransform originalAnimatedTransform = null;
                     bool transformOverridden = false;
-                    float originalScale = 1.0f;
 
                     if (buttonOverrideNames != null)
                     {
@@ -608,7 +607,7 @@ namespace TalmeTia.Utilities
                         }
                     }
 
-                    context.OpacityStack.Push(originalScale * element.Opacity * context.OpacityStack.Peek());
+                    context.OpacityStack.Push(element.Opacity * context.OpacityStack.Peek());
 
 
                     //renderTransform
