@@ -258,12 +258,6 @@ namespace TalmeTia.Elements
 				float deltaX = LayoutRectangle.Width / NumColumns;
 				float deltaY = LayoutRectangle.Height / NumRows;
 
-				//Expect all items to be same height.
-				float totalHeight = (Items[0] as UIElement).Height;
-
-
-				var rowHeight = totalHeight;
-				float currentY = 0;
 				for (int i = 0; i < Items.Count; i++)
 				{
 					int row = (i / NumColumns);
@@ -279,8 +273,6 @@ namespace TalmeTia.Elements
 
 					ItemsContainer.Children.Add(Items[i]);
 					Items[i].Parent = ItemsContainer;
-
-					currentY += rowHeight;
 				}
 
 
