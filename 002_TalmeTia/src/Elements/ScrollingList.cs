@@ -263,8 +263,7 @@ namespace TalmeTia.Elements
 			
 			RegisterUpdater((float timeDelta, object context) => {
 				
-				var scrollingOffset = ScrollOffset;
-				var targetOffset = scrollingOffset;
+				var targetOffset = ScrollOffset;
 				var isMoving = System.Math.Abs(CurrentVelocity) > 0.1f;
 				var isPastTopEdge = targetOffset > (ItemMargin + 0.1f);
 				var isPastBottomEdge = targetOffset < (maxOffset - 0.1f);
