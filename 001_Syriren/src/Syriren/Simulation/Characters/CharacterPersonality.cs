@@ -483,7 +483,7 @@ namespace Syriren.Simulation.Characters
             List<string> keysWithLowBoredom = new List<string>();
             foreach(string key in Data.BoredomLevels.Keys)
             {
-                float decay = 1-(float)Simulator.Database.SimulatorTweaks.ActivityBoredomDecayRate * (float)Simulator.SimulationTime.WorldTimeDelta.TotalSeconds;
+                float decay = 1-Simulator.Database.SimulatorTweaks.ActivityBoredomDecayRate * (float)Simulator.SimulationTime.WorldTimeDelta.TotalSeconds;
                 SavedData.BoredomRecord record = Data.BoredomLevels[key];
                 record.BoredomLevel *= decay;
 

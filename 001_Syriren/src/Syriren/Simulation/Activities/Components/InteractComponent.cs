@@ -178,7 +178,7 @@ namespace Syriren.Simulation.Activities.Components
             InteractComponentDescription desc = Description.InteractDescription;
             if (desc.ExperienceCreditor > 0)
             {
-                return (float)this.TimeAllocated;
+                return this.TimeAllocated;
             }
 
             return 0;

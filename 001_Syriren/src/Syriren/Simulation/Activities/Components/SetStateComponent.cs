@@ -108,7 +108,7 @@ namespace Syriren.Simulation.Activities.Components
 				object tdir;
 				if (context.Variables.TryGetValue("TravelDir", out tdir))
 				{
-					var travelDir = (TravelDirection)((tdir is TravelDirection) ? (int)((TravelDirection)tdir) : 0);
+					var travelDir = (tdir is TravelDirection) ? (TravelDirection)tdir : TravelDirection.None;
 					string cor=CorrectDirectionalName(state, travelDir);
 					state = cor ?? state;
 				}

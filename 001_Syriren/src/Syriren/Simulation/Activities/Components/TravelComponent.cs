@@ -445,7 +445,7 @@ namespace Syriren.Simulation.Activities.Components
 					// we will not make it to the end of this cell...
 					context.RemainingActivityTime = context.RemainingActivityTime.Subtract(TimeSpan.FromSeconds(timeRemaining));
                                     
-					CurrentPathPosition += cellSpeed * (float)timeRemaining;
+					CurrentPathPosition += cellSpeed * timeRemaining;
 
 					// Recalc since we have increased the position:
 					timeLeftInCell = (1 - (CurrentPathPosition - (int)(CurrentPathPosition)));
