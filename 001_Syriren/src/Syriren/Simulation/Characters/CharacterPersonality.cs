@@ -269,15 +269,9 @@ namespace Syriren.Simulation.Characters
             {
                 expEvent(this, _leveledStatus);
             }
-            DateTime WorldStart = Simulator.CurrentGameData.CharacterData.CreationDate;
             
             if (_leveledStatus.XPLeveledUp)
             {
-                // The level has already been incremented here. At level 2 (the first level-up) the
-                // span starts at the character's creation date; later ones start at the previous
-                // level date.
-                DateTime Lastleveled = (Data.CharacterLevel <= 2) ? WorldStart : Data.CharacterLevelDate; 
-                TimeSpan LevelTime = Simulator.SimulationTime.WorldTime - Lastleveled;
                 Data.CharacterLevelDate = Simulator.SimulationTime.WorldTime;
                 Syriren.Analytics.Analytics.SendMetric("AchievedXPLevel" + Data.CharacterLevel, "CharacterLevels");
                 Simulator.TaskSystem.OnLevelUp(Tasks.CharacterProperties.LevelType.eXperience, Data.CharacterLevel, Simulator.SimulationTime.WorldTime);
@@ -287,8 +281,6 @@ namespace Syriren.Simulation.Characters
             {
                 if (_leveledStatus.LeveledUp[i])
                 {
-                    DateTime Lastleveled = (Data.LifeStyleLevel[i] <= 2) ? WorldStart : Data.LifeStyleLeveledDate[i];
-                    TimeSpan LevelTime = Simulator.SimulationTime.WorldTime - Lastleveled;
                     Data.LifeStyleLeveledDate[i] = Simulator.SimulationTime.WorldTime;
                     Syriren.Analytics.Analytics.SendMetric("Achieved" + ((LifestyleMeter)i).ToString() + "Level" + Data.LifeStyleLevel[i], "CharacterLevels");
                     Simulator.TaskSystem.OnLevelUp(TaskLevelTypes[i], Data.LifeStyleLevel[i], Simulator.SimulationTime.WorldTime);
