@@ -361,12 +361,12 @@ namespace Syriren.Simulation.Characters
         /// </summary>
         public class LevelUpArgs : EventArgs
         {
-            public bool[] LeveledUp = new bool[3];
+            public bool[] LeveledUp = new bool[(int)LifestyleMeter.NumberOf];
             public bool XPLeveledUp = false;
 
             internal void Reset()
             {
-                for (int i = 0; i < 3; ++i)
+                for (int i = 0; i < (int)LifestyleMeter.NumberOf; ++i)
                 {
                     LeveledUp[i] = false;
                 }
@@ -396,9 +396,9 @@ namespace Syriren.Simulation.Characters
             // applied once.
             if(Simulator.SimulatorDebug.ForceCharacterLevels)
             {
-               Data.LifeStyleLevel[0] = Simulator.SimulatorDebug.CreativityLevel;
-                Data.LifeStyleLevel[1] = Simulator.SimulatorDebug.IntellectLevel;
-                Data.LifeStyleLevel[2] = Simulator.SimulatorDebug.FitnessLevel;
+               Data.LifeStyleLevel[(int)LifestyleMeter.Creativity] = Simulator.SimulatorDebug.CreativityLevel;
+                Data.LifeStyleLevel[(int)LifestyleMeter.Intellect] = Simulator.SimulatorDebug.IntellectLevel;
+                Data.LifeStyleLevel[(int)LifestyleMeter.Fitness] = Simulator.SimulatorDebug.FitnessLevel;
                 Data.CharacterLevel = Simulator.SimulatorDebug.XPLevel;
                 Simulator.SimulatorDebug.ForceCharacterLevels = false;
             }
