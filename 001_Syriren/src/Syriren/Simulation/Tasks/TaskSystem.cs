@@ -85,11 +85,11 @@ namespace Syriren.Simulation.Tasks
             _systemContext.SetTargetItem(room, slot);
             DoTasks(TaskTrigger.ItemInstalled);
         }
-        private void DoTasks(TaskTrigger itemInstalled)
+        private void DoTasks(TaskTrigger trigger)
         {
             foreach (TaskDefinition td in TaskDefinitions.Tasks)
             {
-                if ((td.Trigger & itemInstalled) != 0)
+                if ((td.Trigger & trigger) != 0)
                 {
                     TaskContext taskctx = _systemContext.TaskContexts.GetTaskContext(td.Title);
                     if (!taskctx.Complete)

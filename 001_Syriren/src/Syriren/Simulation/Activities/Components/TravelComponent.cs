@@ -320,14 +320,14 @@ namespace Syriren.Simulation.Activities.Components
 			return subPath;
 		}
 
-		private bool CreateSubActivity(ComponentContext context, TravelDirection dir, string p)
+		private bool CreateSubActivity(ComponentContext context, TravelDirection dir, string activityName)
 		{
 			// the sub-activity starts from this context, so SetSequence/SetState in it see the direction
 			context.Variables[GlobalStrings.TravelDirection] = dir;
 			context.Simulator.GlobalVariables[GlobalStrings.TravelDirection] = dir;
 			ActivityComponentDescription desc = new ActivityComponentDescription();
 			SubActivityComponentDescription subactivitydesc = new SubActivityComponentDescription();
-			subactivitydesc.ActivityName = p;
+			subactivitydesc.ActivityName = activityName;
 			subactivitydesc.ExecuteIf = SubActivityComponentDescription.Condition.Always;
 			desc.SubActivityDescription = subactivitydesc;
 

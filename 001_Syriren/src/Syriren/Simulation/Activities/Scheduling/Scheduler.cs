@@ -60,10 +60,10 @@ namespace Syriren.Simulation.Activities.Scheduling
 
 
         //Create an activity instance ready for execution
-        public Activity CreateActivity(Activity.ActivitySerializationParameters activityDescription)
+        public Activity CreateActivity(Activity.ActivitySerializationParameters parameters)
         {
             Activity activity = new Activity(Simulator);
-            if (activity.Initialise(activityDescription) == ActivityResult.Abort)
+            if (activity.Initialise(parameters) == ActivityResult.Abort)
             {
                 return null;
             }
