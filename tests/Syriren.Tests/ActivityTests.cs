@@ -304,10 +304,10 @@ namespace Syriren.Tests
 			tasks.Init();
 			var task = tasks.TaskDefinitions.GetTaskDefinition("Reach level 3 intelligence");
 
-			tasks._systemContext.OnLevelUp(CharacterProperties.LevelType.Intelligence, 2, DateTime.Now);
-			Assert.False(task.Condition(tasks._systemContext));
-			tasks._systemContext.OnLevelUp(CharacterProperties.LevelType.Intelligence, 3, DateTime.Now);
-			Assert.True(task.Condition(tasks._systemContext));
+			tasks.SystemContext.OnLevelUp(CharacterProperties.LevelType.Intelligence, 2, DateTime.Now);
+			Assert.False(task.Condition(tasks.SystemContext));
+			tasks.SystemContext.OnLevelUp(CharacterProperties.LevelType.Intelligence, 3, DateTime.Now);
+			Assert.True(task.Condition(tasks.SystemContext));
 		}
 
 		[Fact]

@@ -15,7 +15,7 @@ namespace Syriren.Simulation.Tasks
         /// This is the simulator object that the task is operating in
         /// </summary>
         private Simulator mSim;
-        public TaskSystemContext _systemContext { get; set; }
+        public TaskSystemContext SystemContext { get; set; }
         public TaskDefinitions TaskDefinitions { get; set; }
 
         public event System.EventHandler<TaskCompleteArgs> TaskCompleted;
@@ -37,7 +37,7 @@ namespace Syriren.Simulation.Tasks
         /// <param name="systemctx"></param>
         public void SetContextData(TaskSystemContext systemctx)
         {
-            this._systemContext = systemctx;
+            this.SystemContext = systemctx;
         }
         /// <summary>
         /// Checks for completion of name specific task
@@ -46,7 +46,7 @@ namespace Syriren.Simulation.Tasks
         /// <returns></returns>
         public bool IsTaskComplete(string id)
         {
-            TaskContext tctx=_systemContext.TaskContexts.GetTaskContext(id);
+            TaskContext tctx=SystemContext.TaskContexts.GetTaskContext(id);
             return tctx.Complete;
         }
         /// <summary>
@@ -68,21 +68,21 @@ namespace Syriren.Simulation.Tasks
 
         public void OnUseItem(Activities.Activity activity, DateTime time)
         {
-            _systemContext.OnActivityEnd(activity, time);
+            SystemContext.OnActivityEnd(activity, time);
             DoTasks(TaskTrigger.ActivityEnded);
         }
 
         public void OnCollectRent(int amount, DateTime time)
         {
-            _systemContext.OnCollectRent(amount, time);
+            SystemContext.OnCollectRent(amount, time);
             DoTasks(TaskTrigger.RentCollected);
         }
 
         public void OnItemDelivered(Worlds.Room room, Databases.RoomTemplate.ContentSlot slot)
         {
-            _systemContext.UpdateSlot(room, slot);
-            _systemContext.SetTargetRoom(room);
-            _systemContext.SetTargetItem(room, slot);
+            SystemContext.UpdateSlot(room, slot);
+            SystemContext.SetTargetRoom(room);
+            SystemContext.SetTargetItem(room, slot);
             DoTasks(TaskTrigger.ItemInstalled);
         }
         private void DoTasks(TaskTrigger trigger)
@@ -91,10 +91,10 @@ namespace Syriren.Simulation.Tasks
             {
                 if ((td.Trigger & trigger) != 0)
                 {
-                    TaskContext taskctx = _systemContext.TaskContexts.GetTaskContext(td.Title);
+                    TaskContext taskctx = SystemContext.TaskContexts.GetTaskContext(td.Title);
                     if (!taskctx.Complete)
                     {
-                        if (td.Condition(this._systemContext))
+                        if (td.Condition(this.SystemContext))
                         {
                             OnTaskCompleted(td, taskctx);
                         }
@@ -117,41 +117,41 @@ namespace Syriren.Simulation.Tasks
 
         public void OnLevelUp(CharacterProperties.LevelType levelType, int newvalue, DateTime time)
         {
-            _systemContext.OnLevelUp(levelType, newvalue, time);
+            SystemContext.OnLevelUp(levelType, newvalue, time);
             DoTasks(TaskTrigger.LevelUp);
         }
 
         public void OnRoomPurchase(Worlds.Room room, int amount)
         {
-            _systemContext.SetTargetRoom(room);
-            _systemContext.OnPurchase(amount, Worlds.WorldContentDescription.TypeOfCurrency.Cash, mSim.SimulationTime.WorldTime);
+            SystemContext.SetTargetRoom(room);
+            SystemContext.OnPurchase(amount, Worlds.WorldContentDescription.TypeOfCurrency.Cash, mSim.SimulationTime.WorldTime);
             DoTasks(TaskTrigger.RoomPurchased);
         }
 
         public void OnItemPurchased(Worlds.Room room, Databases.RoomTemplate.ContentSlot slot, Worlds.WorldContentDescription.TypeOfCurrency currency, int amount)
         {
-            _systemContext.OnPurchase(amount, currency, mSim.SimulationTime.WorldTime);
+            SystemContext.OnPurchase(amount, currency, mSim.SimulationTime.WorldTime);
             DoTasks(TaskTrigger.ItemPurchased);
         }
 
         public void OnRoomUnlocked(Worlds.Room room)
         {
-            _systemContext.OnRoomUnlocked(room, mSim.SimulationTime.WorldTime);
+            SystemContext.OnRoomUnlocked(room, mSim.SimulationTime.WorldTime);
             DoTasks(TaskTrigger.RoomUnlocked);
         }
 
         public void Init()
         {
-            _systemContext.Init(mSim);
+            SystemContext.Init(mSim);
             foreach (TaskDefinition td in TaskDefinitions.Tasks)
             {
-                _systemContext.TaskContexts.CreateTaskContext(td.Title);
+                SystemContext.TaskContexts.CreateTaskContext(td.Title);
             }
         }
 
         public void OnAcceptActivity(Activities.Activity activity, DateTime time)
         {
-            _systemContext.OnActivityStart(activity, time);
+            SystemContext.OnActivityStart(activity, time);
             DoTasks(TaskTrigger.ActivityStarted);
         }
 
@@ -165,7 +165,7 @@ namespace Syriren.Simulation.Tasks
             {
                 return true;
             }
-            TaskContext task = _systemContext.TaskContexts.GetTaskContext(depTask);
+            TaskContext task = SystemContext.TaskContexts.GetTaskContext(depTask);
             return task.Complete;
         }
     }
