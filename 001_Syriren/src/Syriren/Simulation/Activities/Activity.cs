@@ -420,8 +420,8 @@ namespace Syriren.Simulation.Activities
             {
                 ActivityResult subres = ActiveComponent.Update(Context);
 
-                bool bAbortRequested = (RequestedJump != null && !(ActiveComponent is Syriren.Simulation.Activities.Components.SubActivityComponent));
-                if (bAbortRequested == true)
+                bool bJumpRequested = (RequestedJump != null && !(ActiveComponent is Syriren.Simulation.Activities.Components.SubActivityComponent));
+                if (bJumpRequested == true)
                 {
                     subres = ActivityResult.Finished;
                 }
@@ -431,7 +431,7 @@ namespace Syriren.Simulation.Activities
                     case ActivityResult.Finished:
                         {
                             ActiveComponent.End(Context);
-                            if (bAbortRequested == true)
+                            if (bJumpRequested == true)
                             {
                                 int labelIndex = FindLabel(RequestedJump);
                                 if (labelIndex != -1)
