@@ -39,43 +39,8 @@ namespace Syriren.Simulation.GameData
         public SettingsData SettingsData;
         public ServiceData ServiceData;
 
-        // explicitly declare the event field as 'nonserialized'
-        [NonSerialized]
-            EventHandler dp;
-
-        public event EventHandler StoringData
-        {
-            add
-            {
-                EventHandler lhs;
-                EventHandler rhs = dp;
-                EventHandler newValue;
-
-                // thread safe add
-                do
-                {
-                    lhs = rhs;
-                    newValue = (EventHandler)(Delegate.Combine(lhs, value));
-                    rhs = System.Threading.Interlocked.CompareExchange(ref dp, newValue, lhs);
-                }
-                while (rhs != lhs);
-            }
-            remove
-            {
-                EventHandler lhs;
-                EventHandler rhs = dp;
-                EventHandler newValue;
-
-                // thread safe remove
-                do
-                {
-                    lhs = rhs;
-                    newValue = (EventHandler)(Delegate.Remove(lhs, value));
-                    rhs = System.Threading.Interlocked.CompareExchange(ref dp, newValue, lhs);
-                }
-                while (rhs != lhs);
-            }
-        }
+        [field: NonSerialized]
+        public event EventHandler StoringData;
 
         public GameData()
         {
@@ -113,8 +78,8 @@ namespace Syriren.Simulation.GameData
         public void Save(string filename)
         {
             // Notify event listeners prior to saving, to give elements a chance to store state
-            if (dp != null)
-                dp(this, new EventArgs());
+            if (StoringData != null)
+                StoringData(this, new EventArgs());
 
             using (Stream s = FileWrapper.OpenWriteStream(filename))
 			{
