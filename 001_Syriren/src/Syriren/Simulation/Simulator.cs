@@ -309,13 +309,13 @@ namespace Syriren.Simulation
                 if (Character.TravelDirection != TravelDirection.None
                     && !string.IsNullOrEmpty(newstatename))
                 {
-                    string dingy = SyrirenUtils.CorrectDirectionalName(newstatename,Character.TravelDirection);
-                    if ( !string.IsNullOrEmpty( dingy ) )
+                    string directionalName = SyrirenUtils.CorrectDirectionalName(newstatename,Character.TravelDirection);
+                    if ( !string.IsNullOrEmpty( directionalName ) )
                     {
-                        ContentStateDescription temp = characterdesc.GetState(dingy);
+                        ContentStateDescription temp = characterdesc.GetState(directionalName);
                         if (temp != null)
                         {
-                            newstatename = dingy;
+                            newstatename = directionalName;
                         }
                     }
                 }
@@ -373,10 +373,10 @@ namespace Syriren.Simulation
 
             Vector2 characterposition = characterinstance.RuntimeLocation;
             Vector2 charactersize = characterinstance.Size;
-            var shrinkbytrocks = new Vector2( 1.0f, 1.0f );
+            var shrink = new Vector2( 1.0f, 1.0f );
 
-            characterposition += shrinkbytrocks;
-            charactersize -= shrinkbytrocks*2.0f;
+            characterposition += shrink;
+            charactersize -= shrink*2.0f;
 
             bool handled = false;
             if ( Utils.IsWithinRect( touchEvent.vWorldPosition, characterposition, characterposition + charactersize) )
@@ -928,13 +928,13 @@ namespace Syriren.Simulation
             switch (SimulationTime.GetPeriodOfDay())
             {
                 case SimulationTime.ePOD.Dawn:
-                    sunpos = 1.0f - (float)SimulationTime.GetNormalisedPeriod();
+                    sunpos = 1.0f - SimulationTime.GetNormalisedPeriod();
                     break;
                 case SimulationTime.ePOD.Day:
                     sunpos = 0.0f;
                     break;
                 case SimulationTime.ePOD.Dusk:
-                    sunpos = (float)SimulationTime.GetNormalisedPeriod();
+                    sunpos = SimulationTime.GetNormalisedPeriod();
                     break;
                 case SimulationTime.ePOD.Night:
                     sunpos = 1.0f;
