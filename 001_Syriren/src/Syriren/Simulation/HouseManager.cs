@@ -1091,7 +1091,7 @@ namespace Syriren.Simulation
 			{
 				for (var i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
 				{
-					if (i == 1)
+					if (i == (int)RoomTemplate.ContentSlot.Shell)
 					{
 						continue;
 					}

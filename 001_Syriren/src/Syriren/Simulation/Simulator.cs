@@ -257,7 +257,7 @@ namespace Syriren.Simulation
             Utils.Log("Room state = " + simroom.CurrentState.RoomOccupancy + "\n");
 
             var roomuserdata = new HouseData.RoomUserData();
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
             {
                 Utils.Log("Slot state [" + i + "] = " + simroom.CurrentState.SlotStates[i] + "\n");
                 roomuserdata.SlotStates[i] = HouseData.SlotStateData.FromSlotState(simroom.CurrentState.SlotStates[i]);
@@ -668,7 +668,7 @@ namespace Syriren.Simulation
         private void BuildDefaultHouseContent(Room buildme)
         {
             WorldLayoutDescription.RoomDesc roomdesc = buildme.CurrentState.Desc;
-            for (int slot = 0; slot < 8; slot++)
+            for (int slot = 0; slot < (int)RoomTemplate.ContentSlot.ContentSlotCount; slot++)
             {
                 roomdesc.GetFilteredContentList((RoomTemplate.ContentSlot)slot);
             }

@@ -110,7 +110,7 @@ namespace Syriren.Simulation.GameData
         {
             public RoomUserData()
             {
-                SlotStates = new SlotStateData[8];
+                SlotStates = new SlotStateData[(int)Databases.RoomTemplate.ContentSlot.ContentSlotCount];
             }
 
             public bool Locked

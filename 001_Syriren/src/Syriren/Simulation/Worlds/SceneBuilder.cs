@@ -115,7 +115,7 @@ namespace Syriren.Simulation.Worlds
         {
             WorldLayoutDescription.RoomDesc roomdesc = room.CurrentState.Desc;
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
             {
                 TemplateContentList tcl = roomdesc.GetFilteredContentList((RoomTemplate.ContentSlot)i);
                 if (tcl != null && !string.IsNullOrEmpty(tcl.DefaultContent))
@@ -147,7 +147,7 @@ namespace Syriren.Simulation.Worlds
 
             sceneparent.ChildInstances = new GraphicalEntityInstanceContainer();
             sceneparent.ChildInstances.Clear();
-            for(int j = 0; j < 8; j++)
+            for(int j = 0; j < (int)RoomTemplate.ContentSlot.ContentSlotCount; j++)
             {
                 foreach (Floor f in this.World.Floors)
                 {
@@ -194,7 +194,7 @@ namespace Syriren.Simulation.Worlds
 
         public void BuildRoomInstances(Room room, GraphicalEntityInstance sceneparent)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
             {
                 RoomTemplate.ContentSlot contentSlot = (RoomTemplate.ContentSlot)i;
                 SlotState slotstate = room.CurrentState.SlotStates[i];

@@ -9,7 +9,7 @@ namespace Syriren.Simulation.Worlds
     {
         public RoomState()
         {
-            SlotStates = new SlotState[8];
+            SlotStates = new SlotState[(int)ContentSlot.ContentSlotCount];
             for (int s = 0; s < SlotStates.Count(); ++s)
             {
                 SlotStates[s] = new SlotState();
