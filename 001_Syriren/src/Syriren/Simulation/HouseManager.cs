@@ -141,7 +141,7 @@ namespace Syriren.Simulation
 		List<Room> m_RoomSelectList = new List<Room>();
 		List<HouseQueries.SelectedContent> m_ContentSelectList = new List<HouseQueries.SelectedContent>();
 		
-		Vector2[] DCMITempVec = new Vector2[2];
+		Vector2[] _roomRect = new Vector2[2];
 		private int currentRoomUnlockCost = 100;
 		private int currentRoomUnlockTime = 24;
 		private readonly int[] roomrating = { 1, 1, 2, 2, 2, 2, 2, 2, 3, 3, 3, 3 }; //1 each for bottom floor
@@ -609,7 +609,6 @@ namespace Syriren.Simulation
 		}
 		public void DeliverItem(Room room, RoomTemplate.ContentSlot contentSlot, string newcontentname, float buildTime, bool disableBuildTime = false)
 		{
-			var existingcontentname = room.CurrentState.SlotStates[(int)contentSlot].SlotOccupancy;
 			// clear the slot
 			CreateSlotDeliveryInstances(room, contentSlot, newcontentname, buildTime, buildTime, disableBuildTime);
 		    SaveUserData();
@@ -666,7 +665,6 @@ namespace Syriren.Simulation
 			Database.GraphicalDatabase gdb = m_db.GraphicsDatabase;
 			var rtilist = gdb.ScreenSpaceRuntimeInstances;
 			rtilist.Clear();
-			var count = _screenspaceInstances.InstanceList.Count;
 			_screenspaceInstances.DoInstances(secondsElapsed);
             rtilist.Add(_screenspaceInstances.InstanceList);
 		}
@@ -689,7 +687,7 @@ namespace Syriren.Simulation
 				ShowLockIcons = ((m_CurrentUIMode.UIVisibility & InGameUISettings.InGameUIVisibility.ShowLockedRooms) != 0);
 			}
 
-			_temporaryInstances.DoInstances((float)secondsElapsed);
+			_temporaryInstances.DoInstances(secondsElapsed);
             rtilist.Add(_temporaryInstances.InstanceList);
 
 			if (DoRoomHighlights)
@@ -722,19 +720,19 @@ namespace Syriren.Simulation
                 
                 if (earningDist.Creativity > 0.0f)
                 {
-                    _userActivityUI.Update((float)secondsElapsed, rtilist, UserActivityUI.EarningLevelType.Creativity);
+                    _userActivityUI.Update(secondsElapsed, rtilist, UserActivityUI.EarningLevelType.Creativity);
                 }
                 else if (earningDist.Intelligence > 0.0f)
                 {
-                    _userActivityUI.Update((float)secondsElapsed, rtilist, UserActivityUI.EarningLevelType.Intellect);
+                    _userActivityUI.Update(secondsElapsed, rtilist, UserActivityUI.EarningLevelType.Intellect);
                 }
                 else if (earningDist.Fitness > 0.0f)
                 {
-                    _userActivityUI.Update((float)secondsElapsed, rtilist, UserActivityUI.EarningLevelType.Fitness);
+                    _userActivityUI.Update(secondsElapsed, rtilist, UserActivityUI.EarningLevelType.Fitness);
                 }
                 else
                 {
-                    _userActivityUI.Update((float)secondsElapsed, rtilist, UserActivityUI.EarningLevelType.XP);
+                    _userActivityUI.Update(secondsElapsed, rtilist, UserActivityUI.EarningLevelType.XP);
                 }
             }
         }
@@ -1027,8 +1025,8 @@ namespace Syriren.Simulation
 				var rtedc = simroom.CurrentState.Desc.GetFilteredContentList(RoomTemplate.ContentSlot.Wallpaper);
 				if (rtedc.AvailableContent.Count > 1)
 				{
-					FillRoomRect(simroom, DCMITempVec);
-					AddSelectionSprite(DCMITempVec, SelectionType.room, _roomSelectInstances);
+					FillRoomRect(simroom, _roomRect);
+					AddSelectionSprite(_roomRect, SelectionType.room, _roomSelectInstances);
 				}
 			}
 		}
@@ -1211,7 +1209,6 @@ namespace Syriren.Simulation
 
 		private void CreateSlotDeliveryInstances(Room room, RoomTemplate.ContentSlot slot, string pendingContent, float remainingTime, float totalTime, bool disableBuildTime)
 		{
-			var sizematch = GetDeliveryContentName(room, slot);
 			// clear the slot
 			if (slot != RoomTemplate.ContentSlot.Wallpaper)
 			{
@@ -1363,8 +1360,8 @@ namespace Syriren.Simulation
 		/// <param name="costsofar">cost of purchases accumulated yo date</param>
 		void PurchaseScenarios(Room targetRoom, ref List<Room> rooms, int roomsbought, int slotsinuse, float costsofar)
 		{
-			int roomnumber = GetSlotCount(targetRoom);
-			float extracost = GetRoomCost(roomsbought, slotsinuse, roomnumber);
+			int newslots = GetSlotCount(targetRoom);
+			float extracost = GetRoomCost(roomsbought, slotsinuse, newslots);
 			if (rooms.Any())
 			{
 				foreach (var room in rooms)
@@ -1372,7 +1369,7 @@ namespace Syriren.Simulation
 					// clone the list and remove the roo to be bought
 					List<Room> newremainingrooms = new List<Room>(rooms);
 					newremainingrooms.Remove(room);
-					PurchaseScenarios(room, ref newremainingrooms, roomsbought + 1, slotsinuse + roomnumber, extracost + costsofar);
+					PurchaseScenarios(room, ref newremainingrooms, roomsbought + 1, slotsinuse + newslots, extracost + costsofar);
 				}
 			}
 		}
@@ -1420,11 +1417,9 @@ namespace Syriren.Simulation
             System.Random rand = new System.Random();
 			if (rand.Next() % 20 < 2)
 			{
-                float hoz = MathHelper.Lerp(MeterDatas[(int)bar].StartX, MeterDatas[(int)bar].EndX, curMeterValue);
-                float vert = MathHelper.Lerp(MeterDatas[(int)bar].StartY, MeterDatas[(int)bar].EndY, curMeterValue);
 				Vector2 loc = new Vector2(MeterDatas[(int)bar].StartX, MeterDatas[(int)bar].StartY + (float)rand.NextDouble() * 0.02f);
 				float scale = 0.02f + (float)rand.NextDouble() * 0.01f;
-				Vector2 scaleV = new Vector2((float)scale, (float)scale);
+				Vector2 scaleV = new Vector2(scale, scale);
 				
 				var instancekey = RuntimeInstanceManager.CreateKey();
 				float instancelife = MeterDatas[(int)bar].Life * curMeterValue;
