@@ -124,7 +124,6 @@ namespace Syriren.Simulation
  
         private void showhrmn(double dhr)
 	    {
-            int ihr = (int)(dhr);
 	    }
 
         private TimeSpan ToTimeSpan(double dhr)
@@ -139,16 +138,13 @@ namespace Syriren.Simulation
             m_degs = 180.0 / pi;
             m_rads = pi / 180.0;
 
-		    double itmp1 = year;
-		    double itmp2 = month;
 		    double dhr = 12;
-		    double dhrgmt = intz;
 
 
 
 		    // calculate daystamp
 
-		    double djd  = FNday((int)itmp1,(int)itmp2,day,dhr);
+		    double djd  = FNday(year,month,day,dhr);
 
 
 		    double dlon = FNsun(djd);
@@ -198,13 +194,12 @@ namespace Syriren.Simulation
 
 		    // calculate sunset & sunrise:
 
-		    double dtsset= 12.0 - 12.0 * f0val / pi + intz - longit/15.0 + deqt / 60.0;
+		    double dtsrise= 12.0 - 12.0 * f0val / pi + intz - longit/15.0 + deqt / 60.0;
 
-		    double dtsrise = 12.0 + 12.0 * f0val / pi + intz - longit/15.0 + deqt / 60.0; 
+		    double dtsset = 12.0 + 12.0 * f0val / pi + intz - longit/15.0 + deqt / 60.0; 
 
 
 
-			double dtstmp = 12.0 * f0val / pi;
 
 
 
@@ -227,16 +222,16 @@ namespace Syriren.Simulation
 
 
 
-		    double dtsdwn = dtsset - csh;
+		    double dtsdwn = dtsrise - csh;
 
-		    double dtsdsk = dtsrise + csh;
+		    double dtsdsk = dtsset + csh;
 
 		    
 		    // set times within the local day range
-		    if (dtsset > 24) dtsset -= 24;
 		    if (dtsrise > 24) dtsrise -= 24;
-		    SunRise = ToTimeSpan(dtsset);
-			SunSet = ToTimeSpan(dtsrise);
+		    if (dtsset > 24) dtsset -= 24;
+		    SunRise = ToTimeSpan(dtsrise);
+			SunSet = ToTimeSpan(dtsset);
             CivilDawn = ToTimeSpan(dtsdwn);
             CivilDusk = ToTimeSpan(dtsdsk);
             DayLength = ToTimeSpan(daylen);
