@@ -152,7 +152,6 @@ namespace Syriren.Simulation
                 bool hasWallpaperChoice = wallpaperList != null && wallpaperList.AvailableContent.Count > 1;
                 bool roomLocked = simroom.CurrentState.Locked;
                 bool roomUpdating = simroom.CurrentState.RoomOccupancy.type == OccupancyType.AwaitingDelivery || simroom.CurrentState.RoomOccupancy.type == OccupancyType.AwaitingCollection;
-                bool roomOccuped = (simroom.CurrentState.RoomOccupancy.type == OccupancyType.Occupied);
 
                 // Scan through and 
                 bool include = true;
@@ -244,7 +243,6 @@ namespace Syriren.Simulation
                         bool emptyItem = pendingList.AvailableContent.Count == 0;
                         bool existingItem = simroom.GetContent(slot) != null;
                         bool roomUpdating = roomState.SlotStates[islot].SlotOccupancy.type == OccupancyType.AwaitingDelivery || roomState.SlotStates[islot].SlotOccupancy.type == OccupancyType.AwaitingCollection;
-                        bool roomOccupied = (roomState.SlotStates[islot].SlotOccupancy.type == OccupancyType.Occupied);
 
                         // Scan through and 
                         bool include = true;

@@ -152,7 +152,7 @@ namespace Syriren.Simulation
 			if (now > dawn && now < (dawn + period))
 			{
 				TimeSpan local = now - dawn;
-				return (double)local.TotalMinutes / period.TotalMinutes;
+				return local.TotalMinutes / period.TotalMinutes;
 			}
 			else
 			{

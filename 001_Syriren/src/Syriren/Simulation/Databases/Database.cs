@@ -182,7 +182,7 @@ namespace Syriren.Simulation.Databases
                     {
                         using (var s = FileWrapper.OpenReadStream(filename))
                         {
-                            data = (object)xmlSerializer.Deserialize(s);
+                            data = xmlSerializer.Deserialize(s);
                         }
                     }
                     catch (FileNotFoundException)

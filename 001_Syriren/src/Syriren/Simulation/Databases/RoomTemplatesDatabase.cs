@@ -172,8 +172,6 @@ namespace Syriren.Simulation.Databases
             AvailableRoomShells = new TemplateContentList();
               RoomContents = new List<TemplateContentList>();
 
-            List<string> tempArr = new List<string>();
-            TemplateContentList defaultEntry = tempArr;
             
         }
         

@@ -63,7 +63,6 @@ namespace Syriren.Simulation.PathPlanning
 
         private void PlanPath(Cell startCell, Cell endCell, Path outPath)
         {
-            var stopWatch = System.Diagnostics.Stopwatch.StartNew();
             if (startCell == endCell)
             {
                 outPath.Cells = new Cell[] { endCell };

@@ -174,7 +174,7 @@ namespace Syriren.Simulation.Worlds
                 int i = slot;
                 RoomTemplate.ContentSlot contentSlot = (RoomTemplate.ContentSlot)i;
                 SlotState slotstate = room.CurrentState.SlotStates[i];
-                if ((int)slotstate.SlotOccupancy.type == (int)OccupancyType.Empty)
+                if (slotstate.SlotOccupancy.type == OccupancyType.Empty)
                 {
                   return;
                 }
@@ -198,7 +198,7 @@ namespace Syriren.Simulation.Worlds
             {
                 RoomTemplate.ContentSlot contentSlot = (RoomTemplate.ContentSlot)i;
                 SlotState slotstate = room.CurrentState.SlotStates[i];
-                if ((int)slotstate.SlotOccupancy.type == (int)OccupancyType.Empty)
+                if (slotstate.SlotOccupancy.type == OccupancyType.Empty)
                 {
                     continue;
                 }
@@ -346,7 +346,6 @@ namespace Syriren.Simulation.Worlds
             referenceentity.Location += pos;
             referenceentity.Size *= size;
             referenceentity.ResyncRuntimeValues();
-            GraphicalEntity ge = this.Database.GetGraphicalEntityByName( source.GraphicalEntityName );
 
             return referenceentity;
         }

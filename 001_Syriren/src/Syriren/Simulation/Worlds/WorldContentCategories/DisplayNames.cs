@@ -17,8 +17,7 @@ namespace Syriren.Simulation.Worlds.WorldContentCategories
 		/// <returns>A human readable name for the category</returns>
 		public static string GetCategoryDisplayName(ContentCategory category)
 		{
-			ContentCategory contentCategory = category;
-			switch (contentCategory)
+			switch (category)
 			{
 				case ContentCategory.Wallpaper_Plain:
 					return "Plain";
