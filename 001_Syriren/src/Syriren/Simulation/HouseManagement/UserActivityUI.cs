@@ -150,12 +150,11 @@ namespace Syriren.Simulation.HouseManagement
                         instanceDynamics.AddChannel(new InstanceDynamics.OffsetMovement(accumInstanceYOffset),
                                                     InstanceDynamics.Channel.PositionY);
 
-                        var idx = i;
                         // The sine arguments grow with the index (the first by 0.125 per sprite,
                         // the third by 0.3), so the three sprites wobble out of step; at i = 2
                         // they are 0.5 and 0.6.
                         instanceDynamics.AddChannel(
-                            new InstanceDynamics.SineMovement(0.25f+((idx)*0.125f), 6f, i*0.3f),
+                            new InstanceDynamics.SineMovement(0.25f+(i*0.125f), 6f, i*0.3f),
                             InstanceDynamics.Channel.PositionX);
 
                         instanceDynamics.AddChannel(new InstanceDynamics.SineMovement(0.25f, 4f, i * 0.2f),
