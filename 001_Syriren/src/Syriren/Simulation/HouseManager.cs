@@ -962,22 +962,21 @@ namespace Syriren.Simulation
 		private void Add9PatchSprite(Vector2[] contentrect, GfxBlendMode blend, Color colour, RuntimeInstanceManager container, string[] entitynames)
 		{
 			Vector2 one = Vector2.One;
-			Vector2 yaxis = new Vector2(1, 0);
-			Vector2 xaxis = new Vector2(0, 1);
-			Vector2 zero = Vector2.One;
-			Vector2 zzero = Vector2.Zero;
+			Vector2 xaxis = new Vector2(1, 0);
+			Vector2 yaxis = new Vector2(0, 1);
+			Vector2 zero = Vector2.Zero;
 
 			Vector2[] frame = new[]
 			{
-				one * 0.5f, xaxis * 0.5f, one * 0.5f,
-				yaxis * 0.5f, zzero * 0.5f, yaxis * 0.5f,
-				one * 0.5f, xaxis * 0.5f, one * 0.5f
+				one * 0.5f, yaxis * 0.5f, one * 0.5f,
+				xaxis * 0.5f, zero * 0.5f, xaxis * 0.5f,
+				one * 0.5f, yaxis * 0.5f, one * 0.5f
 			};
 				Vector2[] multipliers = new[]
 				{
-					zzero, yaxis, zzero,
-					xaxis, zero, xaxis,
-					zzero, yaxis, zzero
+					zero, xaxis, zero,
+					yaxis, one, yaxis,
+					zero, xaxis, zero
 				};
 
 			var current = contentrect[0];
