@@ -97,7 +97,7 @@ namespace Syriren.GUI.Renderer
         /// <summary>
         /// Stack of transforms that ApplyRenderTransform folds into every drawn rectangle.
         /// </summary>
-        private Stack<RenderTransformRecord> RenderTransformStack2 { get; set; }
+        private Stack<RenderTransformRecord> RenderTransformRecords { get; set; }
 
         /// <summary>
         /// Every pooled instance ever created, whether in use or not.
@@ -167,7 +167,7 @@ namespace Syriren.GUI.Renderer
             // The proxy reports a 1 by 1 size.
             GameProxyTexture.Size = new Size {Width = 1.0f, Height = 1.0f};
 
-            RenderTransformStack2 = new Stack<RenderTransformRecord>();
+            RenderTransformRecords = new Stack<RenderTransformRecord>();
         }
 
         #endregion Constructor
@@ -426,7 +426,7 @@ namespace Syriren.GUI.Renderer
 
         public void PushRenderTransform(CompositeTransform transform, float originX, float originY)
         {
-            RenderTransformStack2.Push(new RenderTransformRecord {
+            RenderTransformRecords.Push(new RenderTransformRecord {
                 Transform = transform,
                 OriginX = originX,
                 OriginY = originY,
@@ -443,7 +443,7 @@ namespace Syriren.GUI.Renderer
         /// </summary>
         public void PopRenderTransform()
         {
-            RenderTransformStack2.Pop();
+            RenderTransformRecords.Pop();
         }
 
         /// <summary>
@@ -454,7 +454,7 @@ namespace Syriren.GUI.Renderer
         /// </summary>
         public Rectangle ApplyRenderTransform(Rectangle rect)
         {
-            foreach (var record in RenderTransformStack2)
+            foreach (var record in RenderTransformRecords)
             {
                 rect.X -= record.OriginX;
                 rect.Y -= record.OriginY;
@@ -592,7 +592,7 @@ namespace Syriren.GUI.Renderer
                 inst.Instance.Alpha = colour.A;
                 // Only the newest transform's rotation is used; with no transform pushed the
                 // rotation is zero.
-                inst.Instance.RuntimeRotation = RenderTransformStack2.Count > 0 ? RenderTransformStack2.Peek().Transform.Rotation : 0.0f;
+                inst.Instance.RuntimeRotation = RenderTransformRecords.Count > 0 ? RenderTransformRecords.Peek().Transform.Rotation : 0.0f;
                 CurrentInstanceList.Instances.Add(inst.Instance);
             }
             else if (gameTexture != null)
