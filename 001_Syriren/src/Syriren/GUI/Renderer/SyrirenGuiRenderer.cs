@@ -224,7 +224,7 @@ namespace Syriren.GUI.Renderer
             if (!FileWrapper.Exists(atlasFilename))
                 return;
 
-            var atlas = Database.GraphicsDatabase.Atlases.GetAtlas(atlasFilename);
+            Database.GraphicsDatabase.Atlases.GetAtlas(atlasFilename);
         }
         /// <summary>
         /// Tries each search path in turn and returns the first font that loads, or null when none
@@ -349,8 +349,8 @@ namespace Syriren.GUI.Renderer
                 // The location is the rectangle's bottom edge and the height is negative, which
                 // flips the sprite vertically: Y 10 with height 20 gives location Y 30 and size Y
                 // -20.
-                inst.RuntimeLocation = inst.Location = new Vector2((float)renderRectangle.X, (float)(renderRectangle.Y + renderRectangle.Height));
-                inst.Size = new Vector2((float)renderRectangle.Width, -(float)renderRectangle.Height);
+                inst.RuntimeLocation = inst.Location = new Vector2(renderRectangle.X, renderRectangle.Y + renderRectangle.Height);
+                inst.Size = new Vector2(renderRectangle.Width, -renderRectangle.Height);
                 inst.Alpha = colour.A;
 
                 SyrirenUtils.InitEntityInstance(Database, inst, syrirenGuiAtlasTexture.Entity);
@@ -399,10 +399,10 @@ namespace Syriren.GUI.Renderer
         /// </summary>
         private void ProjectRectangle(ref Rectangle source, out Microsoft.Xna.Framework.Rectangle dest)
         {
-            var left = (float)source.X;
-            var top = (float)source.Y;
-            var width = (float)source.Width;
-            var height = (float)source.Height;
+            var left = source.X;
+            var top = source.Y;
+            var width = source.Width;
+            var height = source.Height;
 
             // Project three corners of the rectangle
             var topLeft = Vector2.Transform(new Vector2(left, top), CurrentCamToScreen);
@@ -546,8 +546,7 @@ namespace Syriren.GUI.Renderer
             var syrirenGuiAtlasTexture = texture as SyrirenGuiAtlasTexture;
             if (syrirenGuiAtlasTexture != null)
             {
-                GraphicalEntityInstance inst = null;
-                inst = new GraphicalEntityInstance();
+                GraphicalEntityInstance inst = new GraphicalEntityInstance();
                 inst.Name = syrirenGuiAtlasTexture.Entity.Name + instanceCounter++;
                 inst.GraphicalEntityName = syrirenGuiAtlasTexture.Entity.Name;
                 inst.BlendMode = GfxBlendMode.Alpha;
@@ -586,8 +585,8 @@ namespace Syriren.GUI.Renderer
             {
                 Context.ScissorStack.Peek();
                 var renderRect = ApplyRenderTransform(renderRectangle);
-                inst.Instance.RuntimeLocation = inst.Instance.Location = new Vector2((float)renderRect.X, (float)renderRect.Y + (float)renderRect.Height);
-                inst.Instance.Size = new Vector2((float)renderRect.Width, -(float)renderRect.Height);
+                inst.Instance.RuntimeLocation = inst.Instance.Location = new Vector2(renderRect.X, renderRect.Y + renderRect.Height);
+                inst.Instance.Size = new Vector2(renderRect.Width, -renderRect.Height);
                 inst.Instance.Colour = inst.Instance.RuntimeColour = ConvertColour(colour);
                 inst.Instance.Alpha = colour.A;
                 // Only the newest transform's rotation is used; with no transform pushed the
