@@ -220,11 +220,11 @@ namespace Syriren.GUI.States
 
 
             CurrentContentList = new List<ContentRecord>();
-            CategoryHasItemsAvailable = new bool[20];
-            SubCategoryHasItemsAvailable = new bool[38];
+            CategoryHasItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentCategory.NumberOf];
+            SubCategoryHasItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf];
 
-            CategoryHasNewItemsAvailable = new bool[20];
-            SubCategoryHasNewItemsAvailable = new bool[38];
+            CategoryHasNewItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentCategory.NumberOf];
+            SubCategoryHasNewItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf];
 
             if (StateMode == Mode.ChoosingRoomOrSlot)
             {
@@ -301,13 +301,13 @@ namespace Syriren.GUI.States
 
             this.CurrentContentList.Clear();
 
-            for (int i = 0; i < 20; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentCategory.NumberOf; ++i)
             {
                 CategoryHasItemsAvailable[i] = false;
                 CategoryHasNewItemsAvailable[i] = false;
             }
 
-            for (int i = 0; i < 38; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf; ++i)
             {
                 SubCategoryHasItemsAvailable[i] = false;
                 SubCategoryHasNewItemsAvailable[i] = false;
@@ -407,7 +407,7 @@ namespace Syriren.GUI.States
             
             var Items = new ObservableCollection<ItemDataContext>();
             ItemDataContext highlightedItem = null;
-            for (int i = 0; i < 20; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentCategory.NumberOf; ++i)
             {
                 if (this.CategoryHasItemsAvailable[i])
                 {
@@ -447,7 +447,7 @@ namespace Syriren.GUI.States
             
             var Items = new ObservableCollection<ItemDataContext>();
             ItemDataContext highlightedItem = null;
-            for (int i = 0; i < 38; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf; ++i)
             {
                 if (this.SubCategoryHasItemsAvailable[i])
                 {
