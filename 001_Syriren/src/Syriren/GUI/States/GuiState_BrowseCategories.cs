@@ -843,7 +843,7 @@ namespace Syriren.GUI.States
         /// </summary>
         private void TriggerContentDelivery()
         {
-            bool doSquishAnim = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.InfiniteDeliveryTime) != 0) );
+            bool disableBuildTime = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.InfiniteDeliveryTime) != 0) );
             String contentTypeToStore = null;
 
             // If we're going to place a new item, and an existing item already exists in that slot,
@@ -856,7 +856,6 @@ namespace Syriren.GUI.States
                 {
                     if (this.HouseManager.IsContentInUse(content))
                     {                                               
-                        var desc = this.HouseManager.Simulator.Database.GetContentByName(content.InstanceDesc.ContentType);
                         this.HouseManager.Simulator.GetCharacterScheduler().GetCurrentActivity().AddCatchupTime(86400, false, false);
                         this.HouseManager.Simulator.Character.BackupLocation();
                         this.DeferredContentTrigger = true; 
@@ -911,7 +910,7 @@ namespace Syriren.GUI.States
             }
             
             HouseManager.DeliverItem(SelectedRoom, SelectedSlot, SelectedContent.Name, SelectedContent.BuildTime * 60 
-                                   * 60, doSquishAnim);
+                                   * 60, disableBuildTime);
 
             base.GuiManager.MoveToState(this, "Game");
             HouseManager.Simulator.TaskSystem.OnItemPurchased(SelectedRoom, SelectedSlot, SelectedContent.CurrencyType, SelectedContent.Cost);
