@@ -479,11 +479,11 @@ namespace Syriren.GUI.States
                 GuiMaths.Lerp(ref TalmeTia.Common.Colour.White, ref TalmeTia.Common.Colour.LightGreen, out MeterPulseColour, t);
             }
 
-            bool achievementsShown = CurrentDataContext.SecondsUntilRentAvailable == 0;
+            bool piggyEnabled = CurrentDataContext.SecondsUntilRentAvailable == 0;
 
 			if(TutorialManager.Instance.CurrentStage != null)
 			{
-				achievementsShown &= ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.EnablePiggy) != 0);
+				piggyEnabled &= ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.EnablePiggy) != 0);
 			}
 
             CurrentDataContext.Rent = Simulator.CurrentGameData.FinanceData.Rent;
@@ -493,17 +493,17 @@ namespace Syriren.GUI.States
 
             CurrentDataContext.Energy = (int)Simulator.CurrentGameData.PersonalityData.Energy;
 
-            CurrentDataContext.EnergyMeterLevel = MathHelper.Clamp(CurrentDataContext.Energy / (float)HouseManager.Database.SimulatorTweaks.EnergyCapacity, 0.0f, 1.0f);
+            CurrentDataContext.EnergyMeterLevel = MathHelper.Clamp(CurrentDataContext.Energy / HouseManager.Database.SimulatorTweaks.EnergyCapacity, 0.0f, 1.0f);
 
             CurrentDataContext.SecondsUntilRentAvailable = HouseManager.RentalSystem.NextRentalTime();
             CurrentDataContext.RentMeterLevel = 1.0f - MathHelper.Clamp(CurrentDataContext.SecondsUntilRentAvailable / (float)HouseManager.Database.SimulatorTweaks.RentCollectionTime.TotalSeconds, 0.0f, 1.0f);
-            CurrentDataContext.PiggyDisabled = !achievementsShown;
-            CurrentDataContext.PiggyEnabled = achievementsShown;
+            CurrentDataContext.PiggyDisabled = !piggyEnabled;
+            CurrentDataContext.PiggyEnabled = piggyEnabled;
 
             CurrentDataContext.IsMale = Simulator.CurrentGameData.CharacterData.Type == CharacterData.CharacterType.Male;
             CurrentDataContext.IsFemale = Simulator.CurrentGameData.CharacterData.Type == CharacterData.CharacterType.Female;
 
-            if (achievementsShown)
+            if (piggyEnabled)
             {
                 PiggyScaleAngle = MathHelper.WrapAngle(PiggyScaleAngle + (float)Simulator.SimulationTime.WorldTimeDelta.TotalSeconds * 15.0f);
                 CurrentDataContext.PiggyScale = 1.0f + (float)Math.Sin(PiggyScaleAngle) * 0.2f;
@@ -579,7 +579,7 @@ namespace Syriren.GUI.States
             CurrentDataContext.IntellectMeterLevel = intellectMeterLevel;
 
             float xpCapacity = HouseManager.Database.SimulatorTweaks.GetXPMeterCapacity(XPLevel);
-            float XPMeterLevel = (float)XP / (float)xpCapacity;
+            float XPMeterLevel = (float)XP / xpCapacity;
 
             if (XPMeterLevel > CurrentDataContext.XPMeterLevel)
             {
