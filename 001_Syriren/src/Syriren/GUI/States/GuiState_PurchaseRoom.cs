@@ -29,13 +29,11 @@ namespace Syriren.GUI.States
             CurrentDataContext = new DataContext();
             CurrentDataContext.YesButtonCommand += (o) =>
                 {
-                    bool CanBuildRoom;
                     if (houseManager.Simulator.CurrentGameData.FinanceData.NumDollars >= CurrentDataContext.Dollars)
                     {
-                        CanBuildRoom = false;
                         houseManager.Simulator.CurrentGameData.FinanceData.NumDollars -= CurrentDataContext.Dollars;
                         houseManager.Simulator.CurrentGameData.Save();
-                        houseManager.DeliverUnlocked(CurrentDataContext.Room, CurrentDataContext.TimeToBuild, CanBuildRoom);
+                        houseManager.DeliverUnlocked(CurrentDataContext.Room, CurrentDataContext.TimeToBuild, false);
                         houseManager.Simulator.TaskSystem.OnRoomPurchase(CurrentDataContext.Room, CurrentDataContext.Dollars);
                         GuiManager.PopState(this);
                         TutorialManager.Instance.SendEvent(TutorialEvent.RoomPurchased);
