@@ -58,9 +58,9 @@ namespace Syriren.GUI.States
         {
             if (Costs[level] <= HouseManager.Simulator.CurrentGameData.FinanceData.NumCoins)
             {
-                float toggleAmount = 100 * Scalers[level];
+                float energyAmount = 100 * Scalers[level];
 
-                HouseManager.Simulator.CurrentGameData.PersonalityData.Energy += toggleAmount;
+                HouseManager.Simulator.CurrentGameData.PersonalityData.Energy += energyAmount;
                 HouseManager.Simulator.CurrentGameData.FinanceData.NumCoins -= Costs[level];
                 HouseManager.Simulator.CurrentGameData.Save();
 
@@ -69,7 +69,7 @@ namespace Syriren.GUI.States
                 if (TutorialManager.Instance.CurrentStage != null)
                     GuiManager.PopState(this);
 
-                Analytics.Analytics.SendMetric("EnergyTopup" + toggleAmount, "Energy`", false);
+                Analytics.Analytics.SendMetric("EnergyTopup" + energyAmount, "Energy`", false);
             }
             else
             {
