@@ -546,7 +546,7 @@ namespace Syriren.GUI.Tutorials
             NextStage = typeof(Tutorial_Congratulations);
 
             this.ControllableButton = ControllableButton.CollectRentButton;
-            SpecialFunctions = 2;
+            SpecialFunctions = (int)SpecialFunction.EnablePiggy;
             TimeDelay = TimeSpan.FromSeconds(2.0);
         }
     }
