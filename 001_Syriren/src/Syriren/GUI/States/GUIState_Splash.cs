@@ -9,7 +9,7 @@ using TalmeTia.Common;
 namespace Syriren.GUI.States
 {
     /// <summary>
-    /// Shows the splash screen for a fixed time, then moves to the title state.
+    /// Shows the splash screen for a fixed time, then moves to the fade-in state.
     /// </summary>
     public class GUIState_Splash : GuiState
     {
