@@ -8,21 +8,31 @@ namespace Android.Opengl
 	public class GLES10
 	{
 		public const int GlOne = 1;
+		public const int GlTriangleStrip = 0x0005;
 		public const int GlLequal = 0x0203;
 		public const int GlSrcAlpha = 0x0302;
+		public const int GlColorMaterial = 0x0B57;
 		public const int GlDepthTest = 0x0B71;
 		public const int GlBlend = 0x0BE2;
 		public const int GlTexture2d = 0x0DE1;
+		public const int GlUnsignedShort = 0x1403;
+		public const int GlFloat = 0x1406;
 		public const int GlModelview = 0x1700;
 		public const int GlProjection = 0x1701;
 		public const int GlTexture = 0x1702;
+		public const int GlModulate = 0x2100;
+		public const int GlTextureEnvMode = 0x2200;
+		public const int GlTextureEnv = 0x2300;
 		public const int GlLinear = 0x2601;
 		public const int GlTextureMagFilter = 0x2800;
 		public const int GlTextureMinFilter = 0x2801;
 		public const int GlTextureWrapS = 0x2802;
 		public const int GlTextureWrapT = 0x2803;
 		public const int GlRepeat = 0x2901;
+		public const int GlVertexArray = 0x8074;
+		public const int GlTextureCoordArray = 0x8078;
 		public const int GlClampToEdge = 0x812F;
+		public const int GlTexture0 = 0x84C0;
 
 		protected GLES10() { }
 
@@ -80,6 +90,10 @@ namespace Android.Opengl
 
 	public class GLES11 : GLES10
 	{
+		public const int GlArrayBuffer = 0x8892;
+		public const int GlElementArrayBuffer = 0x8893;
+		public const int GlStaticDraw = 0x88E4;
+
 		protected GLES11() { }
 
 		public static void GlBindBuffer(int target, int buffer) { }
