@@ -39,24 +39,22 @@ namespace Syriren.Renderer
 			_vertexBuffer = allocDirect(_nrOfVertices * 3 * 4).AsFloatBuffer();
 			_texCoordBuffer = allocDirect(_nrOfVertices * 2 * 4).AsFloatBuffer();
 			_indexBuffer = allocDirect(_nrOfVertices * 2).AsShortBuffer();
-			float num = 0f;
-			float num2 = 1f;
-			float[] src = new float[]
+			float[] vertices = new float[]
 			{
-				num,
-				num,
-				num,
-				num2,
-				num,
-				num,
-				num,
-				num2,
-				num,
-				num2,
-				num2,
-				num
+				0f,
+				0f,
+				0f,
+				1f,
+				0f,
+				0f,
+				0f,
+				1f,
+				0f,
+				1f,
+				1f,
+				0f
 			};
-			float[] src2 = new float[]
+			float[] texCoords = new float[]
 			{
 				0f,
 				1f,
@@ -67,16 +65,16 @@ namespace Syriren.Renderer
 				1f,
 				0f
 			};
-			short[] src3 = new short[]
+			short[] indices = new short[]
 			{
 				0,
 				1,
 				2,
 				3
 			};
-			_vertexBuffer.Put(src);
-			_texCoordBuffer.Put(src2);
-			_indexBuffer.Put(src3);
+			_vertexBuffer.Put(vertices);
+			_texCoordBuffer.Put(texCoords);
+			_indexBuffer.Put(indices);
 			_vertexBuffer.Position(0);
 			_indexBuffer.Position(0);
 			_texCoordBuffer.Position(0);
@@ -85,40 +83,40 @@ namespace Syriren.Renderer
 
 		public void draw(IGL10 gl, int iTextureID)
 		{
-			gl.GlBindTexture(3553, iTextureID);
-			gl.GlDrawElements(5, _nrOfVertices, 5123, _indexBuffer);
+			gl.GlBindTexture(GLES10.GlTexture2d, iTextureID);
+			gl.GlDrawElements(GLES10.GlTriangleStrip, _nrOfVertices, GLES10.GlUnsignedShort, _indexBuffer);
 		}
 
 		public void draw()
 		{
-			GLES11.GlDrawElements(5, _nrOfVertices, 5123, 0);
+			GLES11.GlDrawElements(GLES10.GlTriangleStrip, _nrOfVertices, GLES10.GlUnsignedShort, 0);
 		}
 
 		public void SetStates()
 		{
-			GLES10.GlEnable(3553);
-			GLES10.GlEnable(2903);
-			GLES10.GlActiveTexture(33984);
-			GLES10.GlTexEnvf(8960, 8704, 8448f);
-			GLES10.GlEnableClientState(32884);
-			GLES10.GlEnableClientState(32888);
-			GLES10.GlVertexPointer(3, 5126, 0, _vertexBuffer);
-			GLES10.GlTexCoordPointer(2, 5126, 0, _texCoordBuffer);
-			GLES11.GlBindBuffer(34962, mVertBufferIndex);
-			GLES11.GlVertexPointer(3, 5126, 0, 0);
-			GLES11.GlBindBuffer(34962, mTextureCoordBufferIndex);
-			GLES11.GlTexCoordPointer(2, 5126, 0, 0);
-			GLES11.GlBindBuffer(34963, mIndexBufferIndex);
+			GLES10.GlEnable(GLES10.GlTexture2d);
+			GLES10.GlEnable(GLES10.GlColorMaterial);
+			GLES10.GlActiveTexture(GLES10.GlTexture0);
+			GLES10.GlTexEnvf(GLES10.GlTextureEnv, GLES10.GlTextureEnvMode, GLES10.GlModulate);
+			GLES10.GlEnableClientState(GLES10.GlVertexArray);
+			GLES10.GlEnableClientState(GLES10.GlTextureCoordArray);
+			GLES10.GlVertexPointer(3, GLES10.GlFloat, 0, _vertexBuffer);
+			GLES10.GlTexCoordPointer(2, GLES10.GlFloat, 0, _texCoordBuffer);
+			GLES11.GlBindBuffer(GLES11.GlArrayBuffer, mVertBufferIndex);
+			GLES11.GlVertexPointer(3, GLES10.GlFloat, 0, 0);
+			GLES11.GlBindBuffer(GLES11.GlArrayBuffer, mTextureCoordBufferIndex);
+			GLES11.GlTexCoordPointer(2, GLES10.GlFloat, 0, 0);
+			GLES11.GlBindBuffer(GLES11.GlElementArrayBuffer, mIndexBufferIndex);
 		}
 
 		public void UnsetStates()
 		{
-			GLES11.GlBindBuffer(34962, 0);
-			GLES11.GlBindBuffer(34963, 0);
-			GLES10.GlDisableClientState(32888);
-			GLES10.GlDisableClientState(32884);
-			GLES10.GlDisable(2903);
-			GLES10.GlDisable(3553);
+			GLES11.GlBindBuffer(GLES11.GlArrayBuffer, 0);
+			GLES11.GlBindBuffer(GLES11.GlElementArrayBuffer, 0);
+			GLES10.GlDisableClientState(GLES10.GlTextureCoordArray);
+			GLES10.GlDisableClientState(GLES10.GlVertexArray);
+			GLES10.GlDisable(GLES10.GlColorMaterial);
+			GLES10.GlDisable(GLES10.GlTexture2d);
 		}
 
 		public void forgetHardwareBuffers()
@@ -153,21 +151,18 @@ namespace Syriren.Renderer
 				int[] array = new int[1];
 				GLES11.GlGenBuffers(1, array, 0);
 				mVertBufferIndex = array[0];
-				GLES11.GlBindBuffer(34962, mVertBufferIndex);
-				int size = _vertexBuffer.Capacity() * 4;
-				GLES11.GlBufferData(34962, size, _vertexBuffer, 35044);
+				GLES11.GlBindBuffer(GLES11.GlArrayBuffer, mVertBufferIndex);
+				GLES11.GlBufferData(GLES11.GlArrayBuffer, _vertexBuffer.Capacity() * 4, _vertexBuffer, GLES11.GlStaticDraw);
 				GLES11.GlGenBuffers(1, array, 0);
 				mTextureCoordBufferIndex = array[0];
-				GLES11.GlBindBuffer(34962, mTextureCoordBufferIndex);
-				int size2 = _texCoordBuffer.Capacity() * 4;
-				GLES11.GlBufferData(34962, size2, _texCoordBuffer, 35044);
-				GLES11.GlBindBuffer(34962, 0);
+				GLES11.GlBindBuffer(GLES11.GlArrayBuffer, mTextureCoordBufferIndex);
+				GLES11.GlBufferData(GLES11.GlArrayBuffer, _texCoordBuffer.Capacity() * 4, _texCoordBuffer, GLES11.GlStaticDraw);
+				GLES11.GlBindBuffer(GLES11.GlArrayBuffer, 0);
 				GLES11.GlGenBuffers(1, array, 0);
 				mIndexBufferIndex = array[0];
-				GLES11.GlBindBuffer(34963, mIndexBufferIndex);
-				int size3 = _indexBuffer.Capacity() * 2;
-				GLES11.GlBufferData(34963, size3, _indexBuffer, 35044);
-				GLES11.GlBindBuffer(34963, 0);
+				GLES11.GlBindBuffer(GLES11.GlElementArrayBuffer, mIndexBufferIndex);
+				GLES11.GlBufferData(GLES11.GlElementArrayBuffer, _indexBuffer.Capacity() * 2, _indexBuffer, GLES11.GlStaticDraw);
+				GLES11.GlBindBuffer(GLES11.GlElementArrayBuffer, 0);
 			}
 		}
 	}
