@@ -5,10 +5,10 @@ namespace Syriren.Renderer.GraphicalEntities
 {
 	static class keygen
 	{
-		static int LoadOfBalls;
+		static int LastKey;
 		public static object GetKey()
 		{
-			return (++LoadOfBalls).ToString();
+			return (++LastKey).ToString();
 		}
 	}
 }
