@@ -301,7 +301,7 @@ namespace Syriren
             if (pCharGrapEntInst == null)
                 return;
             Vector2 spos = scrollpos;
-            spos.X = (float)(pCharGrapEntInst.RuntimeLocation.X + 4);
+            spos.X = (pCharGrapEntInst.RuntimeLocation.X + 4);
             spos.Y = (pCharGrapEntInst.RuntimeLocation.Y + 10);
             SetupCamera(spos);
         }
@@ -366,7 +366,6 @@ namespace Syriren
             }
         }
 
-        bool myballs=true;
         private void UpdateGraphicalInstances()
         {
             Database db = Simulator.Database;
