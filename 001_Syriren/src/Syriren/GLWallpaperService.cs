@@ -408,9 +408,9 @@ namespace Syriren
 					mRenderer.queueEvent(r);
 				}
 				
-				public void SetAutoScroller(MonoAndroidApplication1.Wallpaper.ScrollMovement letsJustSayItMovedMe)
+				public void SetAutoScroller(MonoAndroidApplication1.Wallpaper.ScrollMovement autoScroller)
 				{
-					_autoScroller = letsJustSayItMovedMe;
+					_autoScroller = autoScroller;
 				}
 				
 		}
@@ -546,9 +546,7 @@ namespace Syriren
 			Utils.Log("EglHelper" + tag + "start()\n");
 		    if (mEgl == null) {
 				Utils.Log("EglHelper" + tag + "getting new EGL\n");
-				IEGL10 eer = EGLContext.EGL.JavaCast<IEGL10>();
-				
-		        mEgl = eer;
+		        mEgl = EGLContext.EGL.JavaCast<IEGL10>();
 		    } else {
 				Utils.Log("EglHelper" + tag + "reusing EGL\n");
 			}
