@@ -31,12 +31,12 @@ namespace Syriren
                     return (Vector2.One * v2Texel);
 
                 AtlasSprite spriteEntity = Sequence.Sprites[0];
-                Sprite mSprite = atlas.GetSprite(spriteEntity.sprite);
-                if (mSprite == null)
+                Sprite sprite = atlas.GetSprite(spriteEntity.sprite);
+                if (sprite == null)
                     return (Vector2.One * v2Texel);
                 
 
-                return mSprite.OriginalDimensions * v2Texel;
+                return sprite.OriginalDimensions * v2Texel;
             }
         }
 
@@ -133,10 +133,10 @@ namespace Syriren
                 _value = Start + _value * (End - Start);
             }
 
-            public void Reset(float i, float i1, float time)
+            public void Reset(float start, float end, float time)
             {
-                Start = i;
-                End = i1;
+                Start = start;
+                End = end;
                 TotalTime = time;
                 _curTime = 0;
             }
