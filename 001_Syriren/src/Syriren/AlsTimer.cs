@@ -4,7 +4,7 @@ namespace Syriren
 {
 	public class AlsTimer
 	{
-		private Stopwatch cake = new Stopwatch();
+		private Stopwatch stopwatch = new Stopwatch();
 
 		public void Start()
 		{
