@@ -23,9 +23,9 @@ namespace Syriren.NodeGraph
         public static float Cos(float A)                                                                    { return (float)Math.Cos(A); }
         public static float Sin(float A)                                                                    { return (float)Math.Sin(A); }
 
-        public static float Max(float A, float B)                                                          { return (float)Math.Max(A, B); }
-        public static float Min(float A, float B)                                                          { return (float)Math.Min(A, B); }
-        public static float Abs(float A)                                                                    { return (float)Math.Abs(A); }
+        public static float Max(float A, float B)                                                          { return Math.Max(A, B); }
+        public static float Min(float A, float B)                                                          { return Math.Min(A, B); }
+        public static float Abs(float A)                                                                    { return Math.Abs(A); }
         public static float Mod(float A, float B)                                                           { return (float)Math.IEEERemainder(A, B); }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Syriren.NodeGraph
         {
             _vars = new Dictionary<string, float>();
             foreach (KeyValuePair<String, float> kvp in src._vars)
-                _vars.Add(String.Copy(kvp.Key), (float)Utils.Clone(kvp.Value));
+                _vars.Add(String.Copy(kvp.Key), Utils.Clone(kvp.Value));
         }
 
         public NodeGraphContext()

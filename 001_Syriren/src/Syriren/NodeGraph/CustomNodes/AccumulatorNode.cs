@@ -53,8 +53,7 @@ namespace Syriren.NodeGraph.CustomNodes
 
         public override XmlTreeNode SerializeToXML(XmlTreeNode p_Parent)
         {
-            XmlTreeNode node = base.SerializeToXML(p_Parent);
-            return node;
+            return base.SerializeToXML(p_Parent);
         }
     }
 }
