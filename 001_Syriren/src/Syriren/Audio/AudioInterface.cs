@@ -147,7 +147,6 @@ namespace Syriren.Audio
             AudioDescription description = sample.PlatformData as AudioDescription;
             if (description != null && description.Data != null)
             {
-                string data = description.Data as string;
                 AudioClip clip = description.Data as AudioClip;
                 if (clip != null)
                 {
