@@ -22,7 +22,7 @@ namespace Syriren.Device
 			Location loc = null;
 			
 			mhc_LocationListener = new MyLocation();
-			LocationManager lm = ctx.GetSystemService ("location").JavaCast<LocationManager>();
+			LocationManager lm = ctx.GetSystemService (Context.LocationService).JavaCast<LocationManager>();
 
 			string[] matching_providers = {"passive", "network"};
 			foreach (string provider in matching_providers)
