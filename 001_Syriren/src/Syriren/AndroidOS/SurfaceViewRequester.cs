@@ -11,8 +11,8 @@ namespace Syriren.AndroidOS {
     public class SurfaceViewRequester : IRequestRender {
         private Action requestor;
 
-        public SurfaceViewRequester(Action thrd) {
-            this.requestor = thrd;
+        public SurfaceViewRequester(Action requestor) {
+            this.requestor = requestor;
         }
 
         public void RequestRender() {
