@@ -5,4 +5,10 @@ namespace Microsoft.Xna.Framework.Graphics.PackedVector
 		void PackFromVector4(Vector4 vector);
 		Vector4 ToVector4();
 	}
+
+	public interface IPackedVector<TPacked> : IPackedVector
+	{
+		// Properties
+		TPacked PackedValue { get; set; }
+	}
 }

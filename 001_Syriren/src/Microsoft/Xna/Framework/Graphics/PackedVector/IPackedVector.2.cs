@@ -1,8 +1,0 @@
-namespace Microsoft.Xna.Framework.Graphics.PackedVector
-{
-	public interface IPackedVector<TPacked> : IPackedVector
-	{
-		// Properties
-		TPacked PackedValue { get; set; }
-	}
-}
