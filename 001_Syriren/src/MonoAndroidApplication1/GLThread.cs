@@ -18,7 +18,6 @@ using Javax.Microedition.Khronos.Egl;
 using Javax.Microedition.Khronos.Opengles;
 
 using Android.Runtime;
-using Javax.Microedition.Khronos.Opengles;
 using Android.Views;
 using Syriren;
 using System.Collections.Generic;
@@ -61,7 +60,7 @@ namespace MonoAndroidApplication1
 		private bool mEventsWaiting;
 		private GLSurfaceView.IRenderer mRenderer;
 
-		public GLThread(GLSurfaceView.IRenderer renderer) : this(renderer, (EGLConfigChooser)new SimpleEGLConfigChooser(true), (EGLContextFactory)new DefaultContextFactory(), (EGLWindowSurfaceFactory)new DefaultWindowSurfaceFactory(), (GLWrapper)null)
+		public GLThread(GLSurfaceView.IRenderer renderer) : this(renderer, new SimpleEGLConfigChooser(true), new DefaultContextFactory(), new DefaultWindowSurfaceFactory(), null)
 		{ }
 
 		public GLThread(GLSurfaceView.IRenderer renderer, EGLConfigChooser chooser, EGLContextFactory contextFactory, EGLWindowSurfaceFactory surfaceFactory, GLWrapper wrapper)
