@@ -127,7 +127,6 @@ namespace MonoAndroidApplication1.AndroidOS
             mVisible = false;
             this.RenderRequester = renderrequest;
                         
-            long t = SystemClock.ElapsedRealtime();
             mProcessSim = new Action(() => processSim());
             mSimulationProcess = new Java.Lang.Runnable(mProcessSim);
         }
@@ -232,8 +231,7 @@ namespace MonoAndroidApplication1.AndroidOS
                 var housei = this.GetHouseImpl();
                 if (housei != null)
                 {
-                    var result = housei.OnTouchEvent(emotion);
-                    return result;
+                    return housei.OnTouchEvent(emotion);
                 }
 
                 return false;
@@ -648,11 +646,11 @@ namespace MonoAndroidApplication1.AndroidOS
             {
                 case GfxBlendMode.ALdditive:
                     OpenTK.Graphics.ES11.GL.Enable(OpenTK.Graphics.ES11.All.Blend);
-                    OpenTK.Graphics.ES11.GL.BlendFunc(OpenTK.Graphics.ES11.All.DstColor, (OpenTK.Graphics.ES11.All)GL.GlOne);
+                    OpenTK.Graphics.ES11.GL.BlendFunc(OpenTK.Graphics.ES11.All.DstColor, OpenTK.Graphics.ES11.All.One);
                     break;
                 case GfxBlendMode.Additive:
                     OpenTK.Graphics.ES11.GL.Enable(OpenTK.Graphics.ES11.All.Blend);
-                    OpenTK.Graphics.ES11.GL.BlendFunc(OpenTK.Graphics.ES11.All.SrcAlpha, (OpenTK.Graphics.ES11.All)GL.GlOne);
+                    OpenTK.Graphics.ES11.GL.BlendFunc(OpenTK.Graphics.ES11.All.SrcAlpha, OpenTK.Graphics.ES11.All.One);
                     break;
                 case GfxBlendMode.Opaque:
                     OpenTK.Graphics.ES11.GL.Disable(OpenTK.Graphics.ES11.All.Blend);
@@ -706,11 +704,11 @@ namespace MonoAndroidApplication1.AndroidOS
             PrepGL(camera);
 
             Matrix w2c = Matrix.Invert(camera.WorldToClip);
-            Vector2 one = Vector2.One * -1;
-            Vector2 one2 = Vector2.One * 1;
+            Vector2 clipMin = Vector2.One * -1;
+            Vector2 clipMax = Vector2.One * 1;
             Vector2 vMinBounds=Vector2.Zero, vMaxBounds=Vector2.Zero;
-            AlsBatcher.Transform(ref vMinBounds, ref one, ref w2c);
-            AlsBatcher.Transform(ref vMaxBounds, ref  one2, ref w2c);
+            AlsBatcher.Transform(ref vMinBounds, ref clipMin, ref w2c);
+            AlsBatcher.Transform(ref vMaxBounds, ref  clipMax, ref w2c);
 
             int iTextureID1 = -2;
             GfxBlendMode BlendState = GfxBlendMode.None;
@@ -822,25 +820,25 @@ namespace MonoAndroidApplication1.AndroidOS
 
         private static void ToFloatArray(Matrix tm, ref float[] mtx)
         {
-            mtx[0] = (float)tm.M11;
-            mtx[1] = (float)tm.M12;
-            mtx[2] = (float)tm.M13;
-            mtx[3] = (float)tm.M14;
+            mtx[0] = tm.M11;
+            mtx[1] = tm.M12;
+            mtx[2] = tm.M13;
+            mtx[3] = tm.M14;
 
-            mtx[4] = (float)tm.M21;
-            mtx[5] = (float)tm.M22;
-            mtx[6] = (float)tm.M23;
-            mtx[7] = (float)tm.M24;
+            mtx[4] = tm.M21;
+            mtx[5] = tm.M22;
+            mtx[6] = tm.M23;
+            mtx[7] = tm.M24;
 
-            mtx[8] = (float)tm.M31;
-            mtx[9] = (float)tm.M32;
-            mtx[10] = (float)tm.M33;
-            mtx[11] = (float)tm.M34;
+            mtx[8] = tm.M31;
+            mtx[9] = tm.M32;
+            mtx[10] = tm.M33;
+            mtx[11] = tm.M34;
 
-            mtx[12] = (float)tm.M41;
-            mtx[13] = (float)tm.M42;
-            mtx[14] = (float)tm.M43;
-            mtx[15] = (float)tm.M44;
+            mtx[12] = tm.M41;
+            mtx[13] = tm.M42;
+            mtx[14] = tm.M43;
+            mtx[15] = tm.M44;
         }
 
         public void OnSurfaceChanged(IGL10 gl, int width, int height)
