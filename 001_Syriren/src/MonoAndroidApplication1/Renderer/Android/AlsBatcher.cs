@@ -35,7 +35,7 @@ namespace MonoAndroidApplication1.Renderer.Android
 		
 		private Vertex[] _Verts = new Vertex[mNumSprites * _nrOfVerticesPerSprite];
 
-		private short[] _Indices = new short[mNumSprites * 6];
+		private short[] _Indices = new short[mNumSprites * _nrOfIndicesPerSprite];
 		private int mVertBufferId;
 		private int mIndexBufferId;
 		private Vector2[] vquad2d;
@@ -236,7 +236,7 @@ namespace MonoAndroidApplication1.Renderer.Android
             
             GL.VertexPointer(AlsBatcher.VertexPosCount, (All)ArrayType.Float, AlsBatcher.VertexSize, (System.IntPtr)0);
             GL.TexCoordPointer(AlsBatcher.VertexTexCount, (All)ArrayType.Float, AlsBatcher.VertexSize, (IntPtr)VertexTexOffset);
-            GL.ColorPointer(4, (All)ColorPointerType.UnsignedByte, AlsBatcher.VertexSize, (IntPtr)VertexColourOffset);
+            GL.ColorPointer(AlsBatcher.VertexColourCount, (All)ColorPointerType.UnsignedByte, AlsBatcher.VertexSize, (IntPtr)VertexColourOffset);
         }
         
         public void UnsetStates ()
@@ -281,13 +281,13 @@ namespace MonoAndroidApplication1.Renderer.Android
 				mVertBufferId = buffers [0];
 				Syriren.Utils.Log ("Buffer generated = " + mVertBufferId);
 				GL.BindBuffer((All)BufferTarget.ArrayBuffer, mVertBufferId);
-                GL.BufferData((All)BufferTarget.ArrayBuffer, (IntPtr)(_newvertBuffer.Capacity()), _newvertBuffer.GetDirectBufferAddress(), (All)OpenTK.Graphics.ES11.All.DynamicDraw );
+                GL.BufferData((All)BufferTarget.ArrayBuffer, (IntPtr)(_newvertBuffer.Capacity()), _newvertBuffer.GetDirectBufferAddress(), OpenTK.Graphics.ES11.All.DynamicDraw );
 
 				GL.GenBuffers (1, buffers);
 				mIndexBufferId = buffers [0];
 				GL.BindBuffer ((All)BufferTarget.ElementArrayBuffer, mIndexBufferId);
 				int n = _indexBuffer.Capacity () * 2;// Dunno why have to * 2. 'cos Short?
-				GL.BufferData ((All)BufferTarget.ElementArrayBuffer, (IntPtr)n, _indexBuffer.GetDirectBufferAddress (), (All)OpenTK.Graphics.ES11.All.StaticDraw );
+				GL.BufferData ((All)BufferTarget.ElementArrayBuffer, (IntPtr)n, _indexBuffer.GetDirectBufferAddress (), OpenTK.Graphics.ES11.All.StaticDraw );
 
                 BindBuffers();
 			}
@@ -297,7 +297,7 @@ namespace MonoAndroidApplication1.Renderer.Android
 				GL.BindBuffer ((All)BufferTarget.ElementArrayBuffer, mIndexBufferId);
 
 				int n = _indexBuffer.Capacity () * 2;// Dunno why have to * 2. 'cos Short?
-                GL.BufferData((All)BufferTarget.ElementArrayBuffer, (IntPtr)n, _indexBuffer.GetDirectBufferAddress(), (All)OpenTK.Graphics.ES11.All.StaticDraw );
+                GL.BufferData((All)BufferTarget.ElementArrayBuffer, (IntPtr)n, _indexBuffer.GetDirectBufferAddress(), OpenTK.Graphics.ES11.All.StaticDraw );
 				_lastSetBatcher = this;
 			}
 			
