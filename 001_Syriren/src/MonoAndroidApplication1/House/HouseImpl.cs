@@ -136,7 +136,7 @@ namespace MonoAndroidApplication1.House
             this.CheckLocation((float) secondsElapsed);
             lock (this)
             {
-                mTotalTime = (double)secondsElapsed;
+                mTotalTime = secondsElapsed;
                 mMyApp.Work(mTotalTime);
             }
 
@@ -173,8 +173,7 @@ namespace MonoAndroidApplication1.House
 
         private IPlatformSpriteBuilder CreateSpriteBuilder()
         {
-            DroidSpriteBuilder dsb = new DroidSpriteBuilder(mMyApp.Simulator.Database, GetTexture, Camera.GetNormalisedOffset());
-            return dsb;
+            return new DroidSpriteBuilder(mMyApp.Simulator.Database, GetTexture, Camera.GetNormalisedOffset());
         }
 
         public void UpdateEntities()
@@ -236,13 +235,13 @@ namespace MonoAndroidApplication1.House
             TouchEvent astouchevent;
             lock (this)
             {
-                astouchevent = this.CovertTouch(emotion);
+                astouchevent = this.ConvertTouch(emotion);
                 this.mMyApp.onTouchEvent(astouchevent);
             }
             return true;
         }
 
-        private TouchEvent CovertTouch(MotionEvent emotion)
+        private TouchEvent ConvertTouch(MotionEvent emotion)
         {
             TouchEvent.eventtype et = TouchEvent.eventtype.none;
             this.mScaleDetector.OnTouchEvent(emotion);
@@ -278,8 +277,7 @@ namespace MonoAndroidApplication1.House
 
                 }
                 Vector2 evec = new Vector2(emotion.GetX(), emotion.GetY());
-                Vector2 touch = new Vector2(evec.X, evec.Y);
-                Vector2 touchInWorldSpace = this.Camera.TransformScreenToWorld(touch);
+                Vector2 touchInWorldSpace = this.Camera.TransformScreenToWorld(evec);
                 astouchevent = new TouchEvent(et, evec, touchInWorldSpace);
             }
             return astouchevent;
