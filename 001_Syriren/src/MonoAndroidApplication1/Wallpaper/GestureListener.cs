@@ -7,24 +7,24 @@ namespace MonoAndroidApplication1.Wallpaper
 	{
 		private readonly WallpaperScrollManager _scrollManager;
 
-		internal GestureListener(WallpaperScrollManager scrolly)
+		internal GestureListener(WallpaperScrollManager scrollManager)
 		{
-			_scrollManager = scrolly;
+			_scrollManager = scrollManager;
 		}
 
-		public override bool OnFling(MotionEvent paramMotionEvent1, MotionEvent paramMotionEvent2, float paramFloat1, float paramFloat2)
+		public override bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY)
 		{
 			try
 			{
-				if (Math.Abs(paramMotionEvent1.GetY() - paramMotionEvent2.GetY()) > 250f)
+				if (Math.Abs(e1.GetY() - e2.GetY()) > 250f)
 				{
 					return false;
 				}
-				if (paramMotionEvent1.GetX() - paramMotionEvent2.GetX() > 25f && Math.Abs(paramFloat1) > 200f)
+				if (e1.GetX() - e2.GetX() > 25f && Math.Abs(velocityX) > 200f)
 				{
 					_scrollManager.GoRight();
 				}
-				else if (paramMotionEvent2.GetX() - paramMotionEvent1.GetX() > 25f && Math.Abs(paramFloat1) > 200f)
+				else if (e2.GetX() - e1.GetX() > 25f && Math.Abs(velocityX) > 200f)
 				{
 					_scrollManager.GoLeft();
 				}

@@ -141,14 +141,14 @@ namespace MonoAndroidApplication1.Wallpaper
             }
         }
 
-        public float decelerationInterpolation(float paramFloat1, float paramFloat2, float paramFloat3)
+        public float decelerationInterpolation(float from, float to, float t)
         {
-            return linearInterpolation(paramFloat1, paramFloat2, 1.0F - (1.0F - paramFloat3) * (1.0F - paramFloat3));
+            return linearInterpolation(from, to, 1.0F - (1.0F - t) * (1.0F - t));
         }
 
-        public float linearInterpolation(float paramFloat1, float paramFloat2, float paramFloat3)
+        public float linearInterpolation(float from, float to, float t)
         {
-            return paramFloat1 + paramFloat3 *  (paramFloat2 - paramFloat1);
+            return from + t *  (to - from);
         }
     }
 }
