@@ -302,7 +302,7 @@ namespace Syriren.Tests
 			Fling(engine, -1);
 			Assert.Equal(0f, engine.Offset);
 			float centre = MathHelper.Clamp(character.RuntimeLocation.X + 4, camera.WorldOffset.X + camera.CurrentScale.X, camera.WorldDimensions.X - camera.CurrentScale.X);
-			Assert.Equal(centre, camera.ViewPos.X + camera.mVirtualSize.X * 0.5f, 0);
+			Assert.Equal(centre, camera.ViewPos.X + camera.VirtualSize.X * 0.5f, 0);
 			settings.PerformDestroy();
 		}
 

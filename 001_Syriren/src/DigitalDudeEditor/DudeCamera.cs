@@ -16,7 +16,7 @@ namespace DigitalDudeEditor
         private WorldProperties _worldDetail;
 
         // Used to select the virtual size of the camera for a given viewport aspect.
-        public Vector2 mVirtualOffset
+        public Vector2 VirtualOffset
         {
             get
             {
@@ -26,7 +26,7 @@ namespace DigitalDudeEditor
                     return WorldDetail.LandscapeVirtualOffset;
             }
         }
-        public Vector2 mVirtualSize
+        public Vector2 VirtualSize
         {
             get
             {
@@ -96,7 +96,7 @@ namespace DigitalDudeEditor
             BaseViewScale = scale;
             ViewPos = viewpos;
 
-            viewpos = (-viewpos) + (new Vector2(-mVirtualSize.X * 0.5f, -mVirtualSize.Y * 0.5f));
+            viewpos = (-viewpos) + (new Vector2(-VirtualSize.X * 0.5f, -VirtualSize.Y * 0.5f));
 
             Matrix viewCentreMat = Matrix.CreateTranslation(viewpos.X, viewpos.Y, 0);
 
@@ -109,13 +109,13 @@ namespace DigitalDudeEditor
         //---------------------------------------------------------------------------------  
         public void BuildWorldToClip()
         {
-            this.BuildCentredWorldToClip(ViewPos, new Vector2(mVirtualSize.X * 0.5f, mVirtualSize.Y * 0.5f));
+            this.BuildCentredWorldToClip(ViewPos, new Vector2(VirtualSize.X * 0.5f, VirtualSize.Y * 0.5f));
         }
 
         //---------------------------------------------------------------------------------  
         public void SetNormalisedOffset(float normpos)
         {
-            Vector2 viewOfs = mVirtualSize * 0.5f;
+            Vector2 viewOfs = VirtualSize * 0.5f;
 
             viewOfs.X = MathHelper.Lerp(viewOfs.X, WorldDimensions.X - viewOfs.X, normpos);
 
@@ -125,8 +125,8 @@ namespace DigitalDudeEditor
         //---------------------------------------------------------------------------------  
         public void SetOffset(Vector2 worldPos)
         {
-            worldPos.X -= mVirtualSize.X * 0.5f;
-            worldPos.Y -= mVirtualSize.Y * 0.5f;
+            worldPos.X -= VirtualSize.X * 0.5f;
+            worldPos.Y -= VirtualSize.Y * 0.5f;
 
             ViewPos = worldPos;
             BuildWorldToClip();

@@ -74,7 +74,7 @@ namespace Syriren
                 _dc = value;
                 SetupCamera(_dc.WorldDimensions / 2, 1);
                 Simulator.HouseManager.SetCamera(_dc);
-                scrollpos.Y = Camera.mVirtualOffset.Y;
+                scrollpos.Y = Camera.VirtualOffset.Y;
             }
         }
 
@@ -268,7 +268,7 @@ namespace Syriren
             windowDimensions = new Vector2(width, height);
             Camera.SetViewport(0, 0, width, height);
             GuiManager.OnViewportChanged(width, height);
-            scrollpos.Y = Camera.mVirtualOffset.Y;
+            scrollpos.Y = Camera.VirtualOffset.Y;
             SetupCamera(null);
             floatycamera(0);
             Renderer.RefreshTextures();
