@@ -136,8 +136,7 @@ namespace DigitalDudeEditor
         public Vector2 GetNormalisedOffset()
         {
             Vector2 offset = Vector2.Transform(Vector2.Zero, this.ClipToWorld);
-            Vector2 normoffset = offset / WorldDimensions;
-            return normoffset;
+            return offset / WorldDimensions;
         }
 
         //---------------------------------------------------------------------------------  
@@ -161,8 +160,7 @@ namespace DigitalDudeEditor
         {
             get
             {
-                Vector2 v = new Vector2(Zoom * BaseViewScale.X, Zoom * BaseViewScale.Y);
-                return v;
+                return new Vector2(Zoom * BaseViewScale.X, Zoom * BaseViewScale.Y);
             }
         }
     }
