@@ -97,8 +97,7 @@ namespace MonoAndroidApplication1.Renderer
 
         private float[] GetSizeFromImage()
         {
-            float[] size = {GetImage().Width,GetImage().Height};
-            return size;
+            return new float[] {GetImage().Width,GetImage().Height};
         }
 
         public float[] GetSize()
