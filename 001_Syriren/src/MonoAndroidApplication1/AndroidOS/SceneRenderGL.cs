@@ -249,7 +249,7 @@ namespace MonoAndroidApplication1.AndroidOS
         private void DrawSplash()
         {
             this.mSprite.SetStates();
-            if (SplashImage.getTextureID()==-1)
+            if (SplashImage.getTextureID()==BmpImage.Notloaded)
             {
                 SplashImage.LoadImage(Resource.Drawable.SplashPoT, this.mCtx);
                 SplashImage.CreateGLTexture();
@@ -277,7 +277,7 @@ namespace MonoAndroidApplication1.AndroidOS
         private void DrawFail()
         {
             this.mSprite.SetStates();
-             if (FailImage.getTextureID()==-1)
+             if (FailImage.getTextureID()==BmpImage.Notloaded)
             {
                 FailImage.LoadImage(Resource.Drawable.FailPoT, this.mCtx);
                 FailImage.CreateGLTexture();
@@ -1035,12 +1035,12 @@ namespace MonoAndroidApplication1.AndroidOS
 
                 if (mForceTextureLoad)
                 {
-                    if (SplashImage.getTextureID() != -1)
+                    if (SplashImage.getTextureID() != BmpImage.Notloaded)
                     {
                         SplashImage.LoadImage(Resource.Drawable.SplashPoT, this.mCtx);
                         SplashImage.CreateGLTexture();
                     }
-                    if (FailImage.getTextureID() != -1)
+                    if (FailImage.getTextureID() != BmpImage.Notloaded)
                     {
                         FailImage.LoadImage(Resource.Drawable.FailPoT, this.mCtx);
                         FailImage.CreateGLTexture();

@@ -66,7 +66,7 @@ namespace MonoAndroidApplication1.Renderer.Android
         {
             foreach (BmpImage b in TextureCache.Values)
             {
-                if (b.getTextureID() == -1 || bForce)
+                if (b.getTextureID() == BmpImage.Notloaded || bForce)
                 {
                     b.CreateGLTexture();
                 }
