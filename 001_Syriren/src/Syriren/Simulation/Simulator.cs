@@ -257,7 +257,7 @@ namespace Syriren.Simulation
             Utils.Log("Room state = " + simroom.CurrentState.RoomOccupancy + "\n");
 
             var roomuserdata = new HouseData.RoomUserData();
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
             {
                 Utils.Log("Slot state [" + i + "] = " + simroom.CurrentState.SlotStates[i] + "\n");
                 roomuserdata.SlotStates[i] = HouseData.SlotStateData.FromSlotState(simroom.CurrentState.SlotStates[i]);
@@ -309,13 +309,13 @@ namespace Syriren.Simulation
                 if (Character.TravelDirection != TravelDirection.None
                     && !string.IsNullOrEmpty(newstatename))
                 {
-                    string dingy = SyrirenUtils.CorrectDirectionalName(newstatename,Character.TravelDirection);
-                    if ( !string.IsNullOrEmpty( dingy ) )
+                    string directionalName = SyrirenUtils.CorrectDirectionalName(newstatename,Character.TravelDirection);
+                    if ( !string.IsNullOrEmpty( directionalName ) )
                     {
-                        ContentStateDescription temp = characterdesc.GetState(dingy);
+                        ContentStateDescription temp = characterdesc.GetState(directionalName);
                         if (temp != null)
                         {
-                            newstatename = dingy;
+                            newstatename = directionalName;
                         }
                     }
                 }
@@ -373,10 +373,10 @@ namespace Syriren.Simulation
 
             Vector2 characterposition = characterinstance.RuntimeLocation;
             Vector2 charactersize = characterinstance.Size;
-            var shrinkbytrocks = new Vector2( 1.0f, 1.0f );
+            var shrink = new Vector2( 1.0f, 1.0f );
 
-            characterposition += shrinkbytrocks;
-            charactersize -= shrinkbytrocks*2.0f;
+            characterposition += shrink;
+            charactersize -= shrink*2.0f;
 
             bool handled = false;
             if ( Utils.IsWithinRect( touchEvent.vWorldPosition, characterposition, characterposition + charactersize) )
@@ -668,7 +668,7 @@ namespace Syriren.Simulation
         private void BuildDefaultHouseContent(Room buildme)
         {
             WorldLayoutDescription.RoomDesc roomdesc = buildme.CurrentState.Desc;
-            for (int slot = 0; slot < 8; slot++)
+            for (int slot = 0; slot < (int)RoomTemplate.ContentSlot.ContentSlotCount; slot++)
             {
                 roomdesc.GetFilteredContentList((RoomTemplate.ContentSlot)slot);
             }
@@ -928,13 +928,13 @@ namespace Syriren.Simulation
             switch (SimulationTime.GetPeriodOfDay())
             {
                 case SimulationTime.ePOD.Dawn:
-                    sunpos = 1.0f - (float)SimulationTime.GetNormalisedPeriod();
+                    sunpos = 1.0f - SimulationTime.GetNormalisedPeriod();
                     break;
                 case SimulationTime.ePOD.Day:
                     sunpos = 0.0f;
                     break;
                 case SimulationTime.ePOD.Dusk:
-                    sunpos = (float)SimulationTime.GetNormalisedPeriod();
+                    sunpos = SimulationTime.GetNormalisedPeriod();
                     break;
                 case SimulationTime.ePOD.Night:
                     sunpos = 1.0f;

@@ -220,11 +220,11 @@ namespace Syriren.GUI.States
 
 
             CurrentContentList = new List<ContentRecord>();
-            CategoryHasItemsAvailable = new bool[20];
-            SubCategoryHasItemsAvailable = new bool[38];
+            CategoryHasItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentCategory.NumberOf];
+            SubCategoryHasItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf];
 
-            CategoryHasNewItemsAvailable = new bool[20];
-            SubCategoryHasNewItemsAvailable = new bool[38];
+            CategoryHasNewItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentCategory.NumberOf];
+            SubCategoryHasNewItemsAvailable = new bool[(int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf];
 
             if (StateMode == Mode.ChoosingRoomOrSlot)
             {
@@ -301,13 +301,13 @@ namespace Syriren.GUI.States
 
             this.CurrentContentList.Clear();
 
-            for (int i = 0; i < 20; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentCategory.NumberOf; ++i)
             {
                 CategoryHasItemsAvailable[i] = false;
                 CategoryHasNewItemsAvailable[i] = false;
             }
 
-            for (int i = 0; i < 38; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf; ++i)
             {
                 SubCategoryHasItemsAvailable[i] = false;
                 SubCategoryHasNewItemsAvailable[i] = false;
@@ -407,7 +407,7 @@ namespace Syriren.GUI.States
             
             var Items = new ObservableCollection<ItemDataContext>();
             ItemDataContext highlightedItem = null;
-            for (int i = 0; i < 20; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentCategory.NumberOf; ++i)
             {
                 if (this.CategoryHasItemsAvailable[i])
                 {
@@ -447,7 +447,7 @@ namespace Syriren.GUI.States
             
             var Items = new ObservableCollection<ItemDataContext>();
             ItemDataContext highlightedItem = null;
-            for (int i = 0; i < 38; ++i)
+            for (int i = 0; i < (int)Worlds.WorldContentCategories.ContentSubCategory.NumberOf; ++i)
             {
                 if (this.SubCategoryHasItemsAvailable[i])
                 {
@@ -843,7 +843,7 @@ namespace Syriren.GUI.States
         /// </summary>
         private void TriggerContentDelivery()
         {
-            bool doSquishAnim = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.InfiniteDeliveryTime) != 0) );
+            bool disableBuildTime = ((TutorialManager.Instance.CurrentStage != null) && ((TutorialManager.Instance.CurrentStage.SpecialFunctions & (int)SpecialFunction.InfiniteDeliveryTime) != 0) );
             String contentTypeToStore = null;
 
             // If we're going to place a new item, and an existing item already exists in that slot,
@@ -856,7 +856,6 @@ namespace Syriren.GUI.States
                 {
                     if (this.HouseManager.IsContentInUse(content))
                     {                                               
-                        var desc = this.HouseManager.Simulator.Database.GetContentByName(content.InstanceDesc.ContentType);
                         this.HouseManager.Simulator.GetCharacterScheduler().GetCurrentActivity().AddCatchupTime(86400, false, false);
                         this.HouseManager.Simulator.Character.BackupLocation();
                         this.DeferredContentTrigger = true; 
@@ -911,7 +910,7 @@ namespace Syriren.GUI.States
             }
             
             HouseManager.DeliverItem(SelectedRoom, SelectedSlot, SelectedContent.Name, SelectedContent.BuildTime * 60 
-                                   * 60, doSquishAnim);
+                                   * 60, disableBuildTime);
 
             base.GuiManager.MoveToState(this, "Game");
             HouseManager.Simulator.TaskSystem.OnItemPurchased(SelectedRoom, SelectedSlot, SelectedContent.CurrencyType, SelectedContent.Cost);

@@ -269,15 +269,9 @@ namespace Syriren.Simulation.Characters
             {
                 expEvent(this, _leveledStatus);
             }
-            DateTime WorldStart = Simulator.CurrentGameData.CharacterData.CreationDate;
             
             if (_leveledStatus.XPLeveledUp)
             {
-                // The level has already been incremented here. At level 2 (the first level-up) the
-                // span starts at the character's creation date; later ones start at the previous
-                // level date.
-                DateTime Lastleveled = (Data.CharacterLevel <= 2) ? WorldStart : Data.CharacterLevelDate; 
-                TimeSpan LevelTime = Simulator.SimulationTime.WorldTime - Lastleveled;
                 Data.CharacterLevelDate = Simulator.SimulationTime.WorldTime;
                 Syriren.Analytics.Analytics.SendMetric("AchievedXPLevel" + Data.CharacterLevel, "CharacterLevels");
                 Simulator.TaskSystem.OnLevelUp(Tasks.CharacterProperties.LevelType.eXperience, Data.CharacterLevel, Simulator.SimulationTime.WorldTime);
@@ -287,8 +281,6 @@ namespace Syriren.Simulation.Characters
             {
                 if (_leveledStatus.LeveledUp[i])
                 {
-                    DateTime Lastleveled = (Data.LifeStyleLevel[i] <= 2) ? WorldStart : Data.LifeStyleLeveledDate[i];
-                    TimeSpan LevelTime = Simulator.SimulationTime.WorldTime - Lastleveled;
                     Data.LifeStyleLeveledDate[i] = Simulator.SimulationTime.WorldTime;
                     Syriren.Analytics.Analytics.SendMetric("Achieved" + ((LifestyleMeter)i).ToString() + "Level" + Data.LifeStyleLevel[i], "CharacterLevels");
                     Simulator.TaskSystem.OnLevelUp(TaskLevelTypes[i], Data.LifeStyleLevel[i], Simulator.SimulationTime.WorldTime);
@@ -369,12 +361,12 @@ namespace Syriren.Simulation.Characters
         /// </summary>
         public class LevelUpArgs : EventArgs
         {
-            public bool[] LeveledUp = new bool[3];
+            public bool[] LeveledUp = new bool[(int)LifestyleMeter.NumberOf];
             public bool XPLeveledUp = false;
 
             internal void Reset()
             {
-                for (int i = 0; i < 3; ++i)
+                for (int i = 0; i < (int)LifestyleMeter.NumberOf; ++i)
                 {
                     LeveledUp[i] = false;
                 }
@@ -404,9 +396,9 @@ namespace Syriren.Simulation.Characters
             // applied once.
             if(Simulator.SimulatorDebug.ForceCharacterLevels)
             {
-               Data.LifeStyleLevel[0] = Simulator.SimulatorDebug.CreativityLevel;
-                Data.LifeStyleLevel[1] = Simulator.SimulatorDebug.IntellectLevel;
-                Data.LifeStyleLevel[2] = Simulator.SimulatorDebug.FitnessLevel;
+               Data.LifeStyleLevel[(int)LifestyleMeter.Creativity] = Simulator.SimulatorDebug.CreativityLevel;
+                Data.LifeStyleLevel[(int)LifestyleMeter.Intellect] = Simulator.SimulatorDebug.IntellectLevel;
+                Data.LifeStyleLevel[(int)LifestyleMeter.Fitness] = Simulator.SimulatorDebug.FitnessLevel;
                 Data.CharacterLevel = Simulator.SimulatorDebug.XPLevel;
                 Simulator.SimulatorDebug.ForceCharacterLevels = false;
             }
@@ -483,7 +475,7 @@ namespace Syriren.Simulation.Characters
             List<string> keysWithLowBoredom = new List<string>();
             foreach(string key in Data.BoredomLevels.Keys)
             {
-                float decay = 1-(float)Simulator.Database.SimulatorTweaks.ActivityBoredomDecayRate * (float)Simulator.SimulationTime.WorldTimeDelta.TotalSeconds;
+                float decay = 1-Simulator.Database.SimulatorTweaks.ActivityBoredomDecayRate * (float)Simulator.SimulationTime.WorldTimeDelta.TotalSeconds;
                 SavedData.BoredomRecord record = Data.BoredomLevels[key];
                 record.BoredomLevel *= decay;
 

@@ -115,7 +115,7 @@ namespace Syriren.Simulation.Worlds
         {
             WorldLayoutDescription.RoomDesc roomdesc = room.CurrentState.Desc;
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
             {
                 TemplateContentList tcl = roomdesc.GetFilteredContentList((RoomTemplate.ContentSlot)i);
                 if (tcl != null && !string.IsNullOrEmpty(tcl.DefaultContent))
@@ -147,7 +147,7 @@ namespace Syriren.Simulation.Worlds
 
             sceneparent.ChildInstances = new GraphicalEntityInstanceContainer();
             sceneparent.ChildInstances.Clear();
-            for(int j = 0; j < 8; j++)
+            for(int j = 0; j < (int)RoomTemplate.ContentSlot.ContentSlotCount; j++)
             {
                 foreach (Floor f in this.World.Floors)
                 {
@@ -174,7 +174,7 @@ namespace Syriren.Simulation.Worlds
                 int i = slot;
                 RoomTemplate.ContentSlot contentSlot = (RoomTemplate.ContentSlot)i;
                 SlotState slotstate = room.CurrentState.SlotStates[i];
-                if ((int)slotstate.SlotOccupancy.type == (int)OccupancyType.Empty)
+                if (slotstate.SlotOccupancy.type == OccupancyType.Empty)
                 {
                   return;
                 }
@@ -194,11 +194,11 @@ namespace Syriren.Simulation.Worlds
 
         public void BuildRoomInstances(Room room, GraphicalEntityInstance sceneparent)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)RoomTemplate.ContentSlot.ContentSlotCount; i++)
             {
                 RoomTemplate.ContentSlot contentSlot = (RoomTemplate.ContentSlot)i;
                 SlotState slotstate = room.CurrentState.SlotStates[i];
-                if ((int)slotstate.SlotOccupancy.type == (int)OccupancyType.Empty)
+                if (slotstate.SlotOccupancy.type == OccupancyType.Empty)
                 {
                     continue;
                 }
@@ -346,7 +346,6 @@ namespace Syriren.Simulation.Worlds
             referenceentity.Location += pos;
             referenceentity.Size *= size;
             referenceentity.ResyncRuntimeValues();
-            GraphicalEntity ge = this.Database.GetGraphicalEntityByName( source.GraphicalEntityName );
 
             return referenceentity;
         }
