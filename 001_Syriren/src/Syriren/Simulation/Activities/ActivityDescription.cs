@@ -104,10 +104,6 @@ namespace Syriren.Simulation.Activities
                     {
                         return component.SelectItemDescription;
                     }
-                    else
-                    {
-                        continue;
-                    }
                 }
             }
             return null;
