@@ -124,6 +124,7 @@ namespace Syriren.Simulation
  
         private void showhrmn(double dhr)
 	    {
+            int ihr = (int)(dhr);
 	    }
 
         private TimeSpan ToTimeSpan(double dhr)
